@@ -1,0 +1,12 @@
+namespace MyLibrary.Fragments
+{
+    /// <summary>
+    /// Outcome of the hold activation date dialog.
+    /// </summary>
+    public enum HoldActivationDateDialotResult
+    {
+        Cancel,
+        Unfreeze,
+        Freeze
+    }
+}

@@ -1,0 +1,13 @@
+namespace Innovative.MyLibrary.Domain.Model.Services
+{
+    public enum RequestabilityTypes
+    {
+        Etitle,
+        Elink,
+        Physical,
+        /// <summary>
+        /// Unknown is last, not the zero value; an unset field reads as Etitle.
+        /// </summary>
+        Unknown
+    }
+}

@@ -1,0 +1,274 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using AutoMapper;
+using Innovative.MyLibrary.Domain.Interfaces;
+using Innovative.MyLibrary.Domain.Interfaces.Http;
+using Innovative.MyLibrary.Domain.Interfaces.Local;
+using Innovative.MyLibrary.Domain.Interfaces.Services;
+using Innovative.MyLibrary.Domain.Model;
+using Innovative.MyLibrary.Domain.Model.ApiModel;
+using Innovative.MyLibrary.Domain.Model.Exceptions;
+using Innovative.MyLibrary.Domain.Model.Services;
+
+namespace Innovative.MyLibrary.Services
+{
+    /// <summary>
+    /// Library list, library details with a local cache, material types and features, each wrapped
+    /// in a ServiceModel with the same offline and error handling.
+    /// </summary>
+    public class LibraryService : BaseService, ILibraryService
+    {
+        private readonly ILibraryRepository _libraryRepository;
+        private readonly IMapper _mapper;
+        private readonly IAuthService _authService;
+        private readonly ILibraryStorage _libraryStorage;
+
+        public LibraryService(ILoggerDispatch loggerDispatch, ILibraryRepository libraryRepository, ILibraryStorage libraryStorage,
+            IMessageRetriever messageRetriever, IConnectivity connectivity, IMapper mapper,
+            IAuthService authService)
+            : base(loggerDispatch, messageRetriever, connectivity)
+        {
+            _libraryRepository = libraryRepository;
+            _libraryStorage = libraryStorage;
+            _mapper = mapper;
+            _authService = authService;
+        }
+
+        /// <summary>
+        /// HasError is true only when mapping yields null; an empty list counts as success.
+        /// </summary>
+        public async Task<ServiceModel<List<LibraryInfo>>> GetLibraries()
+        {
+            var result = new ServiceModel<List<LibraryInfo>>();
+
+            try
+            {
+                if (!IsConnected()) return NoInternetMessage<ServiceModel<List<LibraryInfo>>>();
+
+                var apiResult = await _libraryRepository.GetLibraries();
+
+                result.Data = _mapper.Map<List<LibraryInfo>>(apiResult);
+                result.HasError = (result.Data == null);
+
+                return result;
+            }
+            catch (AuthenticationFailedException)
+            {
+                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+
+                return await GetLibraries();
+            }
+            catch (JsonSerializationException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(e);
+            }
+            catch (ApiArrayException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(e);
+            }
+            catch (ApiSingleException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(e);
+            }
+            catch (GatewayTimeoutException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(e);
+            }
+            catch (RepositoryException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(e);
+            }
+        }
+
+        /// <summary>
+        /// With useCache true, a stored library is returned without any network call. The
+        /// connectivity check still runs first, so a cached library is not returned while offline.
+        /// </summary>
+        public async Task<ServiceModel<Library>> GetLibrary(int libraryId, bool useCache = true)
+        {
+            var extraData = new Dictionary<string, string>
+            {
+                {"libraryId", libraryId.ToString()},
+                {"useCache", useCache.ToString()},
+            };
+
+            var result = new ServiceModel<Library>();
+            LibraryApiModel apiResult = null;
+            // Starts as an empty Library so the fallback handlers below always have something to
+            // store and return, even when the failure came before the mapping step.
+            Library library = new Library();
+
+            try
+            {
+                if (!IsConnected()) return NoInternetMessage<ServiceModel<Library>>();
+
+                if (useCache)
+                {
+                    var cachedLibrary = await _libraryStorage.GetLibrary(libraryId);
+
+                    if (cachedLibrary != null) return new ServiceModel<Library> { Data = cachedLibrary };
+                }
+
+                apiResult = await _libraryRepository.GetLibrary(libraryId);
+
+                library = _mapper.Map<Library>(apiResult);
+
+                result = new ServiceModel<Library> { Data = library };
+
+                // Every fresh fetch overwrites the stored copy, so the next cached read sees the
+                // latest data.
+                await _libraryStorage.SetLibrary(result.Data);
+
+                result.HasError = (result.Data == null);
+
+                return result;
+            }
+            catch (AuthenticationFailedException)
+            {
+                try
+                {
+                    await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+
+                    // After a token refresh the cache is skipped so the library is fetched again
+                    // from the server. Because of the outer try, a second authentication failure
+                    // here falls to the catch below instead of looping.
+                    return await GetLibrary(libraryId, useCache: false);
+                }
+                catch (Exception)
+                {
+                    // If the refresh or the retry fails, the catch returns whatever library object
+                    // is held at that point, and HasError stays false because that object is never
+                    // null.
+                    result = new ServiceModel<Library> { Data = library };
+
+                    await _libraryStorage.SetLibrary(result.Data);
+
+                    result.HasError = (result.Data == null);
+
+                    return result;
+                }
+            }
+            catch (JsonSerializationException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
+            }
+            catch (ApiArrayException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
+            }
+            catch (ApiSingleException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
+            }
+            catch (GatewayTimeoutException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
+            }
+            catch (RepositoryException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
+            }
+            catch (Exception)
+            {
+                result = new ServiceModel<Library> { Data = library };
+
+                await _libraryStorage.SetLibrary(result.Data);
+
+                result.HasError = (result.Data == null);
+
+                return result;
+            }
+        }
+
+        /// <summary>
+        /// Mapped back into the API model type, so callers receive MaterialTypeMapApiModel
+        /// instances in both the search and this list.
+        /// </summary>
+        public async Task<ServiceModel<List<MaterialTypeMapApiModel>>> GetMaterialTypes()
+        {
+            try
+            {
+                if (!IsConnected()) return NoInternetMessage<ServiceModel<List<MaterialTypeMapApiModel>>>();
+
+                var apiResult = await _libraryRepository.GetMaterialTypes();
+
+                return new ServiceModel<List<MaterialTypeMapApiModel>>
+                {
+                    Data = _mapper.Map<List<MaterialTypeMapApiModel>>(apiResult)
+                };
+            }
+            catch (AuthenticationFailedException)
+            {
+                // Same unbounded refresh-and-retry pattern as the other calls; it repeats until
+                // the call stops failing authentication.
+                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+
+                return await GetMaterialTypes();
+            }
+            catch (JsonSerializationException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(e);
+            }
+            catch (ApiArrayException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(e);
+            }
+            catch (ApiSingleException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(e);
+            }
+            catch (GatewayTimeoutException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(e);
+            }
+            catch (RepositoryException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(e);
+            }
+        }
+
+        public async Task<ServiceModel<List<Feature>>> GetAvailableFeatures()
+        {
+            try
+            {
+                if (!IsConnected()) return NoInternetMessage<ServiceModel<List<Feature>>>();
+
+                var apiResult = await _libraryRepository.GetAvailableFeatures();
+
+                return new ServiceModel<List<Feature>>
+                {
+                    Data = _mapper.Map<List<Feature>>(apiResult)
+                };
+
+            }
+            catch (AuthenticationFailedException)
+            {
+                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+
+                return await GetAvailableFeatures();
+            }
+            catch (JsonSerializationException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(e);
+            }
+            catch (ApiArrayException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(e);
+            }
+            catch (ApiSingleException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(e);
+            }
+            catch (GatewayTimeoutException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(e);
+            }
+            catch (RepositoryException e)
+            {
+                return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(e);
+            }
+        }
+    }
+}
