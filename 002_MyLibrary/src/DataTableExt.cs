@@ -552,7 +552,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pDataColumn">指定之DataColumn</param>
         /// <returns>Type</returns>
-        public static Type GetTypeByDataColumn(DataColumn pDataColumn)
+        public static Type GetTypeByDataColumn(this DataColumn pDataColumn)
         {
             Type lType = null;
             Type lType_Temp = pDataColumn.DataType;

@@ -259,7 +259,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pDateTimeString"></param>
         /// <returns>格式為 yyyy/MM/dd HH:mm:ss</returns>
-        public static string GetValidDateTimeString(string pDateTimeString)
+        public static string GetValidDateTimeString(this string pDateTimeString)
         {
             return GetValidDateTimeString(pDateTimeString, null);
         }
@@ -290,7 +290,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pDateString"></param>
         /// <returns>格式為 yyyy/MM/dd</returns>
-        public static string GetValidDateString(string pDateString)
+        public static string GetValidDateString(this string pDateString)
         {
             return GetValidDateString(pDateString, null);
         }
@@ -323,7 +323,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pTimeString"></param>
         /// <returns>格式為 HH:mm:ss</returns>
-        public static string GetValidTimeString(string pTimeString)
+        public static string GetValidTimeString(this string pTimeString)
         {
             return GetValidTimeString(pTimeString, null);
         }

@@ -1,4 +1,4 @@
-using MyLibrary.Interface.IEqualityComparerIP;
+using static MyLibrary.Interface.IEqualityComparerIP;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -401,7 +401,7 @@ namespace MyLibrary
       /// <para>1. 依據指定的型態轉換其資料型態類型。
       /// ,</para>
       /// </summary>
-      public static object GetDataByType(object pValue, Type pType)
+      public static object GetDataByType(this object pValue, Type pType)
       {
          // DBNull is turned into null first; otherwise its ToString() would flow through as a
          // string value instead of being treated as missing data.
@@ -501,7 +501,7 @@ namespace MyLibrary
       /// <para>2. 在 pValue 查不到與 pKey 的 property Name相同的 key 會自動略過。</para>
       /// </summary>
       /// <param name="pIgnoreCase">是否忽略大小寫，true 代表忽略大小寫，false 反之</param>
-      public static void SetValueByDictData<TValue>(object pKey, Dictionary<string, TValue> pValue, bool pIgnoreCase)
+      public static void SetValueByDictData<TValue>(this object pKey, Dictionary<string, TValue> pValue, bool pIgnoreCase)
       {
          if (pKey == null)
          {

@@ -385,7 +385,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pString">欲處理之字串</param>
         /// <returns>DateTime</returns>
-        public static DateTime GetDateTime(string pString)
+        public static DateTime GetDateTime(this string pString)
         {
             DateTime lDt_Value = new DateTime();
             // A failed parse returns DateTime.MinValue, which cannot be told apart from a real
@@ -399,7 +399,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pString">欲處理之字串</param>
         /// <returns>DateTime</returns>
-        public static DateTime? GetDateTimeNullable(string pString)
+        public static DateTime? GetDateTimeNullable(this string pString)
         {
             DateTime lDt_Value = new DateTime();
             DateTime? lDt_Nullable = null;

@@ -371,7 +371,7 @@ namespace MyLibrary
             SetControlValue(pParent, pID, pValue, pType, null);
         }
 
-        public static void SetControlValue(Control pParent, string pID, string pValue)
+        public static void SetControlValue(this Control pParent, string pID, string pValue)
         {
             SetControlValue(pParent, pID, pValue, EnumExt.ControlValueType.None, null);
         }
@@ -1216,7 +1216,7 @@ namespace MyLibrary
         /// </summary>
         /// <param name="pGridView"></param>
         /// <param name="pDataTable"></param>
-        public static void BindContainer(GridView pGridView, DataTable pDataTable)
+        public static void BindContainer(this GridView pGridView, DataTable pDataTable)
         {
             if (pDataTable.Rows.Count > 0)
             {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
-using System.Data.SqlClient;
+using Microsoft.Data.SqlClient;
 
 namespace MyLibrary.Plugin
 {
