@@ -51,20 +51,23 @@ namespace MyLibrary
             Process process = new Process();
             process.StartInfo = psi;
             process.Start();
-            // In the synchronous path, the method blocks until the child process exits, with no
-            // timeout.
-            if (!pIsAsync) { process.WaitForExit(); }
 
             if (!pIsAsync)
             {
                 if (pIsSyncRedirectMsg)
                 {
-                    string outputMsg = process.StandardError.ReadToEnd();
-                    string errorMsg = process.StandardOutput.ReadToEnd();
+                    // Both streams are drained while the child runs, so a child with much output
+                    // never waits on a full pipe.
+                    var errorTask = process.StandardError.ReadToEndAsync();
+                    string outputMsg = process.StandardOutput.ReadToEnd();
+                    string errorMsg = errorTask.Result;
                     // The first stream's text is returned if it is non-empty. Otherwise the second
                     // stream's text is returned.
                     rtnVal = (!string.IsNullOrEmpty(outputMsg)) ? outputMsg : errorMsg;
                 }
+                // In the synchronous path, the method blocks until the child process exits, with no
+                // timeout.
+                process.WaitForExit();
             }
 
             return rtnVal;
@@ -119,8 +122,8 @@ namespace MyLibrary
             // of stream and return.
             process.StandardInput.WriteLine("exit");
 
-            string outputMsg = process.StandardError.ReadToEnd();
-            string errorMsg = process.StandardOutput.ReadToEnd();
+            string outputMsg = process.StandardOutput.ReadToEnd();
+            string errorMsg = process.StandardError.ReadToEnd();
             process.WaitForExit();
 
             return (!string.IsNullOrEmpty(outputMsg)) ? outputMsg : errorMsg;

@@ -58,8 +58,8 @@ namespace MyLibrary
             else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column__ASC) { pDv.Sort = pColumnName + " ASC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
             else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Inc__DESC) { pDv.Sort = xColumnName_Int + " DESC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
             else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Inc__ASC) { pDv.Sort = xColumnName_Int + " ASC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
-            else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Inc__DESC) { pDv.Sort = xColumnName_Dec + " DESC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
-            else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Inc__ASC) { pDv.Sort = xColumnName_Dec + " ASC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
+            else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Dec__DESC) { pDv.Sort = xColumnName_Dec + " DESC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
+            else if (pAssignValueOrderEnum == EnumExt.AssignValueOrderEnum.Column_Dec__ASC) { pDv.Sort = xColumnName_Dec + " ASC" + (!string.IsNullOrEmpty(pOrderText) ? ", " + pOrderText : string.Empty); }
 
             // A positive remainder adds units and a negative remainder subtracts them.
             remainder = pTotalValue - xTotalValue;

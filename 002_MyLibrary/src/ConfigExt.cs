@@ -218,7 +218,7 @@ namespace MyLibrary
             {
                 // A connection entry without a providerName falls back to the SqlClient provider.
                 // A missing entry still gives an empty string.
-                retValue = connectionConfig.ProviderName ?? "System.Data.SqlClient";
+                retValue = string.IsNullOrEmpty(connectionConfig.ProviderName) ? "System.Data.SqlClient" : connectionConfig.ProviderName;
             }
 
             return retValue;

@@ -449,7 +449,7 @@ SELECT " + pSELECT_DISTINCT + @"TOP 100 PERCENT
             if (!string.IsNullOrEmpty(pWHERE))
             {
                 int iIndex = pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
-                pSql = pSql.Remove(iIndex);
+                pSql = iIndex >= 0 ? pSql.Remove(iIndex) : pSql + Environment.NewLine;
                 pSql = pSql + @"WHERE 1 = 1" + Environment.NewLine +
                               "   " + pWHERE;
             }
@@ -475,13 +475,15 @@ SELECT " + pSELECT_DISTINCT + @"TOP 100 PERCENT
             {
                 int iIndex = pSql.IndexOf("SET", StringComparison.OrdinalIgnoreCase);
                 int iIndex2 = pSql.IndexOf("FROM", StringComparison.OrdinalIgnoreCase);
+                iIndex2 = iIndex2 >= 0 ? iIndex2 : pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
+                iIndex2 = iIndex2 >= 0 ? iIndex2 : pSql.Length;
                 pSql = pSql.Remove(iIndex, iIndex2 - iIndex);
                 pSql = pSql.Insert(iIndex, "SET " + pSET + Environment.NewLine + "  ");
             }
             if (!string.IsNullOrEmpty(pWHERE))
             {
                 int iIndex = pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
-                pSql = pSql.Remove(iIndex);
+                pSql = iIndex >= 0 ? pSql.Remove(iIndex) : pSql + Environment.NewLine;
                 pSql = pSql + @"WHERE 1 = 1" + Environment.NewLine +
                               "   " + pWHERE;
             }
@@ -869,10 +871,12 @@ SELECT *
 
             sbSQL.AppendLine(string.Format("EXEC {0}", pSqlCommand.CommandText));
 
+            List<string> lstArgs = new List<string>();
             foreach (SqlParameter item in pSqlCommand.Parameters)
             {
-                sbSQL.AppendLine(string.Format("    @{0}=@{1}, ", item.ParameterName, item.ParameterName));
+                lstArgs.Add(string.Format("    {0}={0}", item.ParameterName));
             }
+            sbSQL.AppendLine(string.Join("," + Environment.NewLine, lstArgs));
 
             return sbSQL.ToString();
         }

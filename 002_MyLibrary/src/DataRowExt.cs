@@ -46,10 +46,10 @@ namespace MyLibrary
 
                     if (pKey.Table.Columns.Contains(aKeyColumn) == true && pValue.Table.Columns.Contains(aValueColumn) == true)
                     {
-                        // DBNull in the source becomes null before conversion, so GetDataByType
-                        // decides what an empty value becomes for the target column type.
+                        // DBNull in the source stays DBNull where the target column allows it;
+                        // otherwise GetDataByType decides what an empty value becomes.
                         aObjectVal = pValue.IsNull(aValueColumn) == false ? pValue[aValueColumn] : null;
-                        aSetValue = ObjectExt.GetDataByType(aObjectVal, pKey.Table.Columns[aKeyColumn].DataType);
+                        aSetValue = aObjectVal == null && pKey.Table.Columns[aKeyColumn].AllowDBNull ? DBNull.Value : ObjectExt.GetDataByType(aObjectVal, pKey.Table.Columns[aKeyColumn].DataType);
                         pKey[aKeyColumn] = aSetValue;
                     }
                 }
@@ -69,7 +69,7 @@ namespace MyLibrary
                     if (pValue.Table.Columns.Contains(aKeyColumn) == true)
                     {
                         aObjectVal = pValue.IsNull(aKeyColumn) == false ? pValue[aKeyColumn] : null;
-                        aSetValue = ObjectExt.GetDataByType(aObjectVal, aColumnItem.DataType);
+                        aSetValue = aObjectVal == null && aColumnItem.AllowDBNull ? DBNull.Value : ObjectExt.GetDataByType(aObjectVal, aColumnItem.DataType);
                         pKey[aKeyColumn] = aSetValue;
                     }
                 }

@@ -459,6 +459,8 @@ namespace MyLibrary
                 nTableX++;
             }
 
+            pDt.DefaultView.RowFilter = string.Empty;
+
             return lDt_Temp;
         }
         /// <summary>
@@ -543,6 +545,8 @@ namespace MyLibrary
                 }
                 nColumnIndex++;
             }
+
+            pDt.DefaultView.RowFilter = string.Empty;
 
             return lDs_Temp;
         }

@@ -206,7 +206,7 @@ namespace MyLibrary
 
                 if (pIsHasHeader)
                 {
-                    for (int x = rowOfHeader.FirstCellNum; x < xMax; x++)
+                    for (int x = 0; x < xMax; x++)
                     {
                         ICell cellHeader = rowOfHeader.GetCell(x);
 
@@ -218,7 +218,7 @@ namespace MyLibrary
                 }
                 else
                 {
-                    for (int x = rowOfHeader.FirstCellNum; x < xMax; x++)
+                    for (int x = 0; x < xMax; x++)
                     {
                         dt.Columns.Add(Convert.ToChar(65 + x).ToString());
                     }

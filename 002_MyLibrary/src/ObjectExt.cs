@@ -408,28 +408,27 @@ namespace MyLibrary
          pValue = pValue != System.DBNull.Value ? pValue : null;// 避免不小心將 DBNull 值一起被轉成 string 値
          object lData = null;
          // Non-nullable numeric targets map null to 0, while the nullable branches below leave
-         // null as null. Long, int and short all go through GetInt, and decimal, double and float
-         // all go through GetDecimal, so the result's runtime type can differ from pType.
+         // null as null. Whole numbers are read as decimal and truncated, then converted to pType.
          if (pType == typeof(long) || pType == typeof(int) || pType == typeof(short))
          {
-            lData = (pValue ?? 0).ToString().GetInt();
+            lData = Convert.ChangeType(decimal.Truncate((pValue ?? 0).ToString().GetDecimal()), pType);
          }
          else if (pType == typeof(long?) || pType == typeof(int?) || pType == typeof(short?))
          {
             if (pValue != null)
             {
-               lData = pValue.ToString().GetInt();
+               lData = Convert.ChangeType(decimal.Truncate(pValue.ToString().GetDecimal()), Nullable.GetUnderlyingType(pType));
             }
          }
          else if (pType == typeof(decimal) || pType == typeof(double) || pType == typeof(float))
          {
-            lData = (pValue ?? 0M).ToString().GetDecimal();
+            lData = Convert.ChangeType((pValue ?? 0M).ToString().GetDecimal(), pType);
          }
          else if (pType == typeof(decimal?) || pType == typeof(double?) || pType == typeof(float?))
          {
             if (pValue != null)
             {
-               lData = pValue.ToString().GetDecimal();
+               lData = Convert.ChangeType(pValue.ToString().GetDecimal(), Nullable.GetUnderlyingType(pType));
             }
          }
          else if (pType == typeof(DateTime))

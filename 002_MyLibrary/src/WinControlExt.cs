@@ -278,6 +278,11 @@ namespace MyLibrary
             {
                 string value = string.Empty;
                 List<object> listValue = WinControlExt.GetListBoxValueByListData(pListBox);
+                // As on the web side: a single-select list gives the bare value, a multi-select list a JSON array.
+                if (listValue.Count > 0)
+                {
+                    value = pListBox.SelectionMode == SelectionMode.One ? Convert.ToString(listValue[0]) : Plugin.JsonConvertExt.SetSerializeData(listValue);
+                }
                 return value;
             }
             else

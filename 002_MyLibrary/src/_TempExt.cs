@@ -57,7 +57,6 @@ namespace MyLibrary
         {
             string sqlTxt = "";
             string groupByCol = "";
-            string colHeaderName = "";
             // Each pass computes the same joined string, so the loop's result is one
             // comma-separated list of the group-by fields.
             foreach (string item in pGroupByField)
@@ -86,7 +85,7 @@ SELECT " + groupByCol + @"'
             sqlTxt = msg1 + msg2;
 
             cmd.CommandText = sqlTxt;
-            return DataBaseExt.SelectExtension(colHeaderName, pSELECT, pWHERE, pORDER);
+            return DataBaseExt.SelectExtension(sqlTxt, pSELECT, pWHERE, pORDER);
         }
 
         #endregion
