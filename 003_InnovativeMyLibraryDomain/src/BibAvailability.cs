@@ -9,6 +9,10 @@ namespace Innovative.MyLibrary.Domain
 		UnavailableForHold,
 		SeeLinksBelow,
 		Available,
-		AvailableForHold
+		AvailableForHold,
+		None,
+		NotAvailable,
+		External,
+		SeeStaff
 	}
 }

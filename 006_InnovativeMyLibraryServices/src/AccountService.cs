@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using Profile = Innovative.MyLibrary.Domain.Model.Services.Profile;
 
 namespace Innovative.MyLibrary.Services
 {
@@ -328,7 +329,7 @@ namespace Innovative.MyLibrary.Services
                     // A pending hold is dropped once the server list has a matching Record or
                     // ParentRecord, meaning the server now reports it. Unmatched ones stay stored
                     // and are shown.
-                    if (!result.Data.Any(h => h.Record == hold.Record || h.ParentRecord == hold.ParentRecord))
+                    if (!result.Data.Any(h => h.Record == hold.Record || h.ParentRecord == hold.Record))
                     {
                         result.Data.Add(hold);
                     }

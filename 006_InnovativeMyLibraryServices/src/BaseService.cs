@@ -111,18 +111,18 @@ namespace Innovative.MyLibrary.Services
         /// The overloads are picked at compile time from the static exception type. A catch of
         /// Exception always lands here, and GetErrorModel still branches on the runtime type.
         /// </summary>
-        protected virtual T HandleErrorAndReturnStatus<T>(Exception ex, Dictionary<string, string> extraData = null, [CallerMemberName] string callerName = "") where T : ICanHaveError
+        protected virtual T HandleErrorAndReturnStatus<T>(Exception ex, Dictionary<string, string> extraData = null, [CallerMemberName] string methodName = "") where T : ICanHaveError
         {
             // Records the calling method's name, filled in by CallerMemberName, in extraData
             // before the exception is sent to the logger.
-            _loggerDispatch.SetCallerMethodNameToExtraData(extraData, callerName);
+            extraData = _loggerDispatch.SetCallerMethodNameToExtraData(extraData, methodName);
             _loggerDispatch.SendException(ex, extraData);
             return GetErrorModel<T>(ex);
         }
 
-        protected virtual T HandleErrorAndReturnStatus<T>(ApiArrayException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string callerName = "") where T : ICanHaveError
+        protected virtual T HandleErrorAndReturnStatus<T>(ApiArrayException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string methodName = "") where T : ICanHaveError
         {
-            _loggerDispatch.SetCallerMethodNameToExtraData(extraData, callerName);
+            extraData = _loggerDispatch.SetCallerMethodNameToExtraData(extraData, methodName);
             // Each inner API error is logged on its own as an ApiSingleException.
             foreach (var apiException in ex.Exceptions)
             {
@@ -132,16 +132,16 @@ namespace Innovative.MyLibrary.Services
             return GetErrorModel<T>(ex);
         }
 
-        protected virtual T HandleErrorAndReturnStatus<T>(ApiSingleException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string callerName = "") where T : ICanHaveError
+        protected virtual T HandleErrorAndReturnStatus<T>(ApiSingleException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string methodName = "") where T : ICanHaveError
         {
-            _loggerDispatch.SetCallerMethodNameToExtraData(extraData, callerName);
+            extraData = _loggerDispatch.SetCallerMethodNameToExtraData(extraData, methodName);
             _loggerDispatch.SendException(ex, extraData);
             return GetErrorModel<T>(ex);
         }
 
-        protected T HandleErrorAndReturnStatus<T>(GatewayTimeoutException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string callerName = "") where T : ICanHaveError
+        protected T HandleErrorAndReturnStatus<T>(GatewayTimeoutException ex, Dictionary<string, string> extraData = null, [CallerMemberName] string methodName = "") where T : ICanHaveError
         {
-            _loggerDispatch.SetCallerMethodNameToExtraData(extraData, callerName);
+            extraData = _loggerDispatch.SetCallerMethodNameToExtraData(extraData, methodName);
             _loggerDispatch.SendException(ex, extraData);
             return GetErrorModel<T>(ex);
         }

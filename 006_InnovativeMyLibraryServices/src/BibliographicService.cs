@@ -558,7 +558,7 @@ namespace Innovative.MyLibrary.Services
                     serviceModel.Data = new CancelCheckinResponse(false);
                 }
                 serviceModel.Data.IsSuccess = false;
-                var message = MessageRetriever.GetMessage(ex.Code);
+                var message = MessageRetriever.GetMessage(ex.Code, null);
                 // The message's ErrorDescription is used as a format string with the vendor name
                 // as argument 0, so it must contain no placeholder beyond {0}.
                 serviceModel.ErrorList.Add(new ServiceErrorModel { Message = string.Format(message.ErrorDescription, vendor) });

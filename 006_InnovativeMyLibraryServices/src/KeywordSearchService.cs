@@ -102,7 +102,7 @@ namespace Innovative.MyLibrary.Services
                 // Refreshes tokens and repeats the whole search, including the network call and
                 // pre-caching. Nothing limits the retries, so the loop ends only when a call stops
                 // throwing AuthenticationFailedException.
-                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+                await _authService.UpdateTokens(false, true);
 
                 return await GetFindResults(keyword, page, materialTypes, matTypeCode);
             }

@@ -56,7 +56,7 @@ namespace Innovative.MyLibrary.Services
             }
             catch (AuthenticationFailedException)
             {
-                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+                await _authService.UpdateTokens(false, true);
 
                 return await GetLibraries();
             }
@@ -129,7 +129,7 @@ namespace Innovative.MyLibrary.Services
             {
                 try
                 {
-                    await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+                    await _authService.UpdateTokens(false, true);
 
                     // After a token refresh the cache is skipped so the library is fetched again
                     // from the server. Because of the outer try, a second authentication failure
@@ -203,7 +203,7 @@ namespace Innovative.MyLibrary.Services
             {
                 // Same unbounded refresh-and-retry pattern as the other calls; it repeats until
                 // the call stops failing authentication.
-                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+                await _authService.UpdateTokens(false, true);
 
                 return await GetMaterialTypes();
             }
@@ -245,7 +245,7 @@ namespace Innovative.MyLibrary.Services
             }
             catch (AuthenticationFailedException)
             {
-                await _authService.UpdateTokens(autoLogin: false, autoCancelToken: true);
+                await _authService.UpdateTokens(false, true);
 
                 return await GetAvailableFeatures();
             }

@@ -72,9 +72,8 @@ namespace Innovative.MyLibrary.Services
                 // again. No retry count is kept, so if the server keeps rejecting the renewed
                 // tokens this recursion never ends.
                 await _authService.UpdateTokens(true, true);
-                // The retry goes through the two-argument overload, which passes null. A requested
-                // activation date is dropped on the retry, so the hold is frozen without one.
-                return await FreezePhysicalHold(holdId, freeze);
+                // The retry passes the requested activation date on.
+                return await FreezePhysicalHold(holdId, freeze, activationDate);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {

@@ -26,7 +26,7 @@ namespace Innovative.MyLibrary.Domain.Extensions
         /// Blank entries are dropped before joining. For example, ("a", "", "b") gives "a | b", and
         /// no arguments give "".
         /// </summary>
-        public static string JoinWithSeparator(params string[] args)
+        public static string JoinWithSeparator(this string[] args)
         {
             args = args.Where(a => !string.IsNullOrWhiteSpace(a)).ToArray();
             return String.Join(" | ", args);
@@ -49,7 +49,7 @@ namespace Innovative.MyLibrary.Domain.Extensions
         /// <summary>
         /// Throws on a null input because Regex.IsMatch does not accept null.
         /// </summary>
-        public static bool IsValidEmail(string strIn)
+        public static bool IsValidEmail(this string strIn)
         {
             return Regex.IsMatch(strIn, @"^([\w-\.]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$");
         }

@@ -142,7 +142,7 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
             }
 
             var parsedErrors = new List<ApiExceptionModel>();
-            // A body that parses but has no errors field leaves Errors null, and this loop then
+            // A body that parses with a null errors field leaves Errors null, and this loop then
             // throws outside the try block.
             foreach (var myError in myErrors.Errors)
             {

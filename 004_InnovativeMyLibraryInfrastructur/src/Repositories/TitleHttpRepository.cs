@@ -31,7 +31,7 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
 
         #region Properties
 
-        internal override string RepositoryExceptionMessage => "LibraryHttpRepository: Unable to parse JSON from the server, the HTTP status code did not recognized.";
+        internal override string RepositoryExceptionMessage => "TitleHttpRepository: Unable to parse JSON from the server, the HTTP status code did not recognized.";
         #endregion
 
         #region Public Methods

@@ -18,7 +18,8 @@ namespace Innovative.MyLibrary.Domain.Interfaces.Logger
 		Debug,
 		Error,
 		Info,
-		Warn
+		Warn,
+		Exception
     }
 
     public enum LogMessageTags
@@ -26,6 +27,10 @@ namespace Innovative.MyLibrary.Domain.Interfaces.Logger
         InformationalTag,
         WarningTag,
         ErrorTag,
-        ExceptionTag
+        ExceptionTag,
+        Exception,
+        Message,
+        Warning,
+        Error
     }
 }

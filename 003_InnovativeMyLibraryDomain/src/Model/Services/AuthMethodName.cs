@@ -6,6 +6,8 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         /// Ldap is the zero value and thus the default when unset.
         /// </summary>
         Ldap,
-        Native
+        Native,
+        NativeSIP,
+        Sip2
     }
 }

@@ -5,6 +5,13 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         Etitle,
         Elink,
         Physical,
+        ETitle = Etitle,
+        ELink = Elink,
+        None,
+        RequestCopies,
+        RequestTitle,
+        BothAndShowCopies,
+        unspecified,
         /// <summary>
         /// Unknown is last, not the zero value; an unset field reads as Etitle.
         /// </summary>

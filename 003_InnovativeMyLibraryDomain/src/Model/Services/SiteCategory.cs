@@ -8,5 +8,8 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         Default,
         Sierra,
         Polaris,
+        Unknown,
+        University,
+        Public
     }
 }

@@ -7,7 +7,7 @@ using System.Text.RegularExpressions;
 
 namespace Innovative.MyLibrary.Services.Mapper.Profiles
 {
-    public class ApiToServiceProfile : Profile
+    public class ApiToServiceProfile : AutoMapper.Profile
     {
         /// <summary>
         /// Both e-title maps read this key from the mapping options' Items, so callers must set it
@@ -22,7 +22,7 @@ namespace Innovative.MyLibrary.Services.Mapper.Profiles
         private void Init()
         {
             CreateMap<FeatureApiModel, Feature>();
-            CreateMap<ProfileModelApiModel, Profile>();
+            CreateMap<ProfileModelApiModel, Domain.Model.Services.Profile>();
             // The material type's Name fills SecondaryMaterialTypeCategory. The other members map
             // by matching names.
             CreateMap<MaterialTypeApiModel, MaterialTypeMapApiModel>().ForMember(dest => dest.SecondaryMaterialTypeCategory, option => option.MapFrom(source => source.Name));
@@ -53,8 +53,8 @@ namespace Innovative.MyLibrary.Services.Mapper.Profiles
                 .ForMember(d => d.Description, o => o.MapFrom(s => s.Description.CorrectValueFromServer()))
                 .ForMember(d => d.Edition, o => o.MapFrom(s => s.Edition.CorrectValueFromServer()))
                 .ForMember(d => d.Title, o => o.MapFrom(s => s.Title.CorrectValueFromServer()))
-                .ForMember(dest => dest.RequestabilityType, x => x.ResolveUsing<RequestabilityTypeValueResolver>())
-                .ForMember(dest => dest.ExternalLinkList, x => x.ResolveUsing<ExternalLinksValueResolver>());
+                .ForMember(dest => dest.RequestabilityType, x => x.MapFrom<RequestabilityTypeValueResolver>())
+                .ForMember(dest => dest.ExternalLinkList, x => x.MapFrom<ExternalLinksValueResolver>());
 
 
             CreateMap<ExternalLinkListApiModel, ExternalLinkList>();
@@ -67,30 +67,30 @@ namespace Innovative.MyLibrary.Services.Mapper.Profiles
             // E-book loans carry no catalogue record, so the record and material-type fields are
             // set to empty strings rather than left null. IsEBook is always true here.
             CreateMap<EtitleCheckoutDetailApiModel, Checkout>()
-                .ForMember(dest => dest.MaterialTypeCode, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.ParentRecord, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.ParentRecordType, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.Record, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.RecordType, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.IsEBook, option => option.UseValue(true))
+                .ForMember(dest => dest.MaterialTypeCode, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.ParentRecord, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.ParentRecordType, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.Record, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.RecordType, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.IsEBook, option => option.MapFrom(source => true))
                 .ForMember(dest => dest.CanBeReturned, opt => opt.MapFrom(src => src.DeleteAction.Href.Length > 4))
-                .ForMember(dest => dest.VendorName, option => option.ResolveUsing((source, dest, str, context) => context.Items[VendorContextKey]));
+                .ForMember(dest => dest.VendorName, option => option.MapFrom((source, dest, str, context) => context.Items[VendorContextKey]));
 
             // E-book holds are always marked cancellable and modifiable. Their delete link and
             // method are copied so the hold can be removed later.
             CreateMap<EtitleHoldDetailApiModel, Hold>()
                 .ForMember(dest => dest.HoldDate, option => option.MapFrom(source => source.PlacedDate.Date.ToString("yyy-MM-dd")))
-                .ForMember(dest => dest.MaterialTypeCode, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.ParentRecord, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.ParentRecordType, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.Record, option => option.UseValue(string.Empty))
-                .ForMember(dest => dest.RecordType, option => option.UseValue(string.Empty))
+                .ForMember(dest => dest.MaterialTypeCode, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.ParentRecord, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.ParentRecordType, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.Record, option => option.MapFrom(source => string.Empty))
+                .ForMember(dest => dest.RecordType, option => option.MapFrom(source => string.Empty))
                 .ForMember(dest => dest.DeleteHref, option => option.MapFrom(source => source.DeleteAction.Href))
                 .ForMember(dest => dest.DeleteMethod, option => option.MapFrom(source => source.DeleteAction.Method))
-                .ForMember(dest => dest.IsEBook, option => option.UseValue(true))
-                .ForMember(dest => dest.CanCancel, option => option.UseValue(true))
-                .ForMember(dest => dest.Modifiable, option => option.UseValue(true))
-                .ForMember(dest => dest.VendorName, option => option.ResolveUsing((src, dest, str, context) => context.Items[VendorContextKey]))
+                .ForMember(dest => dest.IsEBook, option => option.MapFrom(source => true))
+                .ForMember(dest => dest.CanCancel, option => option.MapFrom(source => true))
+                .ForMember(dest => dest.Modifiable, option => option.MapFrom(source => true))
+                .ForMember(dest => dest.VendorName, option => option.MapFrom((src, dest, str, context) => context.Items[VendorContextKey]))
                 ;
         }
         /// <summary>

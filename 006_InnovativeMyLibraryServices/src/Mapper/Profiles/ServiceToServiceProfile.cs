@@ -4,7 +4,7 @@ using Innovative.MyLibrary.Domain.Model.Services;
 
 namespace Innovative.MyLibrary.Services.Mapper.Profiles
 {
-	public class ServiceToServiceProfile : Profile
+	public class ServiceToServiceProfile : AutoMapper.Profile
 	{
 		public ServiceToServiceProfile()
 		{
@@ -19,15 +19,15 @@ namespace Innovative.MyLibrary.Services.Mapper.Profiles
 		{
 			CreateMap<KeywordSearchRecord, BibliographicRecord>()
 				.ForMember(dest => dest.RequestabilityType,
-					x => x.ResolveUsing<RequestabilityTypeValueResolver>());
+					x => x.MapFrom<RequestabilityTypeValueResolver>());
 
 			CreateMap<EphemeralHold, Hold>()
-				.ForMember(dest => dest.VendorItemId, option => option.UseValue(string.Empty))
-				.ForMember(dest => dest.VendorName, option => option.UseValue(string.Empty))
+				.ForMember(dest => dest.VendorItemId, option => option.MapFrom(source => string.Empty))
+				.ForMember(dest => dest.VendorName, option => option.MapFrom(source => string.Empty))
 				.ForMember(dest => dest.Status, option => option.MapFrom(source => new StatusApiModel {Code="y", Name = "Processing"}))
 				.ForMember(dest => dest.PickupLocation, option => option.MapFrom(source => new PickupLocationApiModel{Code = source.Location.Code, Name = source.Location.Name}))
 				.ForMember(dest => dest.HoldDate, option => option.MapFrom(source => source.CreatedDate.ToString()))
-				.ForMember(dest => dest.IsEphemeral, option => option.UseValue(true))
+				.ForMember(dest => dest.IsEphemeral, option => option.MapFrom(source => true))
 				.ForMember(dest => dest.Record, option => option.MapFrom(source => source.RecordNumber));
 		}
 
