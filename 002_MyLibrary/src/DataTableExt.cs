@@ -561,8 +561,11 @@ namespace MyLibrary
             Type lType = null;
             Type lType_Temp = pDataColumn.DataType;
             bool lIsAllowDBNull = pDataColumn.AllowDBNull;
-            // long is mapped to int, so int here does not mean the values fit in int.
-            if ((lType_Temp == typeof(long) || lType_Temp == typeof(int) || lType_Temp == typeof(short)))
+            if (lType_Temp == typeof(long))
+            {
+                lType = lIsAllowDBNull ? typeof(Nullable<long>) : typeof(long);
+            }
+            else if ((lType_Temp == typeof(int) || lType_Temp == typeof(short)))
             {
                 if (lIsAllowDBNull)
                 {

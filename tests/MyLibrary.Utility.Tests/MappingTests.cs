@@ -10,6 +10,7 @@ namespace MyLibrary.Utility.Tests
     {
         public class Book
         {
+            public long Id { get; set; }
             public string Title { get; set; }
             public short Copies { get; set; }
             public double Price { get; set; }
@@ -19,6 +20,7 @@ namespace MyLibrary.Utility.Tests
         private static DataTable BookTable()
         {
             DataTable dt = new DataTable("Book");
+            dt.Columns.Add("Id", typeof(long));
             dt.Columns.Add("Title", typeof(string));
             dt.Columns.Add("Copies", typeof(int));
             dt.Columns.Add("Price", typeof(decimal));
@@ -29,7 +31,7 @@ namespace MyLibrary.Utility.Tests
         [Fact]
         public void ObjectsDataRowsAndDictionariesMapIntoEachOther()
         {
-            Book source = new Book { Title = "Dune", Copies = 3, Price = 9.5, Due = new DateTime(2024, 3, 5) };
+            Book source = new Book { Id = 5000000000L, Title = "Dune", Copies = 3, Price = 9.5, Due = new DateTime(2024, 3, 5) };
 
             Book copy = new Book();
             ObjectExt.SetValue(copy, source, new Dictionary<string, string> { { "Title", "Title" }, { "Copies", "Copies" } });
@@ -43,6 +45,7 @@ namespace MyLibrary.Utility.Tests
             DataRow row = BookTable().NewRow();
             ObjectExt.SetValue(row, source);
             Assert.Equal(9.5m, row["Price"]);
+            Assert.Equal(5000000000L, row["Id"]);
 
             Book fromRow = new Book();
             ObjectExt.SetValueByDataRowData(fromRow, row, null, new Dictionary<string, string> { { "Copies", "4" } });
@@ -65,7 +68,7 @@ namespace MyLibrary.Utility.Tests
         public void DataRowCopyKeepsNullsWhereTheColumnAllowsThem()
         {
             DataTable dt = BookTable();
-            DataRow source = dt.Rows.Add("Dune", DBNull.Value, 1m, DBNull.Value);
+            DataRow source = dt.Rows.Add(1L, "Dune", DBNull.Value, 1m, DBNull.Value);
             DataRow target = dt.NewRow();
             target["Copies"] = 8;
 
