@@ -540,6 +540,8 @@ namespace Android.Widget
     public abstract class BaseAdapter<T> : BaseAdapter
     {
         public abstract T this[int position] { get; }
+
+        public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object ?? new Java.Lang.Boxed(this[position]);
     }
 
     /// <summary>Rows of one TextView (the platform's simple list item) showing each string.</summary>

@@ -346,8 +346,18 @@ namespace AndroidStandIn
                 .SetMessage($"Allow {PackageName} to use: {names}?")
                 .SetPositiveButton("Allow", (s, e) => Answer(Permission.Granted))
                 .SetNegativeButton("Deny", (s, e) => Answer(Permission.Denied))
-                .SetCancelable(false)
+                .SetOnCancelListener(new Refusal(() => Answer(Permission.Denied)))
                 .Show();
+        }
+
+        /// <summary>The back key on the permission dialog refuses.</summary>
+        private sealed class Refusal : Java.Lang.Object, IDialogInterfaceOnCancelListener
+        {
+            private readonly Action refuse;
+
+            internal Refusal(Action refuse) { this.refuse = refuse; }
+
+            public void OnCancel(IDialogInterface dialog) => refuse();
         }
 
         /// <summary>Every view of the top screen and its dialogs (for focus).</summary>
