@@ -50,7 +50,7 @@ namespace MyLibrary
             {
                 System.Web.Configuration.WebConfigurationFileMap oVirtualMap = CreateFileMap(pRelativePath, pFileName);
 
-                oConfiguration = System.Web.Configuration.WebConfigurationManager.OpenMappedWebConfiguration(oVirtualMap, System.Web.HttpContext.Current.Request.CurrentExecutionFilePath, "xxxx");
+                oConfiguration = System.Web.Configuration.WebConfigurationManager.OpenMappedWebConfiguration(oVirtualMap, System.Web.HttpContext.Current.Request.ApplicationPath, "xxxx");
             }
             else
             {

@@ -17,6 +17,11 @@ namespace MyLibrary
             // FindControl searches only the current naming container, so the recursion below
             // covers nested containers.
             tControl = pParent.FindControl(pID);
+            // CheckBoxList and RadioButtonList answer FindControl with themselves, whatever the id.
+            if (tControl == pParent)
+            {
+                tControl = null;
+            }
 
             if (tControl == null)
             {

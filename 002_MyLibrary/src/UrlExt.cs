@@ -17,7 +17,7 @@ namespace MyLibrary
             string result = string.Empty;//字串起始值
             // When the current handler is not a Page, or there is no request at all, an empty
             // string comes back.
-            Page page = HttpContext.Current.Handler as Page;
+            Page page = HttpContext.Current != null ? HttpContext.Current.Handler as Page : null;
             if (page != null)
             {
                 string path = page.ResolveClientUrl(pPath);
