@@ -162,7 +162,8 @@ namespace Android.Widget
 
         public void SetImageBitmap(Bitmap bitmap) => Drawable = new Drawable(bitmap.Source, bitmap.Width, bitmap.Height);
 
-        internal override string Describe() => (Drawable != null ? " image " + Drawable.Source : "") + base.Describe();
+        internal override string Describe() =>
+            (Drawable == null ? "" : " image " + Drawable.Source + (Drawable.IntrinsicWidth > 0 && !Drawable.Source.StartsWith("barcode") ? $" {Drawable.IntrinsicWidth}x{Drawable.IntrinsicHeight}" : "")) + base.Describe();
     }
 
     public class ImageButton : ImageView

@@ -292,7 +292,7 @@ namespace AndroidStandIn
                 {
                     case Life.New when target > Life.New:
                         entry.Life = Life.Created;
-                        activity.PerformCreate();
+                        Safely(activity.PerformCreate);
                         break;
                     case Life.New:
                         entry.Life = Life.Destroyed;
@@ -300,35 +300,48 @@ namespace AndroidStandIn
                     case Life.Created when target > Life.Created:
                         entry.Life = Life.Started;
                         if (entry.WasStopped)
-                            activity.PerformRestart();
-                        activity.PerformStart();
+                            Safely(activity.PerformRestart);
+                        Safely(activity.PerformStart);
                         break;
                     case Life.Created:
                         entry.Life = Life.Destroyed;
-                        activity.PerformDestroy();
+                        Safely(activity.PerformDestroy);
                         Dialogs.RemoveAll(d => d.Owner == activity);
                         if (Scanner?.Activity == activity)
                             Scanner = null;
                         break;
                     case Life.Started when target > Life.Started:
                         foreach (var (code, result, data) in entry.Results.ToList())
-                            activity.PerformActivityResult(code, result, data);
+                            Safely(() => activity.PerformActivityResult(code, result, data));
                         entry.Results.Clear();
                         entry.Life = Life.Resumed;
-                        activity.PerformResume();
+                        Safely(activity.PerformResume);
                         break;
                     case Life.Started:
                         entry.Life = Life.Created;
                         entry.WasStopped = true;
-                        activity.PerformStop();
+                        Safely(activity.PerformStop);
                         break;
                     case Life.Resumed:
                         entry.Life = Life.Started;
-                        activity.PerformPause();
+                        Safely(activity.PerformPause);
                         break;
                     default:
                         return;
                 }
+            }
+        }
+
+        /// <summary>A lifecycle method that throws is reported on the screen; the device goes on with the next step.</summary>
+        private void Safely(Action step)
+        {
+            try
+            {
+                step();
+            }
+            catch (Exception e)
+            {
+                Crash(e);
             }
         }
 

@@ -16,7 +16,7 @@ namespace Plugin.Connectivity.Abstractions
     public class ConnectivityImplementation
     {
         private EventHandler<ConnectivityChangedEventArgs> changed;
-        private bool hooked;
+        private Device hooked;
 
         public bool IsConnected => Device.Current.Connected;
 
@@ -24,9 +24,9 @@ namespace Plugin.Connectivity.Abstractions
         {
             add
             {
-                if (!hooked)
+                if (hooked != Device.Current)
                 {
-                    hooked = true;
+                    hooked = Device.Current;
                     Device.Current.ConnectivityChanged += (sender, connected) => changed?.Invoke(this, new ConnectivityChangedEventArgs { IsConnected = connected });
                 }
                 changed += value;
