@@ -24,6 +24,7 @@ namespace Android.Views
     public class View : Java.Lang.Object, Android.OS.IBinder
     {
         private IOnClickListener clickListener;
+        private EventHandler click;
         private bool focused;
 
         public View(Context context) { Context = context; }
@@ -70,7 +71,16 @@ namespace Android.Views
 
         internal string Background { get; set; }
 
-        public event EventHandler Click;
+        /// <summary>Attaching a handler makes the view clickable, as on Android.</summary>
+        public event EventHandler Click
+        {
+            add
+            {
+                click += value;
+                Clickable = true;
+            }
+            remove => click -= value;
+        }
 
         public event EventHandler<FocusChangeEventArgs> FocusChange;
 
@@ -85,7 +95,11 @@ namespace Android.Views
 
         public void SetBackgroundColor(Color color) => BackgroundColor = color.ToArgb();
 
-        public void SetOnClickListener(IOnClickListener listener) => clickListener = listener;
+        public void SetOnClickListener(IOnClickListener listener)
+        {
+            clickListener = listener;
+            Clickable = true;
+        }
 
         public void SetOnTouchListener(IOnTouchListener listener) { }
 
@@ -122,17 +136,16 @@ namespace Android.Views
         public void RefreshDrawableState() { }
 
         /// <summary>A tap: the click listener and Click handlers run (nothing happens on a disabled view).</summary>
-        internal virtual bool PerformClick()
+        internal virtual void PerformClick()
         {
             if (!Enabled)
-                return false;
+                return;
             clickListener?.OnClick(this);
-            Click?.Invoke(this, EventArgs.Empty);
-            return clickListener != null || Click != null;
+            click?.Invoke(this, EventArgs.Empty);
         }
 
-        /// <summary>Whether a tap on it runs anything (else the tap goes to its parent).</summary>
-        internal virtual bool HandlesClick => clickListener != null || Click != null;
+        /// <summary>Whether it takes taps (else a tap goes to its parent).</summary>
+        internal virtual bool HandlesClick => Clickable;
 
         /// <summary>The view's text as a person reads it (for "tap text").</summary>
         internal virtual string ShownText => null;

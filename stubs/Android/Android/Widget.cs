@@ -123,7 +123,14 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { }
+        public EditText(Context context) : base(context) { Clickable = true; }
+
+        /// <summary>A tap puts the cursor in the field.</summary>
+        internal override void PerformClick()
+        {
+            RequestFocus();
+            base.PerformClick();
+        }
 
         public int SelectionStart { get; private set; }
 
@@ -147,7 +154,7 @@ namespace Android.Widget
 
     public class Button : TextView
     {
-        public Button(Context context) : base(context) { }
+        public Button(Context context) : base(context) { Clickable = true; }
 
         internal override string Describe() => $" [{ShownText}]" + (Enabled ? "" : " disabled");
     }
@@ -168,7 +175,7 @@ namespace Android.Widget
 
     public class ImageButton : ImageView
     {
-        public ImageButton(Context context) : base(context) { }
+        public ImageButton(Context context) : base(context) { Clickable = true; }
     }
 
     public class LinearLayout : ViewGroup

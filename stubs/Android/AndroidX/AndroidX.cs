@@ -131,11 +131,10 @@ namespace AndroidX.SwipeRefreshLayout.Widget
 
         internal override bool HandlesClick => true;
 
-        internal override bool PerformClick()
+        internal override void PerformClick()
         {
             Refreshing = true;
             Refresh?.Invoke(this, EventArgs.Empty);
-            return true;
         }
 
         internal override string Describe() => (Refreshing ? " refreshing" : "") + base.Describe();
