@@ -448,7 +448,7 @@ SELECT " + pSELECT_DISTINCT + @"TOP 100 PERCENT
             string strReturn = string.Empty;
             if (!string.IsNullOrEmpty(pWHERE))
             {
-                int iIndex = pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
+                int iIndex = IndexOfKeyword(pSql, "WHERE");
                 pSql = iIndex >= 0 ? pSql.Remove(iIndex) : pSql + Environment.NewLine;
                 pSql = pSql + @"WHERE 1 = 1" + Environment.NewLine +
                               "   " + pWHERE;
@@ -458,6 +458,15 @@ SELECT " + pSELECT_DISTINCT + @"TOP 100 PERCENT
         }
 
         #endregion
+
+        /// <summary>
+        /// 關鍵字（整個字）在 SQL 指令中的位置，找不到時為 -1
+        /// </summary>
+        private static int IndexOfKeyword(string pSql, string pKeyword)
+        {
+            Match match = Regex.Match(pSql, @"\b" + pKeyword + @"\b", RegexOptions.IgnoreCase);
+            return match.Success ? match.Index : -1;
+        }
 
         #region -- ＠ UpdateSqlExtension(string pSql, string pSET, string pWHERE) --
 
@@ -473,16 +482,16 @@ SELECT " + pSELECT_DISTINCT + @"TOP 100 PERCENT
             string strReturn = string.Empty;
             if (!string.IsNullOrEmpty(pSET))
             {
-                int iIndex = pSql.IndexOf("SET", StringComparison.OrdinalIgnoreCase);
-                int iIndex2 = pSql.IndexOf("FROM", StringComparison.OrdinalIgnoreCase);
-                iIndex2 = iIndex2 >= 0 ? iIndex2 : pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
+                int iIndex = IndexOfKeyword(pSql, "SET");
+                int iIndex2 = IndexOfKeyword(pSql, "FROM");
+                iIndex2 = iIndex2 >= 0 ? iIndex2 : IndexOfKeyword(pSql, "WHERE");
                 iIndex2 = iIndex2 >= 0 ? iIndex2 : pSql.Length;
                 pSql = pSql.Remove(iIndex, iIndex2 - iIndex);
                 pSql = pSql.Insert(iIndex, "SET " + pSET + Environment.NewLine + "  ");
             }
             if (!string.IsNullOrEmpty(pWHERE))
             {
-                int iIndex = pSql.IndexOf("WHERE", StringComparison.OrdinalIgnoreCase);
+                int iIndex = IndexOfKeyword(pSql, "WHERE");
                 pSql = iIndex >= 0 ? pSql.Remove(iIndex) : pSql + Environment.NewLine;
                 pSql = pSql + @"WHERE 1 = 1" + Environment.NewLine +
                               "   " + pWHERE;
@@ -951,7 +960,7 @@ SELECT *
                 case SqlDbType.Real:
                 case SqlDbType.SmallMoney:
                     pParameterTypeSpec = string.Format("{0}", "MONEY");
-                    if ((string.Compare(pSqlParameter.Value.ToString(), "NULL", true) == 0))
+                    if (pSqlParameter.Value == DBNull.Value || (string.Compare(pSqlParameter.Value.ToString(), "NULL", true) == 0))
                     {
                         pParameterValue = "NULL";
                     }
