@@ -169,11 +169,22 @@ namespace Android.Webkit
             if (client?.ShouldOverrideUrlLoading(this, url) == true)
                 return;
             Url = url;
+            Html = null;
         }
 
-        public void LoadData(string data, string mimeType, string encoding) => Url = "data: " + data;
+        /// <summary>Shows the HTML given (the screen prints its text).</summary>
+        public void LoadData(string data, string mimeType, string encoding)
+        {
+            Url = null;
+            var shown = System.Text.RegularExpressions.Regex.Replace(data ?? string.Empty, "<(script|style)[^>]*>.*?</\\1>", string.Empty,
+                System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            Html = Android.Text.Html.FromHtml(shown).ToString().Trim();
+        }
 
-        internal override string Describe() => (Url != null ? " url " + Url : "") + base.Describe();
+        internal string Html { get; private set; }
+
+        internal override string Describe() =>
+            (Url != null ? " url " + Url : Html != null ? $" html \"{Html.Replace("\n", "\\n")}\"" : "") + base.Describe();
     }
 }
 

@@ -69,8 +69,6 @@ namespace Android.Views
 
         internal int? BackgroundColor { get; private set; }
 
-        internal string Background { get; set; }
-
         /// <summary>Attaching a handler makes the view clickable, as on Android.</summary>
         public event EventHandler Click
         {

@@ -76,8 +76,6 @@ namespace AndroidStandIn
                 view.Enabled = enabled != "false";
             if (Attribute(element, "tag") is string tag)
                 view.Tag = table.Resolve(tag);
-            if (Attribute(element, "background") is string background && background.StartsWith("@drawable/"))
-                view.Background = background;
             if (view is TextView text)
             {
                 if (Attribute(element, "text") is string value)
