@@ -151,10 +151,11 @@ namespace Android.Webkit
         public bool JavaScriptEnabled { get; set; }
     }
 
-    /// <summary>A web page view: it shows the address (or the HTML) it was given.</summary>
+    /// <summary>A web page view: it shows the address, or the text of the HTML, it was given; "tap" on a link's text follows it.</summary>
     public class WebView : Android.Views.View
     {
         private WebViewClient client;
+        private Android.Text.ISpanned page;
 
         public WebView(Android.Content.Context context) : base(context) { }
 
@@ -166,25 +167,34 @@ namespace Android.Webkit
 
         public void LoadUrl(string url)
         {
-            if (client?.ShouldOverrideUrlLoading(this, url) == true)
-                return;
             Url = url;
-            Html = null;
+            page = null;
         }
 
-        /// <summary>Shows the HTML given (the screen prints its text).</summary>
         public void LoadData(string data, string mimeType, string encoding)
         {
-            Url = null;
             var shown = System.Text.RegularExpressions.Regex.Replace(data ?? string.Empty, "<(script|style)[^>]*>.*?</\\1>", string.Empty,
                 System.Text.RegularExpressions.RegexOptions.Singleline | System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-            Html = Android.Text.Html.FromHtml(shown).ToString().Trim();
+            Url = null;
+            page = Android.Text.Html.FromHtml(shown);
         }
 
-        internal string Html { get; private set; }
+        public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) => LoadData(data, mimeType, encoding);
+
+        /// <summary>The page's links: their text and address.</summary>
+        internal IEnumerable<(string Text, string Url)> Links =>
+            page?.SpanList.Where(s => s.Span is Android.Text.Style.URLSpan).Select(s => (page.ToString().Substring(s.Start, s.End - s.Start), ((Android.Text.Style.URLSpan)s.Span).URL))
+            ?? Enumerable.Empty<(string, string)>();
+
+        /// <summary>A link was tapped: the client may take it, else the page goes there.</summary>
+        internal void Follow(string url)
+        {
+            if (client?.ShouldOverrideUrlLoading(this, url) != true)
+                LoadUrl(url);
+        }
 
         internal override string Describe() =>
-            (Url != null ? " url " + Url : Html != null ? $" html \"{Html.Replace("\n", "\\n")}\"" : "") + base.Describe();
+            (Url != null ? " url " + Url : page != null ? $" html \"{page.ToString().Trim().Replace("\n", "\\n")}\"" : "") + base.Describe();
     }
 }
 

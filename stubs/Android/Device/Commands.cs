@@ -217,6 +217,13 @@ namespace AndroidStandIn
                 Tap(view);
                 return null;
             }
+            foreach (var web in views.OfType<Android.Webkit.WebView>())
+                foreach (var link in web.Links)
+                    if (Same(link.Text))
+                    {
+                        web.Follow(link.Url);
+                        return null;
+                    }
             foreach (var field in views.OfType<TextView>())
                 foreach (var link in field.Links)
                     if (Same(link.Text))
