@@ -47,7 +47,7 @@ namespace MyLibrary.Utility.Tests
 
     public static class SiteJobs
     {
-        public static DataTable Table(string pColumns, params string[] pRows)
+        private static DataTable Table(string pColumns, params string[] pRows)
         {
             DataTable dt = new DataTable("Loans");
             foreach (string column in pColumns.Split(','))
