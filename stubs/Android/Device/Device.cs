@@ -74,7 +74,7 @@ namespace AndroidStandIn
         {
             Ui.Post(() =>
             {
-                Application.OnCreate();
+                Safely(Application.OnCreate);
                 Launch(null, new Intent(Application, launcher), -1);
             });
             return Settle();
@@ -122,6 +122,8 @@ namespace AndroidStandIn
 
         internal void Crash(Exception e)
         {
+            while ((e is TargetInvocationException || e is AggregateException) && e.InnerException != null)
+                e = e.InnerException;
             lock (crashes)
                 crashes.Add($"{e.GetType().Name}: {e.Message}");
             Console.Error.WriteLine("app exception: " + e);
@@ -247,7 +249,7 @@ namespace AndroidStandIn
                 {
                     seen = version;
                     var top = stack.LastOrDefault(e => !e.Finishing);
-                    foreach (var entry in stack.Where(e => e != top).ToList())
+                    foreach (var entry in stack.Where(e => e != top && e.Life > Life.Started).ToList())
                         Bring(entry, Life.Started);
                     if (top?.Activity != null)
                         Bring(top, Life.Resumed);
@@ -260,7 +262,8 @@ namespace AndroidStandIn
                             continue;
                         if (!entry.Finishing && entry.Life >= Life.Resumed - 1 && entry.Activity?.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true && stack.IndexOf(top) > i)
                             MarkFinishing(entry);
-                        Bring(entry, entry.Finishing ? Life.Destroyed : Life.Created);
+                        if (entry.Finishing || entry.Life > Life.Created)
+                            Bring(entry, entry.Finishing ? Life.Destroyed : Life.Created);
                         if (entry.Finishing)
                             stack.Remove(entry);
                     }
