@@ -10,7 +10,7 @@ namespace Android.Content
     public abstract class Context : Java.Lang.Object
     {
         public const string ConnectivityService = "connectivity";
-        public const string ActivityService = "activity";
+        internal const string ActivityService = "activity";
         public const string InputMethodService = "input_method";
 
         public string GetString(int resId) => Resources.GetString(resId);
@@ -46,8 +46,8 @@ namespace Android.Content
     public class Intent : Java.Lang.Object
     {
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionDial = "android.intent.action.DIAL";
-        public const string ActionSendto = "android.intent.action.SENDTO";
+        internal const string ActionDial = "android.intent.action.DIAL";
+        internal const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionScreenOff = "android.intent.action.SCREEN_OFF";
 
         internal readonly Dictionary<string, object> Extras = new Dictionary<string, object>();

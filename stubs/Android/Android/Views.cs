@@ -187,8 +187,6 @@ namespace Android.Views
 
         public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
 
-        public int ChildCount => Children.Count;
-
         public void AddView(View child)
         {
             child.Parent?.Children.Remove(child);
@@ -196,7 +194,7 @@ namespace Android.Views
             Children.Add(child);
         }
 
-        public void RemoveAllViews()
+        internal void RemoveAllViews()
         {
             foreach (var child in Children)
                 child.Parent = null;

@@ -73,7 +73,6 @@ namespace AndroidX.Core.View
 {
     public static class GravityCompat
     {
-        public const int Start = 0x00800003;
         public const int End = 0x00800005;
     }
 }
@@ -95,7 +94,6 @@ namespace AndroidX.DrawerLayout.Widget
     /// <summary>The first child is the screen; the other children are drawers, shown only while open.</summary>
     public class DrawerLayout : Android.Views.ViewGroup
     {
-        public const int LockModeUnlocked = 0;
         public const int LockModeLockedClosed = 1;
 
         private bool open;
