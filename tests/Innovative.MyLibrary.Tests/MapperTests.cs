@@ -27,7 +27,7 @@ namespace Innovative.MyLibrary.Tests
         {
             ["KeywordSearchRecord"] = new[] { "IsCheckedOut", "IsOnHold" },
             ["BibliographicRecordApiModel"] = new[] { "IsCheckedOut", "IsOnHold" },
-            ["NotificationApiModel"] = new[] { "IsNewOne", "Type" },
+            ["NotificationApiModel"] = new[] { "Action", "IsNewOne", "Type" },
             ["HoldApiModel"] = new[] { "DeleteHref", "DeleteMethod", "IsEBook", "IsEphemeral", "VendorItemId", "VendorName" },
             ["CheckoutApiModel"] = new[] { "IsEBook", "VendorItemId", "VendorName" },
             ["EphemeralHold"] = new[] { "ActivationDate", "CanCancel", "CanChangePickupLocation", "CanSuspendReactivate", "DeleteHref", "DeleteMethod",

@@ -23,5 +23,10 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         public DateTime MaintStartDateLocal { get; set; }
 
         public DateTime MaintStopDateLocal { get; set; }
+
+        /// <summary>
+        /// What tapping a tappable notice does.
+        /// </summary>
+        public Action Action { get; set; }
     }
 }
