@@ -65,6 +65,17 @@ namespace Android.Graphics
         }
     }
 
+    public class Rect : Java.Lang.Object
+    {
+        public int Left { get; set; }
+
+        public int Top { get; set; }
+
+        public int Right { get; set; }
+
+        public int Bottom { get; set; }
+    }
+
     public class Matrix : Java.Lang.Object
     {
         internal float Rotation { get; private set; }

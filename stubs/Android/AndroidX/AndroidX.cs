@@ -172,6 +172,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public void AddItemDecoration(ItemDecoration decor) { }
 
+        public int GetChildAdapterPosition(Android.Views.View child) => Holders.FindIndex(h => h.ItemView == child);
+
         internal bool Dirty { get; set; }
 
         internal int RowCount => adapter?.ItemCount ?? 0;
@@ -244,7 +246,13 @@ namespace AndroidX.RecyclerView.Widget
         {
         }
 
+        /// <summary>The device lays out no pixels, so it never asks a decoration for offsets.</summary>
         public abstract class ItemDecoration : Java.Lang.Object
+        {
+            public virtual void GetItemOffsets(Android.Graphics.Rect outRect, Android.Views.View view, RecyclerView parent, State state) { }
+        }
+
+        public class State : Java.Lang.Object
         {
         }
     }

@@ -131,7 +131,8 @@ namespace AndroidStandIn
             return "res/drawable/" + (file != null ? Path.GetFileName(file) : name + ".png");
         }
 
-        internal int GetColor(int id) => ParseColor(Value("Color", NameOf(id)));
+        /// <summary>An app colour, or the platform's transparent (the only framework colour the app names).</summary>
+        internal int GetColor(int id) => id == Android.Resource.Color.Transparent ? 0 : ParseColor(Value("Color", NameOf(id)));
 
         internal static int ParseColor(string text)
         {
