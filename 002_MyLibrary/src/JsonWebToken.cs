@@ -60,11 +60,11 @@ namespace MyLibrary
 
         public static byte[] EncryptData(byte[] plainBytes)
         {
-            var rsaProvider = (RSACryptoServiceProvider)platformCertificate.PublicKey.Key;
+            var rsa = platformCertificate.GetRSAPublicKey();
 
-            // The false argument selects PKCS#1 v1.5 padding rather than OAEP; the receiver must
-            // decrypt with the same padding.
-            return rsaProvider.Encrypt(plainBytes, false);
+            // PKCS#1 v1.5 padding rather than OAEP; the receiver must decrypt with the same
+            // padding.
+            return rsa.Encrypt(plainBytes, RSAEncryptionPadding.Pkcs1);
         }
 
         private static byte[] GenerateHmac(string plainText, byte[] secretKey)

@@ -25,7 +25,6 @@ using Innovative.MyLibrary.Services;
 using Innovative.MyLibrary.Validators;
 
 using MyLibrary.Helpers;
-using MyLibrary.Helpers.Controls;
 using MyLibrary.Managers;
 using MyLibrary.ViewModels;
 using Plugin.Connectivity;
@@ -501,7 +500,7 @@ namespace MyLibrary.Activities
 			});
 		}
 
-		protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+		protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 

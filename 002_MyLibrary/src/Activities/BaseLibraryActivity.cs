@@ -3,7 +3,7 @@ using Android.Content;
 using Android.OS;
 using Autofac;
 using Innovative.MyLibrary.Domain.Interfaces;
-using Innovative.MyLibrary.Domain.Resourses.Consts;
+using static Innovative.MyLibrary.Domain.Resourses.Consts;
 using Innovative.MyLibrary.Services;
 using MyLibrary.Helpers;
 

@@ -16,16 +16,13 @@ using Autofac;
 using FFImageLoading.Views;
 using Google.Android.Material.Tabs;
 using MyLibrary.Adapters;
+using MyLibrary.Enums;
 using MyLibrary.Extensions;
 using MyLibrary.Factories;
 using MyLibrary.Helpers;
 using MyLibrary.Listeners;
-using MyLibrary.Resources.values;
-using MyLibrary.Utils;
 using MyLibrary.ViewModels;
-using MyLibrary.ViewModels.EventArguments;
 using Newtonsoft.Json;
-using Innovative.MyLibrary.Domain.Model.Profile;
 using Innovative.MyLibrary.Domain.Model.Services;
 using Innovative.MyLibrary.Services;
 
@@ -192,9 +189,9 @@ namespace MyLibrary.Activities
         private async Task GetSearchResults(string selectedFilter, bool forceRefresh = false)
         {
             // Hyphens are stripped before the lookup, so "978-0-13-468599-1" is sent as
-            // "9780134685991". Every tab change calls this again and refetches, rather than
-            // filtering the cached list.
-            var response = await _viewModel.RefreshByIsbn(_isbnNumber.Replace("-", string.Empty));
+            // "9780134685991". Every tab change calls this again and refetches all records, which
+            // are then filtered here.
+            var response = await _viewModel.SearchCommand(_isbnNumber.Replace("-", string.Empty), "all");
 
             if (response)
             {
@@ -396,11 +393,11 @@ namespace MyLibrary.Activities
                     // The request code passed to GoToSignInActivity tells which action was
                     // interrupted. The action itself is deferred to OnResume, which runs after
                     // OnActivityResult when this activity returns to the foreground.
-                    if (requestCode == (int)BibRecordAction.checkout)
+                    if (requestCode == (int)RequestedCodes.SignInForCheckout)
                     {
                         _shouldCheckoutOnResume = true;
                     }
-                    else if (requestCode == (int)BibRecordAction.place_hold)
+                    else if (requestCode == (int)RequestedCodes.SignInForPlaceOnHold)
                     {
                         _shouldPlaceHoldOnResume = true;
                     }
@@ -478,7 +475,7 @@ namespace MyLibrary.Activities
                 // "ReturnKey" is only set for checkout, not for hold. The hold intent carries just
                 // the common extras added in GoToSignInActivity.
                 intent.PutExtra("ReturnKey", "SelectedBib");
-                GoToSignInActivity(intent, Resource.String.sign_in_to_checkout, (int)BibRecordAction.checkout);
+                GoToSignInActivity(intent, Resource.String.sign_in_to_checkout, (int)RequestedCodes.SignInForCheckout);
             });
         }
 
@@ -497,7 +494,7 @@ namespace MyLibrary.Activities
             RunOnUiThread(() =>
             {
                 var intent = new Intent(this, typeof(LibrarySignInActivity));
-                GoToSignInActivity(intent, Resource.String.sign_in_to_place_hold, (int)BibRecordAction.place_hold);
+                GoToSignInActivity(intent, Resource.String.sign_in_to_place_hold, (int)RequestedCodes.SignInForPlaceOnHold);
             });
         }
 

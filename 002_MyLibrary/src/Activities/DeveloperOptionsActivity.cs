@@ -6,6 +6,7 @@ using Android.Content;
 using Android.OS;
 using Android.Widget;
 using Innovative.MyLibrary.Domain;
+using Innovative.MyLibrary.Domain.Model.Services;
 using Java.Lang;
 using MyLibrary.Managers;
 using MyLibrary.ViewModels;

@@ -10,11 +10,10 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using AndroidX.Fragment.App;
 using Innovative.MyLibrary.Domain.Model;
-using Innovative.MyLibrary.Domain.Model.Interfaces;
+using MyLibrary.Enums;
 using MyLibrary.ViewModels;
 using MyLibrary.Helpers;
 using System;
-using Innovative.MyLibrary.Domain.Model.Shared;
 
 namespace MyLibrary.Activities
 {
@@ -165,7 +164,7 @@ namespace MyLibrary.Activities
         {
             Intent intent = new Intent(this, typeof(KeywordSearchActivity));
             intent.PutExtra("Keyword", _keywordSearchEditText.Text);
-            StartActivityForResult(intent, (int)ActivitiesRequests.SearchResultDisplay);
+            StartActivityForResult(intent, (int)RequestedCodes.KeywordSearch);
         }
 
         /// <summary>
@@ -174,12 +173,12 @@ namespace MyLibrary.Activities
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
         {
-            if (requestCode == (int)ActivitiesRequests.SearchResultDisplay && resultCode == Result.Ok)
+            if (requestCode == (int)RequestedCodes.KeywordSearch && resultCode == Result.Ok)
             {
                 _keywordSearchEditText.Text = data.GetStringExtra("Keyword");
                 HandleSearchFieldChanged();
             }
-            else if (requestCode == (int)ActivitiesRequests.ScanBook && resultCode == Result.Canceled && _isSearchCatalogClickedFromFindActivity)
+            else if (requestCode == (int)RequestedCodes.SearchCatalog && resultCode == Result.Canceled && _isSearchCatalogClickedFromFindActivity)
             {
                 _isSearchCatalogClickedFromFindActivity = false;
                 return; //don't pass this back to the base, it's already handled.

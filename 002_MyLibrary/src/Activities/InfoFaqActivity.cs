@@ -13,7 +13,6 @@ using MyLibrary.Adapters;
 using MyLibrary.ViewModels;
 using Innovative.MyLibrary.Domain.Model.Services;
 using Innovative.MyLibrary.Services;
-using Innovative.MyLibrary.Domain.Model.Shared;
 using System;
 using Innovative.MyLibrary.Domain.Model;
 

@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
 using MyLibrary.Adapters;
+using MyLibrary.Enums;
 using Autofac;
 using Innovative.MyLibrary.Domain.Model.ApiModel;
 using Innovative.MyLibrary.Domain.Model.Services;
@@ -187,7 +188,7 @@ namespace MyLibrary.Activities
                 var selectedBibBundle = JsonConvert.SerializeObject(_selectedBib);
                 var intent = new Intent(this, typeof(BibResultDetailActivity));
                 intent.PutExtra("SelectedBib", selectedBibBundle);
-                StartActivityForResult(intent, (int)RequestedCode.CheckOutResultsDetails);
+                StartActivityForResult(intent, (int)RequestedCodes.SelectedBibRecord);
             }
         }
 
@@ -223,13 +224,13 @@ namespace MyLibrary.Activities
                             // Sign-in results only set a flag. The checkout or hold itself is
                             // retried in OnResume, which runs after OnActivityResult when the
                             // activity comes back.
-                            case (int) RequestedCode.SingInActivity2:
+                            case (int) RequestedCodes.SignInForCheckout:
                                 _shouldCheckoutOnResume = true;
                                 break;
-                            case (int)RequestedCode.SingInActivity3:
+                            case (int)RequestedCodes.SignInForPlaceOnHold:
                             _shouldPlaceHoldOnResume = true;
                             break;
-                        case (int)RequestedCode.CheckOutResultsDetails:
+                        case (int)RequestedCodes.SelectedBibRecord:
                            var action = data?.GetStringExtra("Action") ?? "";
                             // Flags are only ever set here, never cleared: a record already
                             // checked out or on hold stays so whatever the details screen returns.
@@ -475,16 +476,15 @@ namespace MyLibrary.Activities
 
         async Task SearchResults(string keyword, bool savePreviousValues = false, bool showLoadingIndicator = true, string matTypeCode= "")
         {
-            // When showLoadingIndicator is false (paging from DoShowMore), ExecuteLoadTasks is not
-            // called here, so whatever already sits in KeywordSearchBibRecords is what gets
-            // appended.
+            // When showLoadingIndicator is false (paging from DoShowMore), SearchCommand is not
+            // called here, so whatever already sits in KeywordResults is what gets appended.
             if (showLoadingIndicator)
-                if (!await ViewModel.ExecuteLoadTasks(keyword, savePreviousValues, matTypeCode))
+                if (!await ViewModel.SearchCommand(keyword, _page, savePreviousValues, matTypeCode))
                     return;
 
             // An empty page shows the not-found panel and returns early, leaving the current
             // adapter and records untouched.
-            if (ViewModel.KeywordSearchBibRecords.Count == 0)
+            if (ViewModel.KeywordResults.Count == 0)
             {
                 _keyword = keyword;
                 ShowNothingWasFoundElement();
@@ -512,23 +512,22 @@ namespace MyLibrary.Activities
                     var firstView = _keywordSearchResultsListView.GetChildAt(0);
                     offset = (firstView == null) ? 0 : firstView.Top;
                 }
-                _keywordSearchRecords.AddRange(ViewModel.KeywordSearchBibRecords);
+                _keywordSearchRecords.AddRange(ViewModel.KeywordResults);
                 _keywordSearchResultsAdapter.NotifyDataSetChanged();
                 _keywordSearchResultsListView.SetSelectionFromTop(items, offset);
             }
             else
             {
-                // The activity's collection becomes the view model's own collection object, so the
-                // Clear at the end of this method also empties what the new adapter shows unless
-                // something in between takes a copy.
-                _keywordSearchRecords = ViewModel.KeywordSearchBibRecords;
-                _keywordSearchResultsAdapter = new KeywordSearchResultsListAdapter(this, _keywordSearchRecords, ViewModel.KeywordSearchBibRecords.DataFetchType);
+                // A copy of the view model's page, since the Clear below empties the view model's
+                // collection.
+                _keywordSearchRecords = new ObservableCollection<BibliographicRecord>(ViewModel.KeywordResults);
+                _keywordSearchResultsAdapter = new KeywordSearchResultsListAdapter(this, _keywordSearchRecords);
                 _keywordSearchResultsListView.Adapter = _keywordSearchResultsAdapter;
             }
 
             // The view model's buffer is emptied after every successful load, so the next page
             // starts from zero items and the Count check above means "this page was empty".
-            ViewModel.KeywordSearchBibRecords.Clear();
+            ViewModel.KeywordResults.Clear();
         }
 
         private void HideNothingWasFoundElement()
@@ -758,7 +757,7 @@ namespace MyLibrary.Activities
             RunOnUiThread(() =>
             {
                 var intent = new Intent(this, typeof(LibrarySignInActivity));
-                GoToSignInActivity(intent, Resource.String.warning_message_sign_in_required_for_place_on_hold, (int)RequestedCode.SingInActivity3);
+                GoToSignInActivity(intent, Resource.String.warning_message_sign_in_required_for_place_on_hold, (int)RequestedCodes.SignInForPlaceOnHold);
             });
         }
 
@@ -767,7 +766,7 @@ namespace MyLibrary.Activities
             RunOnUiThread(() =>
             {
                 var intent = new Intent(this, typeof(LibrarySignInActivity));
-                GoToSignInActivity(intent, Resource.String.warning_message_sign_in_required_for_checkouts, (int)RequestedCode.SingInActivity2);
+                GoToSignInActivity(intent, Resource.String.warning_message_sign_in_required_for_checkouts, (int)RequestedCodes.SignInForCheckout);
             });
         }
     }

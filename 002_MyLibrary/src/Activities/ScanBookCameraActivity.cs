@@ -17,7 +17,7 @@ using Android.Widget;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using AndroidX.Core.Graphics.Drawable;
-using Innovative.MyLibrary.Domain.Resourses.Consts;
+using static Innovative.MyLibrary.Domain.Resourses.Consts;
 using Innovative.MyLibrary.Validators;
 using MyLibrary.Helpers;
 using MWBarcodeScanner;

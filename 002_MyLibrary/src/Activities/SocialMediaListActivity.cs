@@ -5,7 +5,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using AndroidX.RecyclerView.Widget;
-using Innovative.MyLibrary.Domain.Resourses.Consts;
+using static Innovative.MyLibrary.Domain.Resourses.Consts;
 using MyLibrary.Adapters;
 using MyLibrary.Extensions;
 using MyLibrary.Helpers;

@@ -3,7 +3,7 @@ using Android.App;
 using Android.Views;
 using Android.Widget;
 using Innovative.MyLibrary.Domain.Model.Services;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters
 {

@@ -15,7 +15,7 @@ using MyLibrary.Activities;
 using MyLibrary.Extensions;
 using MyLibrary.Helpers;
 using MyLibrary.Listeners;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters
 {
@@ -35,6 +35,16 @@ namespace MyLibrary.Adapters
         readonly List<View> _converterViews = new List<View>();
         
         public override int Count => _bibResults.Count;
+
+        /// <summary>
+        /// What the row's swipe button does, by its label: open the details, place a hold or check
+        /// out.
+        /// </summary>
+        public System.Action<int> BibOnResultClick { get; set; }
+
+        public System.Action<BibliographicRecord> BibOnPlaceHoldClick { get; set; }
+
+        public System.Action<BibliographicRecord> BibOnCheckoutClick { get; set; }
 
         public BibliographicRecord this[int position] => _bibResults[position];
         
@@ -168,7 +178,7 @@ namespace MyLibrary.Adapters
                 }
             };
             view.SetOnTouchListener(swipeListener);
-            swipeActionTextView.SetOnClickListener(new CustomOnClickItemListner { HandleOnClick = async () =>
+            swipeActionTextView.SetOnClickListener(new CustomOnClickItemListner { HandleOnClick = () =>
             {
                 var position = (int)view.Tag;
                 var activity = (BibResultsActivity)_context;
@@ -178,16 +188,16 @@ namespace MyLibrary.Adapters
                 if (swipeActionTextView.Text == _context.GetString(Resource.String.bib_result_checkout_action))
                 {
                     activity.SendAnalytics("ML_CHECKOUTS", $"[{activity.GetAnalyticsScreenName()}].[begin_checkout]", "action");
-                    await ((BibResultsActivity)_context).CheckoutItem(_bibResults[position]);
+                    BibOnCheckoutClick?.Invoke(_bibResults[position]);
                 }
                 else if (swipeActionTextView.Text == _context.GetString(Resource.String.bib_result_place_hold_action))
                 {
                     activity.SendAnalytics("ML_HOLDS", $"[{activity.GetAnalyticsScreenName()}].[begin_place_hold]", "action");
-                    await activity.PlaceHoldItem(_bibResults[position]);
+                    BibOnPlaceHoldClick?.Invoke(_bibResults[position]);
                 }
                 else
                 {
-                    ((BibResultsActivity)_context).StartBibDetailActivity(position);
+                    BibOnResultClick?.Invoke(position);
                 }
             }});
             return view;

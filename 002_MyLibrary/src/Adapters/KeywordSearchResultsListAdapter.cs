@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using Innovative.MyLibrary.Domain.Extensions;
 using Innovative.MyLibrary.Domain.Model.Services;
-using System.Diagnostics;
 using MyLibrary.Activities;
 using MyLibrary.Listeners;
 using MyLibrary.ViewModels;

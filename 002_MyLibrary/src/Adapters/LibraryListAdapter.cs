@@ -8,7 +8,7 @@ using Android.Widget;
 using Innovative.MyLibrary.Domain.Model.UI;
 using Java.Lang;
 using MyLibrary.Helpers;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters
 {

@@ -11,7 +11,7 @@ using Innovative.MyLibrary.Services;
 using Java.Lang;
 using MyLibrary.Extensions;
 using MyLibrary.Helpers;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters
 {

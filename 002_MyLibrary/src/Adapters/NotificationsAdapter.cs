@@ -5,7 +5,7 @@ using Android.Views;
 using AndroidX.RecyclerView.Widget;
 using Innovative.MyLibrary.Domain.Model.Services;
 using MyLibrary.Adapters.RecyclerViewComponents;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 using NotificationLevel = Innovative.MyLibrary.Domain.Model.Services.NotificationLevel;
 
 namespace MyLibrary.Adapters

@@ -6,7 +6,7 @@ using Android.Widget;
 using AndroidX.RecyclerView.Widget;
 using Innovative.MyLibrary.Domain.Model.Services;
 using MyLibrary.Extensions;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters
 {

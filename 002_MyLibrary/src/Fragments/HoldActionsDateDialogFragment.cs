@@ -6,7 +6,7 @@ using Android.Views;
 using Android.Widget;
 using Autofac;
 using Innovative.MyLibrary.Domain.Model.Services;
-using Innovative.MyLibrary.Domain.Resourses.Consts;
+using static Innovative.MyLibrary.Domain.Resourses.Consts;
 using MyLibrary.Activities;
 using MyLibrary.Helpers;
 using MyLibrary.Managers;

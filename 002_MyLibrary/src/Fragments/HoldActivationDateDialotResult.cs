@@ -7,6 +7,8 @@ namespace MyLibrary.Fragments
     {
         Cancel,
         Unfreeze,
-        Freeze
+        Freeze,
+        Ok,
+        OkFreeze
     }
 }

@@ -265,6 +265,17 @@ namespace MyLibrary.Helpers
         }
 
         /// <summary>
+        /// Callable from any thread, as ShowLoading is.
+        /// </summary>
+        internal static void HideLoading()
+        {
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.RunOnUiThread(() =>
+            {
+                UserDialogs.Instance.HideLoading();
+            });
+        }
+
+        /// <summary>
         /// Adapts a managed action to a Java dismiss listener. The action is invoked without a null
         /// check, so it must be non-null.
         /// </summary>

@@ -1,4 +1,3 @@
-using MessageModule = MyLibrary.ApplicationServices.Message.Message;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

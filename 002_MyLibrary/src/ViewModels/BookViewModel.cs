@@ -370,7 +370,7 @@ namespace MyLibrary.ViewModels
         {
             try
             {
-                var response = await AccountService.GetProfile(checkAuthentication: true);
+                var response = await AccountService.GetProfile(useCache: false);
                 if (response.HasError)
                 {
                     HandleListOfErrors(response.ErrorList);
@@ -631,7 +631,7 @@ namespace MyLibrary.ViewModels
             var email = _alertEditText == null ? string.Empty : _alertEditText?.Text;
             if (selectedBib.EBib.VendorId == "OVERDRIVE" && !(_alertEditText?.Text).IsValidEmail())
             {
-                await MsgHelper.ShowAlertMessageAsync(errorMessage: GetResourceString(Resource.String.error_enter_email));
+                await MsgHelper.ShowAlertMessageAsync(msg: GetResourceString(Resource.String.error_enter_email));
                 await PlaceHold(selectedBib, resultCallback, false, true);
             }
             else

@@ -3,7 +3,6 @@ using Innovative.MyLibrary.Domain.Model.Exceptions;
 using Innovative.MyLibrary.Domain.Model.Services;
 using Java.Net;
 using Javax.Net.Ssl;
-using MyLibrary.Infrastructure.Providers;
 using MyLibrary.ViewModels;
 using Plugin.CurrentActivity;
 using System;

@@ -2,7 +2,6 @@ using Android.App;
 using Android.Graphics;
 using Java.Net;
 using Javax.Net.Ssl;
-using MyLibrary.Accessibility;
 using MyLibrary.Helpers;
 using Plugin.CurrentActivity;
 using Innovative.MyLibrary.Domain.Interfaces.Services;

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Innovative.MyLibrary.Domain;
 using Innovative.MyLibrary.Domain.Interfaces;
-using MyLibrary.Accessibility;
 using MyLibrary.Activities;
 
 namespace MyLibrary.ViewModels

@@ -5,7 +5,6 @@ using Android.App;
 using Android.Content;
 using Java.Net;
 using Javax.Net.Ssl;
-using MyLibrary.Accessibility;
 using Autofac;
 using MyLibrary.Activities;
 using MyLibrary.Managers;
@@ -100,6 +99,7 @@ namespace MyLibrary.ViewModels
         protected virtual void LogExceptionAndShowMessage(Exception ex, string message = null, Dictionary<string, string> extraData = null,
             [CallerMemberName] string callerName = "")
         {
+            LastException = ex;
             // callerName is filled by the compiler with the calling member's name unless a caller
             // passes one explicitly.
             LoggerDispatchService.SetCallerMethodNameToExtraData(extraData, callerName);
@@ -112,6 +112,7 @@ namespace MyLibrary.ViewModels
         protected virtual void LogException(Exception ex, Dictionary<string, string> extraData = null,
             [CallerMemberName] string callerName = "")
         {
+            LastException = ex;
             LoggerDispatchService.SetCallerMethodNameToExtraData(extraData, callerName);
             LoggerDispatchService.SendException(ex, extraData: extraData);
         }
@@ -212,9 +213,8 @@ namespace MyLibrary.ViewModels
         {
             await AuthService.Logout();
             await AccountService.DeleteLibraryProfileFromMemory();
-            // Refreshes the tokens without the cache after the patron tokens were cleared by the
-            // logout.
-            await AuthService.UpdateTokens(useCachedTokens:false);
+            // Forces new tokens after the patron tokens were cleared by the logout.
+            await AuthService.UpdateTokens(forceUpdate: true);
             await TitleService.RemoveLocalHoldsAndCheckouts();
             await AccountService.RemoveEphemeralHolds();
         }

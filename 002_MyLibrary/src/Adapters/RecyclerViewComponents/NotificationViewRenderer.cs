@@ -6,7 +6,7 @@ using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
 using Innovative.MyLibrary.Domain.Model.Services;
 using MyLibrary.Helpers;
-using Resource = MyLibrary.Resources.Resource;
+using Resource = MyLibrary.Resource;
 
 namespace MyLibrary.Adapters.RecyclerViewComponents
 {

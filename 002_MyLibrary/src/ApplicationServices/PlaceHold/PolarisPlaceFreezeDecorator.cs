@@ -11,7 +11,6 @@ using MyLibrary.Helpers;
 using Innovative.MyLibrary.Domain.Model.Services;
 using Innovative.MyLibrary.Domain.Interfaces.Services;
 using Innovative.MyLibrary.Services;
-using Innovative.MyLibrary.Domain.Exceptions.Services;
 using MyLibrary.Managers;
 using MyLibrary.ViewModels;
 
@@ -153,7 +152,7 @@ namespace MyLibrary.ApplicationServices.PlaceHold
         private async void HoldFragmentOnDialogClosed(object sender, HoldActionsDateDialogEventArgs holdDialogEventArgs)
         {
             // Cancel ends the task without a service call.
-            if (holdDialogEventArgs.ActionResult == HoldDialogResult.Cancel)
+            if (holdDialogEventArgs.ActionResult == HoldActivationDateDialotResult.Cancel)
             {
                 _compelationSource.SetResult(ActionResult.Canceled);
                 return;
