@@ -17,13 +17,15 @@ namespace MyLibrary.App.Tests
     /// </summary>
     public sealed class AppFixture : IAsyncLifetime
     {
+        private string _folder;
+
         public LibraryServer.Server Server { get; private set; }
 
         public Device Device { get; private set; }
 
         public async Task InitializeAsync()
         {
-            var folder = Directory.CreateTempSubdirectory("mylibrary-app-tests").FullName;
+            var folder = _folder = Directory.CreateTempSubdirectory("mylibrary-app-tests").FullName;
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", folder);
             Server = await LibraryServer.Server.StartAsync();
             Environment.SetEnvironmentVariable(MyLibraryUris.LocalServerSetting, Server.BaseUrl);
@@ -41,6 +43,7 @@ namespace MyLibrary.App.Tests
         {
             Device.Dispose();
             await Server.DisposeAsync();
+            Directory.Delete(_folder, true);
         }
     }
 
