@@ -1,0 +1,50 @@
+using System.Threading.Tasks;
+using PhoneApp;
+using Xunit;
+
+// One device runs at a time in a process, so the jobs run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace MyLibrary.Jobs.Tests
+{
+    /// <summary>
+    /// A job as a user runs it: the app started as examples/PhoneApp starts it (a fresh server and device for each test),
+    /// fed commands on the device console.
+    /// </summary>
+    public abstract class JobTest : IAsyncLifetime
+    {
+        protected Host Host { get; private set; }
+
+        protected LibraryServer.Store Store => Host.Server.Store;
+
+        /// <summary>The screen the last command left.</summary>
+        protected string Screen { get; private set; }
+
+        public async Task InitializeAsync()
+        {
+            Host = await Host.StartAsync();
+            Screen = Host.Device.Start();
+        }
+
+        public async Task DisposeAsync() => await Host.DisposeAsync();
+
+        /// <summary>Runs the commands in turn; returns the screen the last one left.</summary>
+        protected string Do(params string[] commands)
+        {
+            foreach (var command in commands)
+                Screen = Host.Device.Execute(command);
+            return Screen;
+        }
+
+        /// <summary>Accepts the licence and chooses the library whose name starts with the given text.</summary>
+        protected string ChooseLibrary(string name = "Riverside") =>
+            Do("tap licenseAcceptButton", "type librarySearchEditText " + name, "item libraryListView 0");
+
+        /// <summary>Chooses the library and signs in with the card and PIN on its sign-in screen.</summary>
+        protected string SignIn(string card = "21234000000001", string pin = "1234", string library = "Riverside")
+        {
+            ChooseLibrary(library);
+            return Do("type BarcodeEditText " + card, "type PinEditText " + pin, "tap SignInButton");
+        }
+    }
+}
