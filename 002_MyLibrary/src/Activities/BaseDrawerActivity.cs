@@ -959,8 +959,8 @@ namespace MyLibrary.Activities
 			MsgHelper.ShowNotification(
 				GetString(Resource.String.sign_out_confirm_message),
 				string.Empty,
-				GetString(Resource.String.yes),
 				GetString(Resource.String.no),
+				GetString(Resource.String.yes),
 				async (bool confirm) =>
 				{
 					if (confirm)

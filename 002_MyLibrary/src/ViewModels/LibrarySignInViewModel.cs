@@ -60,7 +60,6 @@ namespace MyLibrary.ViewModels
                 if (accountViewModel.Profile.Secured)
                 {
                     await MsgHelper.ShowAlertMessageAsync(GetResourceString(Resource.String.password_pin_question),
-                        null,
                         GetResourceString(Resource.String.dialog_yes));
                 }
                 return true;
