@@ -210,7 +210,7 @@ namespace MyLibrary.Activities
 
         /// <summary>
         /// LDAP wins when both are offered. When neither is, CurrentMethod becomes null, and
-        /// sign-in then passes false for the native flag.
+        /// sign-in then passes false for the LDAP flag.
         /// </summary>
         private void SetAuthMethod()
         {
@@ -229,19 +229,18 @@ namespace MyLibrary.Activities
         }
 
         /// <summary>
-        /// The link swaps methods. While NativeSIP is current this calls ChangeAuthMethod with
-        /// NativeMethod, so the target comes from that check rather than a toggle; any other or
-        /// null current method picks LdapMethod.
+        /// The link swaps methods: while NativeSIP is current it picks LdapMethod; any other or
+        /// null current method picks NativeMethod.
         /// </summary>
         private void SignInWarningTextView_Click(object sender, EventArgs e)
         {
             if (AppSettingsManager.CurrentMethod != null && AppSettingsManager.CurrentMethod.AuthMethodName == AuthMethodName.NativeSIP)
             {
-                ChangeAuthMethod(_viewModel.NativeMethod);
+                ChangeAuthMethod(_viewModel.LdapMethod);
             }
             else
             {
-                ChangeAuthMethod(_viewModel.LdapMethod);
+                ChangeAuthMethod(_viewModel.NativeMethod);
             }
         }
 
@@ -301,7 +300,7 @@ namespace MyLibrary.Activities
             MsgHelper.ShowLoading();
 
             bool success = await _viewModel.SignIn(_barcodeEditText.Text, _pinEditText.Text,
-                _libraryId, (AppSettingsManager.CurrentMethod != null && AppSettingsManager.CurrentMethod.AuthMethodName == AuthMethodName.NativeSIP));
+                _libraryId, (AppSettingsManager.CurrentMethod != null && AppSettingsManager.CurrentMethod.AuthMethodName == AuthMethodName.Ldap));
 
             MsgHelper.HideLoading();
 

@@ -7,7 +7,10 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         /// </summary>
         Ldap,
         Native,
-        NativeSIP,
+        /// <summary>
+        /// The sign-in screen's name for the native method ("native" on the server).
+        /// </summary>
+        NativeSIP = Native,
         Sip2
     }
 }
