@@ -34,7 +34,7 @@ namespace Innovative.MyLibrary.Domain.Model.Services
 
         public SiteCategory SiteCategory { get; set; }
 
-        public List<Link> Links { get; set; }
+        public List<Link> Links { get; set; } = new List<Link>();
 
         public List<SocialMediaLink> SocialMediaLinks { get; set; }
 
