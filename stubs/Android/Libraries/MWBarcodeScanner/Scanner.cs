@@ -147,8 +147,20 @@ namespace MWBarcodeScanner
 
         internal static int MinLength(int codeMask) => minLengths.TryGetValue(codeMask, out var length) ? length : 0;
 
-        /// <summary>The result type of a code type, numbered 1, 2, ... in ZXing.Net's order; the app tells only Telepen (37) apart, which ZXing.Net cannot read.</summary>
-        internal static int ResultType(BarcodeFormat format) => Array.IndexOf(Enum.GetValues<BarcodeFormat>(), format) + 1;
+        /// <summary>
+        /// The SDK's result type numbers of the code types ZXing.Net reads. The sign-in scanner takes 2, 11, 15, 16, 17 and
+        /// 18 (Code 39, Code 128, interleaved 2 of 5, ..., Codabar) as card numbers; Telepen (37) ZXing.Net cannot read.
+        /// </summary>
+        private static readonly Dictionary<BarcodeFormat, int> resultTypes = new Dictionary<BarcodeFormat, int>
+        {
+            [BarcodeFormat.DATA_MATRIX] = 1, [BarcodeFormat.CODE_39] = 2, [BarcodeFormat.RSS_14] = 3, [BarcodeFormat.RSS_EXPANDED] = 6,
+            [BarcodeFormat.EAN_13] = 7, [BarcodeFormat.EAN_8] = 8, [BarcodeFormat.UPC_A] = 9, [BarcodeFormat.UPC_E] = 10,
+            [BarcodeFormat.CODE_128] = 11, [BarcodeFormat.PDF_417] = 12, [BarcodeFormat.QR_CODE] = 13, [BarcodeFormat.AZTEC] = 14,
+            [BarcodeFormat.ITF] = 15, [BarcodeFormat.CODE_93] = 17, [BarcodeFormat.CODABAR] = 18, [BarcodeFormat.MSI] = 23,
+            [BarcodeFormat.MAXICODE] = 29
+        };
+
+        internal static int ResultType(BarcodeFormat format) => resultTypes[format];
     }
 
     public class CameraManager
