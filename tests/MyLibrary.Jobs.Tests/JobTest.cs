@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using PhoneApp;
 using Xunit;
@@ -40,11 +41,25 @@ namespace MyLibrary.Jobs.Tests
         protected string ChooseLibrary(string name = "Riverside") =>
             Do("tap licenseAcceptButton", "type librarySearchEditText " + name, "item libraryListView 0");
 
-        /// <summary>Chooses the library and signs in with the card and PIN on its sign-in screen.</summary>
+        /// <summary>
+        /// Chooses the library and signs in with the card and PIN on its sign-in screen, answering the question a secured
+        /// account asks; a sign-in that succeeds leaves the dashboard.
+        /// </summary>
         protected string SignIn(string card = "21234000000001", string pin = "1234", string library = "Riverside")
         {
             ChooseLibrary(library);
-            return Do("type BarcodeEditText " + card, "type PinEditText " + pin, "tap SignInButton");
+            Do("type BarcodeEditText " + card, "type PinEditText " + pin, "tap SignInButton");
+            return Screen.Contains("[Yes]") ? Do("tap \"Yes\"") : Screen;
+        }
+
+        /// <summary>Closes the app and starts it again on the same device and server; returns the first screen.</summary>
+        protected string Restart() => Screen = Host.Restart();
+
+        /// <summary>The sign-in sessions the server holds for the card.</summary>
+        protected int Sessions(string card = "21234000000001")
+        {
+            lock (Store)
+                return Store.AccessTokens.Values.Count(s => s.Card == card);
         }
     }
 }

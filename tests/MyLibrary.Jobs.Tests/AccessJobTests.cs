@@ -1,0 +1,194 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.Json.Nodes;
+using Android.Content;
+using MyLibrary.Activities;
+using Xunit;
+
+namespace MyLibrary.Jobs.Tests
+{
+    /// <summary>Finding a library, the menu, signing in and out, and the developer options.</summary>
+    public class AccessJobTests : JobTest
+    {
+        private const string Card = "21234000000001";
+
+        [Fact]
+        public void TheLibraryListFiltersByNameAndChoosingOneOpensItsSignIn()
+        {
+            Do("tap licenseAcceptButton");
+            Assert.Contains("libraryListView ListView (0 rows)", Screen);
+            Do("type librarySearchEditText lake");
+            Assert.Contains("(1 rows)", Screen);
+            Assert.Contains("\"Lakeview", Screen);
+
+            Do("item libraryListView 0");
+            Assert.StartsWith("== LibrarySignInActivity", Screen);
+            Assert.Contains("barcodeTextView TextView \"Barcode\"", Screen);
+        }
+
+        [Fact]
+        public void TheMenuOffersSignInUntilSignedInAndOpensTheScreens()
+        {
+            ChooseLibrary();
+            Do("tap SkipButton", "tap LibraryMenuHomeButton");
+            Assert.Contains("DrawerListItemSignIn", Screen);
+            Assert.DoesNotContain("DrawerListItemSignOut", Screen);
+            Assert.DoesNotContain("DrawerListItemShowCard", Screen);
+
+            Do("tap DrawerListItemMyAccount");
+            Assert.Contains("Sign in to see your account.", Screen);
+            Do("type BarcodeEditText " + Card, "type PinEditText 1234", "tap SignInButton", "tap \"Yes\"");
+            Assert.StartsWith("== MyAccountActivity", Screen);
+
+            Do("tap LibraryMenuHomeButton");
+            Assert.Contains("DrawerListItemSignOut", Screen);
+            Assert.Contains("DrawerListItemShowCard", Screen);
+            Assert.DoesNotContain("DrawerListItemSignIn", Screen);
+            Assert.StartsWith("== InfoActivity", Do("tap DrawerListItemInfo"));
+        }
+
+        [Fact]
+        public void TheScannedCardSignsIn()
+        {
+            var image = CardImage(Card);
+            try
+            {
+                ChooseLibrary();
+                Do("tap BarcodeScannerButton", "wait 700", "tap \"Allow\"", "scan " + image);
+            }
+            finally
+            {
+                File.Delete(image);
+            }
+            Assert.Contains($"BarcodeEditText EditText \"{Card}\"", Screen);
+
+            Do("type PinEditText 1234", "tap SignInButton");
+            Assert.Contains("message \"Your account is protected by a PIN or password.\"", Screen);
+            Assert.DoesNotContain("\"Yes\"", Screen);
+            Assert.StartsWith("== LibraryDashboardActivity", Do("tap \"Yes\""));
+            Assert.Equal(1, Sessions());
+        }
+
+        [Fact]
+        public void AWrongPinIsRefusedWithTheServersMessage()
+        {
+            SignIn(pin: "9999");
+            Assert.StartsWith("== LibrarySignInActivity", Screen);
+            Assert.Contains("snackbar \"The card number or PIN is not correct.\"", Screen);
+            Assert.Equal(0, Sessions());
+        }
+
+        [Fact]
+        public void AnLdapLibrarySignsInByLdap()
+        {
+            OfferSignInMethods("ldap");
+            SignIn();
+            Assert.StartsWith("== LibraryDashboardActivity", Screen);
+            Assert.Equal(1, Sessions());
+        }
+
+        [Fact]
+        public void TheMethodLinkSwitchesBetweenLdapAndTheCard()
+        {
+            OfferSignInMethods("ldap", "native");
+            ChooseLibrary();
+            Assert.Contains("barcodeTextView TextView \"User name\"", Screen);
+            Assert.Contains("AuthMethodChangeButton TextView \"Sign in with your library card instead\"", Screen);
+
+            Do("tap AuthMethodChangeButton");
+            Assert.Contains("barcodeTextView TextView \"Library card number\"", Screen);
+            Assert.Contains("AuthMethodChangeButton TextView \"Sign in with your user name instead\"", Screen);
+            Do("tap AuthMethodChangeButton");
+            Assert.Contains("barcodeTextView TextView \"User name\"", Screen);
+        }
+
+        [Fact]
+        public void SigningOutAsksAndItsYesSignsOut()
+        {
+            SignIn();
+            Do("tap LibraryMenuHomeButton", "tap DrawerListItemSignOut");
+            Assert.Contains("Do you want to sign out?", Screen);
+            Assert.Contains("[No] [Yes]", Screen);
+
+            Do("tap \"Yes\"");
+            Assert.StartsWith("== LibraryDashboardActivity", Screen);
+            Assert.Contains("snackbar \"You have signed out.\"", Screen);
+            Assert.Contains("DrawerListItemSignIn", Do("tap LibraryMenuHomeButton"));
+        }
+
+        [Fact]
+        public void AnExpiredSessionIsRefreshedAndTheCallRetried()
+        {
+            SignIn();
+            lock (Store)
+                foreach (var session in Store.AccessTokens.Values)
+                    session.Expires = DateTime.UtcNow.AddMinutes(-1);
+
+            Do("tap LibraryMenuHomeButton", "tap DrawerListItemMyAccount");
+            Assert.StartsWith("== MyAccountActivity", Screen);
+            Assert.Contains("Ada", Screen);
+            lock (Store)
+                Assert.Contains(Store.AccessTokens.Values, s => s.Card == Card && s.Expires > DateTime.UtcNow);
+        }
+
+        [Fact]
+        public void OfflineTheMenuRefusesWhatNeedsTheServer()
+        {
+            ChooseLibrary();
+            Do("tap SkipButton", "offline", "tap LibraryMenuHomeButton", "tap DrawerListItemMyAccount");
+            Assert.StartsWith("== LibraryDashboardActivity", Screen);
+            Assert.Contains("snackbar \"There is no internet connection.\"", Screen);
+            Do("tap LibraryMenuHomeButton", "tap DrawerListItemSwitchLibrary");
+            Assert.StartsWith("== LibraryDashboardActivity", Screen);
+            Assert.StartsWith("== InfoActivity", Do("tap LibraryMenuHomeButton", "tap DrawerListItemInfo"));
+        }
+
+        [Fact]
+        public void DeveloperOptionsSwitchThePlatformAndStartOver()
+        {
+            SignIn();
+            // The menu never shows the row; the screen is opened by its intent, as a developer's tools would.
+            Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, typeof(DeveloperOptionsActivity)).AddFlags(ActivityFlags.NewTask));
+            Do("screen");
+            Assert.Contains("platform_nameTextView TextView \"This machine\"", Screen);
+
+            Do("tap platform_settings", "tap \"This machine\"", "tap \"OK\"");
+            Assert.StartsWith("== LicenseAgreementActivity", Screen);
+        }
+
+        /// <summary>The library's sign-in methods become the given ones.</summary>
+        private void OfferSignInMethods(params string[] methods)
+        {
+            lock (Store)
+            {
+                var site = Store.Libraries.Single(l => l.Id == 1);
+                site.AuthMethods = new JsonArray(methods.Select(m => (JsonNode)new JsonObject
+                {
+                    ["AuthMethod"] = m,
+                    ["PatronIdPrompt"] = m == "ldap" ? "User name" : "Library card number",
+                    ["PatronSecretPrompt"] = m == "ldap" ? "Password" : "PIN",
+                    ["IsMethodAvailable"] = true
+                }).ToArray());
+            }
+        }
+
+        /// <summary>The card number as the app's card shows it (Code 128), in a grey image file.</summary>
+        private static string CardImage(string number)
+        {
+            var matrix = new ZXing.BarcodeWriterGeneric
+            {
+                Format = ZXing.BarcodeFormat.CODE_128,
+                Options = new ZXing.Common.EncodingOptions { Width = number.Length * 25 + 100, Height = 150 }
+            }.Encode(number);
+            var file = Path.Combine(Path.GetTempPath(), $"card-{Guid.NewGuid():N}.pgm");
+            using var stream = File.Create(file);
+            stream.Write(Encoding.ASCII.GetBytes($"P5\n{matrix.Width} {matrix.Height}\n255\n"));
+            for (var y = 0; y < matrix.Height; y++)
+                for (var x = 0; x < matrix.Width; x++)
+                    stream.WriteByte(matrix[x, y] ? (byte)0 : (byte)255);
+            return file;
+        }
+    }
+}
