@@ -114,7 +114,7 @@ namespace MyLibrary.Jobs.Tests
 
             Do("tap \"Yes\"");
             Assert.StartsWith("== LibraryDashboardActivity", Screen);
-            Assert.Contains("snackbar \"You have signed out.\"", Screen);
+            Assert.Contains("snackbar \"You have signed out.\"", WaitFor("You have signed out."));
             Assert.Contains("DrawerListItemSignIn", Do("tap LibraryMenuHomeButton"));
         }
 

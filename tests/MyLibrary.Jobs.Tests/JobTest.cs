@@ -37,6 +37,17 @@ namespace MyLibrary.Jobs.Tests
             return Screen;
         }
 
+        /// <summary>
+        /// Lets time pass, half a second at a time and up to five seconds, until the screen shows the text: snackbars
+        /// queue behind the one shown.
+        /// </summary>
+        protected string WaitFor(string text)
+        {
+            for (var i = 0; i < 10 && !Screen.Contains(text); i++)
+                Do("wait 500");
+            return Screen;
+        }
+
         /// <summary>Accepts the licence and chooses the library whose name starts with the given text.</summary>
         protected string ChooseLibrary(string name = "Riverside") =>
             Do("tap licenseAcceptButton", "type librarySearchEditText " + name, "item libraryListView 0");

@@ -60,6 +60,8 @@ namespace AndroidStandIn
         internal readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new();
         internal readonly Dictionary<string, Permission> Permissions = new Dictionary<string, Permission>();
         internal readonly List<string> Intents = new List<string>();
+        /// <summary>What waits for the next print of the screen (on the UI thread).</summary>
+        internal readonly List<Action> AfterPrint = new List<Action>();
         internal Google.Android.Material.Snackbar.Snackbar Snackbar { get; set; }
         internal string Loading { get; set; }
         internal bool Connected { get; private set; } = true;
@@ -99,15 +101,23 @@ namespace AndroidStandIn
 
         internal static void HttpEnded() => Interlocked.Decrement(ref httpInFlight);
 
-        /// <summary>Waits until no UI work is due, none runs and no HTTP request is in flight (for a short while in a row).</summary>
+        /// <summary>
+        /// Waits until no UI work is due, none runs, no HTTP request is in flight and the app's background work has stopped
+        /// using the processor (for a short while in a row).
+        /// </summary>
         private void WaitIdle()
         {
             var deadline = DateTime.UtcNow + IdleTimeout;
             var quiet = 0;
+            var process = System.Diagnostics.Process.GetCurrentProcess();
+            var used = process.TotalProcessorTime;
             while (quiet < 10 && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(10);
-                quiet = Ui.IsIdle && Volatile.Read(ref httpInFlight) == 0 ? quiet + 1 : 0;
+                process.Refresh();
+                var working = process.TotalProcessorTime - used > TimeSpan.FromMilliseconds(2);
+                used = process.TotalProcessorTime;
+                quiet = Ui.IsIdle && Volatile.Read(ref httpInFlight) == 0 && !working ? quiet + 1 : 0;
             }
         }
 
@@ -117,7 +127,14 @@ namespace AndroidStandIn
             WaitIdle();
             Ui.Send(() => { LayoutPass(); return 0; });
             WaitIdle();
-            return Ui.Send(Screen);
+            return Ui.Send(() =>
+            {
+                var screen = Screen();
+                foreach (var action in AfterPrint.ToArray())
+                    action();
+                AfterPrint.Clear();
+                return screen;
+            });
         }
 
         internal void Crash(Exception e)

@@ -168,8 +168,9 @@ namespace Google.Android.Material.Snackbar
             Device.Current.Snackbar = this;
             var shown = ++shownCount;
             var millis = Duration switch { LengthShort => 1500, LengthLong => 2750, _ => Duration };
+            // Its time runs from the first print of the screen that shows it, when a person would first see it.
             if (Duration != LengthIndefinite)
-                Device.Current.Ui.Post(() => { if (IsShown && shown == shownCount) Dismiss(2); }, millis);
+                Device.Current.AfterPrint.Add(() => Device.Current.Ui.Post(() => { if (IsShown && shown == shownCount) Dismiss(2); }, millis));
             foreach (var callback in callbacks.ToArray())
                 callback.OnShown(this);
         }
