@@ -476,17 +476,23 @@ namespace MyLibrary.Activities
 
         async Task SearchResults(string keyword, bool savePreviousValues = false, bool showLoadingIndicator = true, string matTypeCode= "")
         {
-            // When showLoadingIndicator is false (paging from DoShowMore), SearchCommand is not
-            // called here, so whatever already sits in KeywordResults is what gets appended.
+            // Paging from DoShowMore passes showLoadingIndicator false: the footer row shows its
+            // own progress bar.
             if (showLoadingIndicator)
-                if (!await ViewModel.SearchCommand(keyword, _page, savePreviousValues, matTypeCode))
-                    return;
+                MsgHelper.ShowLoading();
+            var loaded = await ViewModel.SearchCommand(keyword, _page, savePreviousValues, matTypeCode);
+            if (showLoadingIndicator)
+                MsgHelper.HideLoading();
+            if (!loaded)
+                return;
+            HandleTotalCountValue();
 
             // An empty page shows the not-found panel and returns early, leaving the current
             // adapter and records untouched.
             if (ViewModel.KeywordResults.Count == 0)
             {
                 _keyword = keyword;
+                SetCouldNotFindTextView();
                 ShowNothingWasFoundElement();
                 return;
             }

@@ -62,9 +62,10 @@ namespace MyLibrary.ViewModels
                     KeywordResults.Add(response.Data.Results[i]);
                 }
 
-                // More pages exist while the next page's start is below the total, e.g. page 1 at
-                // 20 per page gives 40 < 55. An empty result page always ends paging.
-                HasExtraResults = (page + 1) * KeywordSearchRepository.ItemsPerPage < response.Data.TotalCount
+                // More pages exist while the next page's start (the repository's offset) is below
+                // the total, e.g. page 1 at 20 per page gives 38 < 55. An empty result page always
+                // ends paging.
+                HasExtraResults = (page + 1) * (KeywordSearchRepository.ItemsPerPage - 1) < response.Data.TotalCount
                                   && response.Data.Results.Count > 0;
                 TotalCount = response.Data.TotalCount;
                 return true;

@@ -111,14 +111,24 @@ namespace AndroidStandIn
             }
         }
 
-        /// <summary>Idle wait, a layout pass (lists build their rows), idle wait, then the screen.</summary>
+        /// <summary>
+        /// Idle wait, a layout pass (lists build their rows), idle wait, then the screen. Binding a row may start work that
+        /// changes a list again (a "show more" row loads the next page), so the passes repeat, a few at most, until the
+        /// lists stand.
+        /// </summary>
         private string Settle()
         {
             WaitIdle();
-            Ui.Send(() => { LayoutPass(); return 0; });
-            WaitIdle();
+            for (var pass = 0; pass == 0 || (pass < 10 && Ui.Send(ListsChanged)); pass++)
+            {
+                Ui.Send(() => { LayoutPass(); return 0; });
+                WaitIdle();
+            }
             return Ui.Send(Screen);
         }
+
+        private bool ListsChanged() =>
+            AllViews().Any(v => v is Android.Widget.AdapterView { Dirty: true } || v is AndroidX.RecyclerView.Widget.RecyclerView { Dirty: true });
 
         internal void Crash(Exception e)
         {
