@@ -199,6 +199,9 @@ namespace MyLibrary.Activities
                 // the fresh copy. The adapter is rebuilt each time, so its click callbacks always
                 // point at the current _filteredBibRecords.
                 _allBibRecords = AllBibRecords();
+                _bibNameTextView.Text = _viewModel.BibliographicInformation.Title;
+                _bibAuthorTextView.Text = _viewModel.BibliographicInformation.Author;
+                _bookjaketsHelper.LoadBookjaket(_isbnNumber, _bibImageView, OnSuccess);
                 SetFilteredBibRecords(selectedFilter);
                 _bibResultsAdapter = new BibResultListAdapter(this, _filteredBibRecords)
                 {
