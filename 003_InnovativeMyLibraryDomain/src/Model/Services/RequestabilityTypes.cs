@@ -5,16 +5,19 @@ namespace Innovative.MyLibrary.Domain.Model.Services
         Etitle,
         Elink,
         Physical,
-        ETitle = Etitle,
-        ELink = Elink,
         None,
-        RequestCopies,
         RequestTitle,
         BothAndShowCopies,
         unspecified,
         /// <summary>
         /// Unknown is last, not the zero value; an unset field reads as Etitle.
         /// </summary>
-        Unknown
+        Unknown,
+        ETitle = Etitle,
+        ELink = Elink,
+        /// <summary>
+        /// The details screen's name for a physical title, requested through its copies.
+        /// </summary>
+        RequestCopies = Physical
     }
 }
