@@ -58,7 +58,7 @@ namespace MyLibrary.Activities
         /// </summary>
         private void OnCheckoutSuccess()
         {
-            _availabilityTextView.Text = GetString(Resource.String.available_result_message);
+            _availabilityTextView.Text = GetString(Resource.String.on_loan_message);
             _availabilityTextView.SetTextColor(Helpers.ColorHelper.GetColor(this, Resource.Color.red_color_formly));
             _checkoutButton.Enabled = false;
             _checkoutButton.SetTextColor(Helpers.ColorHelper.GetColor(this, Resource.Color.black_alpha_27));

@@ -78,7 +78,8 @@ namespace MyLibrary.ViewModels
 
         /// <summary>
         /// Places a hold on an e-book with the vendor and reports the outcome to the user; returns
-        /// true only when the service answered without error, and every failure path returns false.
+        /// true only when the service answered without error and the vendor took the hold, and every
+        /// failure path returns false.
         /// </summary>
         private async Task<bool> PlaceHoldElectronicBook(EBibApiModel eBib, string email)
         {
@@ -105,7 +106,7 @@ namespace MyLibrary.ViewModels
                     eBib.HoldAction.Href,
                     email);
 
-                if (response.HasError)
+                if (response.HasError || !response.Data.IsSuccess)
                 {
                     HandleResponseError(response);
                     return false;
@@ -182,7 +183,7 @@ namespace MyLibrary.ViewModels
                     eBib.CheckoutAction?.Href,
                     email);
 
-                if (response.HasError)
+                if (response.HasError || !response.Data.IsSuccess)
                 {
                     HandleResponseError(response);
                     return false;
