@@ -193,8 +193,8 @@ namespace MyLibrary.Activities
                 case "cancel":
                     ft = this.FragmentManager.BeginTransaction();
                     
-                    var alertDialogFragment = new AlertDialogFragment(GetString(Resource.String.my_account_holds_cancel_title),
-                                                                      GetString(Resource.String.my_account_holds_cancel_title_dialog_message),
+                    var alertDialogFragment = new AlertDialogFragment(GetString(Resource.String.my_account_holds_cancel_title_dialog_message),
+                                                                      GetString(Resource.String.my_account_holds_cancel_title),
                                                                       GetString(Resource.String.my_account_cancel_hold_cancel));
                     alertDialogFragment.DialogClosed += AlertDialog_DialogClosed;
 
