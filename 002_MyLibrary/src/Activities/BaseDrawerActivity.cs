@@ -561,7 +561,7 @@ namespace MyLibrary.Activities
 			intent.PutExtra("ShowSkipButton", false);
 			intent.PutExtra("WarningMessage", GetString(Resource.String.MyAccountLoginWarning));
 			intent.PutExtra("ReturnToSomeScreen", true);
-			intent.PutExtra("ReturnToScreen", "Checkouts");
+			intent.PutExtra("ReturnToScreen", "MyAccountCheckoutsActivity");
 			intent.PutExtra("ReturnValue", "NONE");
 			StartActivity(intent);
 		}
@@ -586,7 +586,7 @@ namespace MyLibrary.Activities
 			intent.PutExtra("ShowSkipButton", false);
 			intent.PutExtra("WarningMessage", GetString(Resource.String.MyAccountLoginWarning));
 			intent.PutExtra("ReturnToSomeScreen", true);
-			intent.PutExtra("ReturnToScreen", "Checkouts");
+			intent.PutExtra("ReturnToScreen", "MyAccountHoldsActivity");
 			intent.PutExtra("ReturnValue", "NONE");
 			StartActivity(intent);
 		}

@@ -341,8 +341,9 @@ namespace MyLibrary.Activities
         }
 
         /// <summary>
-        /// Search screens get an Ok result with the authenticated extras. My Account is started
-        /// fresh. The dashboard gets a bare Ok. Unknown names go to the dashboard.
+        /// Search screens get an Ok result with the authenticated extras. My Account, checkouts
+        /// and holds are started fresh. The dashboard gets a bare Ok. Unknown names go to the
+        /// dashboard.
         /// </summary>
         private void ReturnToScreen(string screenName)
         {
@@ -359,6 +360,14 @@ namespace MyLibrary.Activities
                     break;
                 case "MyAccountActivity":
                     StartActivity(typeof(MyAccountActivity));
+                    Finish();
+                    break;
+                case "MyAccountCheckoutsActivity":
+                    StartActivity(typeof(MyAccountCheckoutsActivity));
+                    Finish();
+                    break;
+                case "MyAccountHoldsActivity":
+                    StartActivity(typeof(MyAccountHoldsActivity));
                     Finish();
                     break;
                 case "LibraryDashboardActivity":
