@@ -267,9 +267,9 @@ namespace MyLibrary.Activities
                 var selectionStart = _retypeNewPinEditText.SelectionStart;
                 var selectionEnd = _retypeNewPinEditText.SelectionEnd;
                 _retypeNewPinEditText.TransformationMethod = HideReturnsTransformationMethod.Instance;
-                // The label is set to the show string when the text becomes visible and to the
-                // hide string when it is masked again.
-                _showRetypeNewPinButton.Text = GetString(Resource.String.showButton);
+                // The label offers the opposite: hide while the text is visible, show while it is
+                // masked.
+                _showRetypeNewPinButton.Text = GetString(Resource.String.hideButton);
                 _retypeNewPinEditText.SetSelection(selectionStart, selectionEnd);
             }
             else
@@ -278,7 +278,7 @@ namespace MyLibrary.Activities
                 var selectionStart = _retypeNewPinEditText.SelectionStart;
                 var selectionEnd = _retypeNewPinEditText.SelectionEnd;
                 _retypeNewPinEditText.TransformationMethod = PasswordTransformationMethod.Instance;
-                _showRetypeNewPinButton.Text = GetString(Resource.String.hideButton);
+                _showRetypeNewPinButton.Text = GetString(Resource.String.showButton);
                 _retypeNewPinEditText.SetSelection(selectionStart, selectionEnd);
             }
         }
@@ -291,7 +291,7 @@ namespace MyLibrary.Activities
                 var selectionStart = _newPinEditText.SelectionStart;
                 var selectionEnd = _newPinEditText.SelectionEnd;
                 _newPinEditText.TransformationMethod = HideReturnsTransformationMethod.Instance;
-                _showNewPinButton.Text = GetString(Resource.String.showButton);
+                _showNewPinButton.Text = GetString(Resource.String.hideButton);
                 _newPinEditText.SetSelection(selectionStart, selectionEnd);
             }
             else
@@ -300,7 +300,7 @@ namespace MyLibrary.Activities
                 var selectionStart = _newPinEditText.SelectionStart;
                 var selectionEnd = _newPinEditText.SelectionEnd;
                 _newPinEditText.TransformationMethod = PasswordTransformationMethod.Instance;
-                _showNewPinButton.Text = GetString(Resource.String.hideButton);
+                _showNewPinButton.Text = GetString(Resource.String.showButton);
                 _newPinEditText.SetSelection(selectionStart, selectionEnd);
             }
         }
@@ -313,7 +313,7 @@ namespace MyLibrary.Activities
                 var selectionStart = _currentPinEditText.SelectionStart;
                 var selectionEnd = _currentPinEditText.SelectionEnd;
                 _currentPinEditText.TransformationMethod = HideReturnsTransformationMethod.Instance;
-                _showCurrentPinButton.Text = GetString(Resource.String.showButton);
+                _showCurrentPinButton.Text = GetString(Resource.String.hideButton);
                 _currentPinEditText.SetSelection(selectionStart, selectionEnd);
             }
             else
@@ -322,7 +322,7 @@ namespace MyLibrary.Activities
                 var selectionStart = _currentPinEditText.SelectionStart;
                 var selectionEnd = _currentPinEditText.SelectionEnd;
                 _currentPinEditText.TransformationMethod = PasswordTransformationMethod.Instance;
-                _showCurrentPinButton.Text = GetString(Resource.String.hideButton);
+                _showCurrentPinButton.Text = GetString(Resource.String.showButton);
                 _currentPinEditText.SetSelection(selectionStart, selectionEnd);
             }
         }

@@ -84,7 +84,8 @@ namespace Android.Widget
         internal void PerformEditorAction(ImeAction action) => EditorAction?.Invoke(this, new EditorActionEventArgs(action, null, false));
 
         private bool Masked => TransformationMethod is PasswordTransformationMethod ||
-            (TransformationMethod == null && (InputType & InputTypes.TextVariationPassword) == InputTypes.TextVariationPassword);
+            (TransformationMethod == null && ((InputType & InputTypes.TextVariationPassword) == InputTypes.TextVariationPassword ||
+                InputType == (InputTypes.ClassNumber | InputTypes.NumberVariationPassword)));
 
         internal override string ShownText => Masked ? new string('•', Text.Length) : Text;
 
