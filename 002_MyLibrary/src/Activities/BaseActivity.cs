@@ -12,7 +12,8 @@ namespace MyLibrary.Activities
 {
     /// <summary>
     /// Base of every screen but the splash: sets the layout named by LayoutResource and attaches
-    /// the screen's handlers (OnSubscribe) while it is resumed.
+    /// the screen's handlers (OnSubscribe) while it is started, so that results handed back in
+    /// OnRestart and OnActivityResult reach them.
     /// </summary>
     public abstract class BaseActivity : AppCompatActivity, IAnalyticsScreen, ISendAnalytics
     {
@@ -37,9 +38,9 @@ namespace MyLibrary.Activities
         /// <summary>
         /// A screen that finished in OnCreate has not looked up its views, so it is not subscribed.
         /// </summary>
-        protected override void OnResume()
+        protected override void OnStart()
         {
-            base.OnResume();
+            base.OnStart();
 
             if (!IsFinishing && !_subscribed)
             {
@@ -48,9 +49,9 @@ namespace MyLibrary.Activities
             }
         }
 
-        protected override void OnPause()
+        protected override void OnStop()
         {
-            base.OnPause();
+            base.OnStop();
 
             if (_subscribed)
             {
