@@ -18,7 +18,8 @@ namespace MyLibrary.Activities
     /// <summary>
     /// The library's home screen (the menu's default layout): the patron's checkouts and holds, and
     /// the library's Twitter or Facebook page in a web view whose links open in WebPageActivity.
-    /// It loads the library's details and checks the app version against the service.
+    /// It loads the library's details (keeping its contact details in the settings) and checks the
+    /// app version against the service.
     /// </summary>
     [Activity(Label = "Dashboard", ScreenOrientation = ScreenOrientation.Portrait, ConfigurationChanges = ConfigChanges.Locale)]
     public class LibraryDashboardActivity : BaseDrawerActivity
@@ -50,6 +51,9 @@ namespace MyLibrary.Activities
             await _libraryDetailsViewModel.FetchLibraryCommand(libraryId);
             if (await _libraryContactViewModel.FetchLibraryDetail(libraryId, true))
             {
+                // The contact details the FAQ screen shows.
+                AppSettingsManager.CurrentLibraryContactEmail = _libraryContactViewModel.Library?.LibraryEmail;
+                AppSettingsManager.CurrentLibraryContactPhone = _libraryContactViewModel.Library?.LibraryPhoneNumber;
                 ShowSocialMedia(_libraryContactViewModel.Library);
             }
         }
