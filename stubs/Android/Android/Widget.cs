@@ -216,9 +216,29 @@ namespace Android.Widget
     {
         public DatePicker(Context context) : base(context) { }
 
-        public long MinDate { get; set; }
+        private long minDate;
+        private DateTime dateTime = DateTime.Today;
 
-        public DateTime DateTime { get; internal set; } = DateTime.Today;
+        /// <summary>The first day that can be picked (milliseconds since 1970); an earlier date moves up to it.</summary>
+        public long MinDate
+        {
+            get => minDate;
+            set
+            {
+                minDate = value;
+                DateTime = dateTime;
+            }
+        }
+
+        public DateTime DateTime
+        {
+            get => dateTime;
+            internal set
+            {
+                var first = DateTimeOffset.FromUnixTimeMilliseconds(minDate).LocalDateTime.Date;
+                dateTime = value < first ? first : value;
+            }
+        }
 
         internal override string Describe() => $" {DateTime:yyyy-MM-dd}" + base.Describe();
     }
