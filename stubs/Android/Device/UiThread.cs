@@ -36,6 +36,16 @@ namespace AndroidStandIn
             }
         }
 
+        /// <summary>
+        /// Completes once the work running now has ended (after a second at most, should that work wait for this).
+        /// </summary>
+        internal System.Threading.Tasks.Task Passed()
+        {
+            var passed = new System.Threading.Tasks.TaskCompletionSource(System.Threading.Tasks.TaskCreationOptions.RunContinuationsAsynchronously);
+            Post(() => passed.TrySetResult());
+            return System.Threading.Tasks.Task.WhenAny(passed.Task, System.Threading.Tasks.Task.Delay(1000));
+        }
+
         /// <summary>Runs the work on the UI thread and waits for it (rethrowing what it threw).</summary>
         internal T Send<T>(Func<T> work)
         {

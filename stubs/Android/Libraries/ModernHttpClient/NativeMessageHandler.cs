@@ -1,5 +1,6 @@
 // Stands in for ModernHttpClient's NativeMessageHandler: an HttpClientHandler whose requests the device counts for its idle
-// wait, and whose failures come as the Java network exceptions the app catches (offline: UnknownHostException).
+// wait, whose answers come no sooner than the UI step that sent them has ended, and whose failures come as the Java
+// network exceptions the app catches (offline: UnknownHostException).
 using System;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -16,6 +17,8 @@ namespace ModernHttpClient
         protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
         {
             Device.HttpStarted();
+            var ui = Device.Current?.Ui;
+            var fromUi = ui != null && ui.IsCurrent;
             try
             {
                 if (Device.Current != null && !Device.Current.Connected)
@@ -25,7 +28,12 @@ namespace ModernHttpClient
                     timeout.CancelAfter(limit);
                 try
                 {
-                    return await base.SendAsync(request, timeout.Token).ConfigureAwait(false);
+                    var response = await base.SendAsync(request, timeout.Token).ConfigureAwait(false);
+                    // As on a phone, the answer comes after the UI step that asked for it (which may go on to
+                    // subscribe to it).
+                    if (fromUi)
+                        await ui.Passed().ConfigureAwait(false);
+                    return response;
                 }
                 catch (OperationCanceledException) when (!cancellationToken.IsCancellationRequested)
                 {
