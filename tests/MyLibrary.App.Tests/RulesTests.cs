@@ -67,9 +67,9 @@ namespace MyLibrary.App.Tests
         }
 
         [Theory]
-        [InlineData("50", "This item cannot be renewed because another patron is waiting for it.")]
-        [InlineData("51", "This item cannot be renewed because you have reached your loan limit.")]
-        [InlineData("52", "This item cannot be renewed because your account is blocked. Please contact the library.")]
+        [InlineData("50", "Another patron is waiting for this item. Do you want to renew it anyway?")]
+        [InlineData("51", "You have reached your loan limit. Do you want to renew this item anyway?")]
+        [InlineData("52", "Your account has a block on it, so renewing this item adds a charge to your account. Do you want to renew it?")]
         [InlineData("53", "")]
         public void RenewMessage_FollowsTheOverrideToken(string token, string message)
         {

@@ -76,7 +76,7 @@ namespace MyLibrary.Jobs.Tests
         {
             SignIn(pin: "9999");
             Assert.StartsWith("== LibrarySignInActivity", Screen);
-            Assert.Contains("snackbar \"The card number or PIN is not correct.\"", Screen);
+            Assert.Contains("snackbar \"The card number or PIN is not correct.\"", WaitFor("is not correct."));
             Assert.Equal(0, Sessions());
         }
 
@@ -139,7 +139,7 @@ namespace MyLibrary.Jobs.Tests
             ChooseLibrary();
             Do("tap SkipButton", "offline", "tap LibraryMenuHomeButton", "tap DrawerListItemMyAccount");
             Assert.StartsWith("== LibraryDashboardActivity", Screen);
-            Assert.Contains("snackbar \"There is no internet connection.\"", Screen);
+            Assert.Contains("snackbar \"There is no internet connection.\"", WaitFor("no internet connection"));
             Do("tap LibraryMenuHomeButton", "tap DrawerListItemSwitchLibrary");
             Assert.StartsWith("== LibraryDashboardActivity", Screen);
             Assert.StartsWith("== InfoActivity", Do("tap LibraryMenuHomeButton", "tap DrawerListItemInfo"));

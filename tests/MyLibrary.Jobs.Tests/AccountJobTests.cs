@@ -30,18 +30,6 @@ namespace MyLibrary.Jobs.Tests
                 return read(Store);
         }
 
-        /// <summary>
-        /// The screen once it shows the text, or after 4 s: a snackbar waits for those queued before it, each shown for 3 s.
-        /// </summary>
-        internal static string Showing(Func<string[], string> run, string screen, string text)
-        {
-            for (var i = 0; i < 4 && !screen.Contains(text); i++)
-                screen = run(new[] { "wait 1000" });
-            return screen;
-        }
-
-        private string Showing(string text) => Showing(Do, Screen, text);
-
         private static void AssertShows(string screen, params string[] parts)
         {
             foreach (var part in parts)
@@ -66,7 +54,7 @@ namespace MyLibrary.Jobs.Tests
             var renewed = Read(s => s.Checkouts.Single(c => c.Id == 501));
             Assert.Equal((1, due.AddDays(21)), (renewed.Renewals, renewed.DueDate));
             var message = $"Renewed. The new due date is {renewed.DueDate.ToShortDateString()}.";
-            Assert.Contains(message, Showing(message));
+            Assert.Contains(message, WaitFor(message));
 
             Assert.Contains("title \"Return The Call of the Wild?\"", Do("tap checkoutRenewButton#4"));
             Do("tap \"Return\"");
@@ -83,10 +71,10 @@ namespace MyLibrary.Jobs.Tests
             var fines = Read(s => s.Fines.Count);
 
             Do("tap myAccountCheckoutLayout", "tap checkoutRenewButton#1");
-            Assert.Contains("snackbar \"The checkout could not be renewed.\"", Showing("could not be renewed"));
+            Assert.Contains("snackbar \"The checkout could not be renewed.\"", WaitFor("could not be renewed"));
             Assert.Equal(3, Read(s => s.Checkouts.Single(c => c.Id == 502).Renewals));
 
-            Assert.Contains("[Cancel] [Yes]", Do("tap checkoutRenewButton#2"));
+            Assert.Contains("renewing this item adds a charge to your account. Do you want to renew it?\"\n  [Cancel] [Yes]", Do("tap checkoutRenewButton#2"));
             Assert.Equal(0, Read(s => s.Checkouts.Single(c => c.Id == 503).Renewals));
             Do("tap \"Yes\"");
             Assert.Equal(1, Read(s => s.Checkouts.Single(c => c.Id == 503).Renewals));
@@ -177,7 +165,7 @@ namespace MyLibrary.Jobs.Tests
             Assert.Contains("changePinButton Button [Change PIN] disabled", screen);
 
             Do("type retypeNewPin 5678", "tap changePinButton");
-            Assert.Contains("snackbar \"Your PIN could not be changed", Showing("could not be changed"));
+            Assert.Contains("snackbar \"Your PIN could not be changed", WaitFor("could not be changed"));
             Assert.Equal("1234", Read(s => s.Patrons.Single(p => p.CardNumber == Ada).Pin));
         }
 
@@ -212,7 +200,7 @@ namespace MyLibrary.Jobs.Tests
             Assert.Equal(0, Read(s => s.Checkouts.Single(c => c.Id == 501).Renewals));
 
             Do("back", "tap LibraryMenuHomeButton", "tap DrawerListItemMyAccount");
-            Assert.Contains("snackbar \"There is no internet connection.\"", Showing("no internet connection"));
+            Assert.Contains("snackbar \"There is no internet connection.\"", WaitFor("no internet connection"));
 
             var notices = Do("tap LibraryMenuHomeButton", "tap DrawerListItemNotifications");
             Assert.Contains("recyclerView RecyclerView (2 rows)", notices);

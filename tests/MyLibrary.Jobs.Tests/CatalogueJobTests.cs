@@ -133,7 +133,8 @@ namespace MyLibrary.Jobs.Tests
         {
             SignedIn();
             Search("austen");
-            var screen = Do("offline", "ime keywordSearchEditText");
+            Do("offline", "ime keywordSearchEditText");
+            var screen = WaitFor("Unable to search.");
             Assert.Contains("-- snackbar \"Unable to search. Check your internet connection and try again.\"", screen);
             Assert.Contains("keywordSearchTotalCount TextView \"6 results\"", screen);
             Assert.Contains("== KeywordSearchActivity", Do("item keywordSearchResultsListView 0"));
@@ -151,7 +152,8 @@ namespace MyLibrary.Jobs.Tests
         {
             SignedIn();
             Search("austen");
-            Assert.Contains("-- snackbar \"Some of the information entered is not valid.\"", Do("type keywordSearchEditText", "ime keywordSearchEditText"));
+            Do("type keywordSearchEditText", "ime keywordSearchEditText");
+            Assert.Contains("-- snackbar \"Some of the information entered is not valid.\"", WaitFor("is not valid."));
 
             // Both licences of the e-book go to other readers while its details are open.
             Do(Details("monte"));

@@ -60,7 +60,7 @@ namespace MyLibrary.Jobs.Tests
 
             var social = Do("tap LibraryMenuHomeButton", "tap DrawerListItemSocialMedia");
             Assert.Contains("socialmed_recyclerview RecyclerView (0 rows)", social);
-            Assert.Contains("snackbar \"There is no internet connection.\"", AccountJobTests.Showing(Do, social, "no internet connection"));
+            Assert.Contains("snackbar \"There is no internet connection.\"", WaitFor("no internet connection"));
 
             Assert.Contains("faq_phone_button TextView \"555-0100\"", Do("tap LibraryMenuHomeButton", "tap DrawerListItemInfo", "item info_options_list_view 0"));
         }

@@ -38,12 +38,12 @@ namespace MyLibrary.Jobs.Tests
         }
 
         /// <summary>
-        /// Lets time pass, half a second at a time and up to five seconds, until the screen shows the text: snackbars
+        /// Lets time pass, half a second at a time and up to ten seconds, until the screen shows the text: snackbars
         /// queue behind the one shown.
         /// </summary>
         protected string WaitFor(string text)
         {
-            for (var i = 0; i < 10 && !Screen.Contains(text); i++)
+            for (var i = 0; i < 20 && !Screen.Contains(text); i++)
                 Do("wait 500");
             return Screen;
         }

@@ -39,6 +39,9 @@ namespace AndroidStandIn
             Resources = new Android.Content.Res.Resources(Table);
             PackageName = appAssembly.GetName().Name.ToLowerInvariant();
             Current = this;
+            // The phone's locale.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
+            System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
             Ui = new UiThread(Crash);
         }
 
