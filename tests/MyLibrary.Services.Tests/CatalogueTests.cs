@@ -28,6 +28,14 @@ namespace MyLibrary.Services.Tests
         }
 
         [Fact]
+        public async Task Libraries_ReadAtTheSameTimeAllArrive()
+        {
+            var reads = await Task.WhenAll(Enumerable.Range(0, 200).Select(_ => Task.Run(() => Get<ILibraryService>().GetLibrary(1, false))));
+
+            Assert.All(reads, read => Assert.Equal("Riverside Public Library", read.Data.Name));
+        }
+
+        [Fact]
         public async Task KeywordSearch_PagesByTheListShownAndFiltersByFormat()
         {
             var search = Get<IKeywordSearchService>();

@@ -17,9 +17,9 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Clients
         /// </summary>
         const int Timeout = 80;
 
-        HttpClient _baseHttpClient;
+        HttpMessageHandler _baseHandler;
 
-        private HttpClient _authHttpClient;
+        private HttpMessageHandler _authHandler;
 
         public MyLibraryHttpClient(ISettings settings)
         {
@@ -27,61 +27,61 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Clients
         }
 
         /// <summary>
-        /// Drops both cached clients so the next Get call builds new ones from the current base
-        /// URIs in settings.
+        /// Drops both cached handlers so the next Get call builds new ones; every client takes the
+        /// current base URIs in settings.
         /// </summary>
         public void ResetBaseAdress()
         {
-            _baseHttpClient = null;
-            _authHttpClient = null;
+            _baseHandler = null;
+            _authHandler = null;
         }
 
         public HttpClient GetHttpClient()
         {
-            if (_baseHttpClient == null)
+            if (_baseHandler == null)
             {
                 var nativeHandler = new NativeMessageHandler();
                 nativeHandler.Timeout = TimeSpan.FromSeconds(Timeout);
-                _baseHttpClient = new HttpClient(nativeHandler)
-                {
-                    BaseAddress = new Uri(_settings.Platform.ApiBaseUri),
-                    Timeout = TimeSpan.FromSeconds(Timeout)
-                };
+                _baseHandler = nativeHandler;
             }
 
-            // Headers are rebuilt on every call, so a token or library change in settings reaches
-            // the cached client without recreating it.
-            _baseHttpClient.DefaultRequestHeaders.Clear();
-            _baseHttpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {_settings.AccessToken}");
-            _baseHttpClient.DefaultRequestHeaders.Add("Site-ID", $"{_settings.CurrentLibraryId}");
+            // Each call gets its own client over the cached handler, with headers from the current
+            // settings, so requests running at the same time don't share one header collection.
+            var httpClient = new HttpClient(_baseHandler, false)
+            {
+                BaseAddress = new Uri(_settings.Platform.ApiBaseUri),
+                Timeout = TimeSpan.FromSeconds(Timeout)
+            };
+            httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {_settings.AccessToken}");
+            httpClient.DefaultRequestHeaders.Add("Site-ID", $"{_settings.CurrentLibraryId}");
 
-            _baseHttpClient.DefaultRequestHeaders.Accept.Clear();
-            _baseHttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            httpClient.DefaultRequestHeaders.Accept.Clear();
+            httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-            return _baseHttpClient;
+            return httpClient;
         }
 
         public HttpClient GetAuthHttpClient()
         {
-            if (_authHttpClient == null)
+            if (_authHandler == null)
             {
                 var nativeHandler = new NativeMessageHandler();
                 nativeHandler.Timeout = TimeSpan.FromSeconds(Timeout);
-                _authHttpClient = new HttpClient(nativeHandler)
-                {
-                    BaseAddress = new Uri(_settings.Platform.AuthBaseUri),
-                    Timeout = TimeSpan.FromSeconds(Timeout)
-                };
+                _authHandler = nativeHandler;
             }
 
-            _authHttpClient.DefaultRequestHeaders.Clear();
+            var authHttpClient = new HttpClient(_authHandler, false)
+            {
+                BaseAddress = new Uri(_settings.Platform.AuthBaseUri),
+                Timeout = TimeSpan.FromSeconds(Timeout)
+            };
             // The auth API takes the JWT under its own scheme name rather than Bearer.
-            _authHttpClient.DefaultRequestHeaders.Add("Authorization", $"IIIJWT {_settings.JwtToken}");
+            authHttpClient.DefaultRequestHeaders.Add("Authorization", $"IIIJWT {_settings.JwtToken}");
 
-            _authHttpClient.DefaultRequestHeaders.Accept.Clear();
-            _authHttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+            authHttpClient.DefaultRequestHeaders.Accept.Clear();
+            authHttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
-            return _authHttpClient;
+            return authHttpClient;
         }
     }
 }
