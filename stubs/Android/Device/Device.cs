@@ -118,8 +118,9 @@ namespace AndroidStandIn
             {
                 Thread.Sleep(10);
                 process.Refresh();
-                var working = process.TotalProcessorTime - used > TimeSpan.FromMilliseconds(2);
-                used = process.TotalProcessorTime;
+                var now = process.TotalProcessorTime;
+                var working = now - used > TimeSpan.FromMilliseconds(2);
+                used = now;
                 quiet = Ui.IsIdle && Volatile.Read(ref httpInFlight) == 0 && !working ? quiet + 1 : 0;
             }
         }
