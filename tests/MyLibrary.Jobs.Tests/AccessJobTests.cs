@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.Json.Nodes;
 using Android.Content;
 using MyLibrary.Activities;
@@ -52,16 +50,9 @@ namespace MyLibrary.Jobs.Tests
         [Fact]
         public void TheScannedCardSignsIn()
         {
-            var image = CardImage(Card);
-            try
-            {
-                ChooseLibrary();
-                Do("tap BarcodeScannerButton", "wait 700", "tap \"Allow\"", "scan " + image);
-            }
-            finally
-            {
-                File.Delete(image);
-            }
+            ChooseLibrary();
+            Do("tap BarcodeScannerButton", "wait 700", "tap \"Allow\"");
+            Scan(ZXing.BarcodeFormat.CODE_128, Card);
             Assert.Contains($"BarcodeEditText EditText \"{Card}\"", Screen);
 
             Do("type PinEditText 1234", "tap SignInButton");
@@ -172,23 +163,6 @@ namespace MyLibrary.Jobs.Tests
                     ["IsMethodAvailable"] = true
                 }).ToArray());
             }
-        }
-
-        /// <summary>The card number as the app's card shows it (Code 128), in a grey image file.</summary>
-        private static string CardImage(string number)
-        {
-            var matrix = new ZXing.BarcodeWriterGeneric
-            {
-                Format = ZXing.BarcodeFormat.CODE_128,
-                Options = new ZXing.Common.EncodingOptions { Width = number.Length * 25 + 100, Height = 150 }
-            }.Encode(number);
-            var file = Path.Combine(Path.GetTempPath(), $"card-{Guid.NewGuid():N}.pgm");
-            using var stream = File.Create(file);
-            stream.Write(Encoding.ASCII.GetBytes($"P5\n{matrix.Width} {matrix.Height}\n255\n"));
-            for (var y = 0; y < matrix.Height; y++)
-                for (var x = 0; x < matrix.Width; x++)
-                    stream.WriteByte(matrix[x, y] ? (byte)0 : (byte)255);
-            return file;
         }
     }
 }

@@ -12,17 +12,12 @@ namespace MyLibrary.Jobs.Tests
     {
         private const string Ada = "21234000000001";
 
-        /// <summary>Signs in, closes the notice that the account has a PIN, and opens My account from the menu.</summary>
+        /// <summary>Signs in (answering the question a secured account is asked) and opens My account from the menu.</summary>
         private string MyAccount(string card = Ada, string pin = "1234", string library = "Riverside")
         {
             SignIn(card, pin, library);
-            AnswerTheSecuredAccountQuestion();
             return Do("tap LibraryMenuHomeButton", "tap DrawerListItemMyAccount");
         }
-
-        /// <summary>Answers the question a secured account is asked after signing in, if it is still open.</summary>
-        private string AnswerTheSecuredAccountQuestion() =>
-            Screen.Contains("-- dialog") ? Do(Screen.Contains("[Yes]") ? "tap \"Yes\"" : "tap \"OK\"") : Screen;
 
         private T Read<T>(Func<LibraryServer.Store, T> read)
         {

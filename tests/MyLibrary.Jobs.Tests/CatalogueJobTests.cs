@@ -1,10 +1,7 @@
-using System.IO;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 using ZXing;
-using ZXing.Common;
 
 namespace MyLibrary.Jobs.Tests
 {
@@ -169,11 +166,7 @@ namespace MyLibrary.Jobs.Tests
         /// <summary>Signs in at Riverside, answering the question the secured account asks.</summary>
         private void SignedIn()
         {
-            SignIn();
-            foreach (var answer in new[] { "Yes", "OK" })
-                if (Screen.Contains($"[{answer}]"))
-                    Do($"tap \"{answer}\"");
-            Assert.Contains("== LibraryDashboardActivity", Screen);
+            Assert.Contains("== LibraryDashboardActivity", SignIn());
         }
 
         private string Menu(string item) => Do("tap LibraryMenuHomeButton", "tap " + item);
@@ -206,23 +199,6 @@ namespace MyLibrary.Jobs.Tests
             SignedIn();
             Menu("DrawerListItemScanABook");
             Do("wait 700", "tap \"Allow\"");
-        }
-
-        /// <summary>Shows the camera a PGM image of the barcode, made with ZXing.Net's writer.</summary>
-        private string Scan(BarcodeFormat format, string code)
-        {
-            var pixels = new BarcodeWriterPixelData { Format = format, Options = new EncodingOptions { Width = 400, Height = 120, Margin = 20 } }.Write(code);
-            var file = Path.GetTempFileName();
-            try
-            {
-                File.WriteAllBytes(file, Encoding.ASCII.GetBytes($"P5\n{pixels.Width} {pixels.Height}\n255\n")
-                    .Concat(pixels.Pixels.Where((_, i) => i % 4 == 0)).ToArray());
-                return Do("scan " + file);
-            }
-            finally
-            {
-                File.Delete(file);
-            }
         }
     }
 }

@@ -1,7 +1,11 @@
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading.Tasks;
 using PhoneApp;
 using Xunit;
+using ZXing;
+using ZXing.Common;
 
 // One device runs at a time in a process, so the jobs run one after another.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -60,8 +64,11 @@ namespace MyLibrary.Jobs.Tests
         {
             ChooseLibrary(library);
             Do("type BarcodeEditText " + card, "type PinEditText " + pin, "tap SignInButton");
-            return Screen.Contains("[Yes]") ? Do("tap \"Yes\"") : Screen;
+            return AnswerTheSecuredAccountQuestion();
         }
+
+        /// <summary>Answers the question a secured account is asked after signing in, if it is open.</summary>
+        protected string AnswerTheSecuredAccountQuestion() => Screen.Contains("[Yes]") ? Do("tap \"Yes\"") : Screen;
 
         /// <summary>Closes the app and starts it again on the same device and server; returns the first screen.</summary>
         protected string Restart() => Screen = Host.Restart();
@@ -71,6 +78,23 @@ namespace MyLibrary.Jobs.Tests
         {
             lock (Store)
                 return Store.AccessTokens.Values.Count(s => s.Card == card);
+        }
+
+        /// <summary>Shows the camera a PGM image of the barcode, made with ZXing.Net's writer.</summary>
+        protected string Scan(BarcodeFormat format, string code)
+        {
+            var pixels = new BarcodeWriterPixelData { Format = format, Options = new EncodingOptions { Width = 400, Height = 120, Margin = 20 } }.Write(code);
+            var file = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(file, Encoding.ASCII.GetBytes($"P5\n{pixels.Width} {pixels.Height}\n255\n")
+                    .Concat(pixels.Pixels.Where((_, i) => i % 4 == 0)).ToArray());
+                return Do("scan " + file);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

@@ -10,10 +10,6 @@ namespace MyLibrary.Services.Tests
     /// <summary>The signed-in patron's account: renewals, hold changes, fines, profile changes, and the notices.</summary>
     public class AccountTests : ServiceTest
     {
-        public AccountTests(Host host) : base(host)
-        {
-        }
-
         LibraryServer.Loan ServerLoan(int id) => Held(s => s.Checkouts.Single(l => l.Id == id));
 
         LibraryServer.Hold ServerHold(int id) => Held(s => s.Holds.SingleOrDefault(h => h.Id == id));

@@ -11,10 +11,6 @@ namespace MyLibrary.Services.Tests
     {
         const string AllIsbns = "9781900100";
 
-        public CatalogueTests(Host host) : base(host)
-        {
-        }
-
         [Fact]
         public async Task Libraries_AreListedAndOneIsReadWithItsLinksAndFormats()
         {

@@ -10,10 +10,6 @@ namespace MyLibrary.Services.Tests
     /// <summary>Guest and patron sign-in, a wrong PIN and the refresh of an expired token.</summary>
     public class SignInTests : ServiceTest
     {
-        public SignInTests(Host host) : base(host)
-        {
-        }
-
         [Fact]
         public async Task Guest_GetsATokenWithoutRefreshThatPatronCallsRefuse()
         {
