@@ -60,7 +60,7 @@ namespace MyLibrary.Jobs.Tests
         public void DetailsListAPrintedTitlesCopiesAndAnEbooksLinks()
         {
             SignedIn();
-            var screen = Do(FindIsbn("9781900100014").Append("item bookResultsListView 0").ToArray());
+            var screen = FindIsbn("9781900100014", "item bookResultsListView 0");
             Assert.Contains("bibHoldsTextView TextView \"0 holds on 3 copies\"", screen);
             Assert.Contains("Status TextView \"Checked out, Due ", screen);
             Assert.Contains("Location TextView \"Riverside East Branch\"", screen);
@@ -77,7 +77,7 @@ namespace MyLibrary.Jobs.Tests
         public void AHoldIsPlacedAtTheChosenPickupAfterItsFeeIsConfirmed()
         {
             SignedIn();
-            Do(FindIsbn("9781900100182").Append("item bookResultsListView 0").ToArray());
+            FindIsbn("9781900100182", "item bookResultsListView 0");
             Assert.Contains("You have no default pickup location.", Do("tap placeHoldButton"));
             Assert.Contains("lvLocations ListView (3 rows)", Do("tap \"Choose a location\""));
             var screen = Do("item lvLocations 1");
@@ -95,7 +95,7 @@ namespace MyLibrary.Jobs.Tests
             }
 
             // With the chosen branch now the default, the next hold only asks to confirm it.
-            screen = Do(FindIsbn("9781900100021").Append("item bookResultsListView 0").Append("tap placeHoldButton").ToArray());
+            screen = FindIsbn("9781900100021", "item bookResultsListView 0", "tap placeHoldButton");
             Assert.Contains("message \"Pickup location: Riverside East Branch\"", screen);
             Do("tap \"OK\"");
             lock (Store)
@@ -189,9 +189,16 @@ namespace MyLibrary.Jobs.Tests
             Assert.Contains($"findResultStatusMsg TextView \"{status}\"", Do("back"));
         }
 
-        /// <summary>The commands that type the ISBN on the manual entry screen and search it.</summary>
-        private static string[] FindIsbn(string isbn) =>
-            new[] { "tap LibraryMenuHomeButton", "tap DrawerListItemScanABook", "tap barcodeEntryButton", "type IsbnEditText " + isbn, "tap SearchButton" };
+        /// <summary>
+        /// Opens the camera from the menu, answers the permission question it asks half a second later (the first time),
+        /// types the ISBN on the manual entry screen and searches it; then runs the given commands.
+        /// </summary>
+        private string FindIsbn(string isbn, params string[] then)
+        {
+            if (Menu("DrawerListItemScanABook").Contains("[Allow]") || Do("wait 700").Contains("[Allow]"))
+                Do("tap \"Allow\"");
+            return Do(new[] { "tap barcodeEntryButton", "type IsbnEditText " + isbn, "tap SearchButton" }.Concat(then).ToArray());
+        }
 
         /// <summary>Signs in and opens the camera from the menu, allowing it.</summary>
         private void OpenCamera()
