@@ -189,14 +189,10 @@ namespace MyLibrary.Jobs.Tests
             Assert.Contains($"findResultStatusMsg TextView \"{status}\"", Do("back"));
         }
 
-        /// <summary>
-        /// Opens the camera from the menu, answers the permission question it asks half a second later (the first time),
-        /// types the ISBN on the manual entry screen and searches it; then runs the given commands.
-        /// </summary>
+        /// <summary>Types the ISBN on the camera's manual entry screen and searches it; then runs the given commands.</summary>
         private string FindIsbn(string isbn, params string[] then)
         {
-            if (Menu("DrawerListItemScanABook").Contains("[Allow]") || Do("wait 700").Contains("[Allow]"))
-                Do("tap \"Allow\"");
+            ScanABook();
             return Do(new[] { "tap barcodeEntryButton", "type IsbnEditText " + isbn, "tap SearchButton" }.Concat(then).ToArray());
         }
 
@@ -204,8 +200,17 @@ namespace MyLibrary.Jobs.Tests
         private void OpenCamera()
         {
             SignedIn();
-            Menu("DrawerListItemScanABook");
-            Do("wait 700", "tap \"Allow\"");
+            ScanABook();
+        }
+
+        /// <summary>
+        /// Opens the camera from the menu and allows it when it asks, which it does half a second after it opens, the first
+        /// time.
+        /// </summary>
+        private void ScanABook()
+        {
+            if (Menu("DrawerListItemScanABook").Contains("[Allow]") || Do("wait 700").Contains("[Allow]"))
+                Do("tap \"Allow\"");
         }
     }
 }
