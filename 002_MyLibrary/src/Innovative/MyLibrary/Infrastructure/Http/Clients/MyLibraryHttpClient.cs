@@ -55,7 +55,6 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Clients
             httpClient.DefaultRequestHeaders.Add("Authorization", $"Bearer {_settings.AccessToken}");
             httpClient.DefaultRequestHeaders.Add("Site-ID", $"{_settings.CurrentLibraryId}");
 
-            httpClient.DefaultRequestHeaders.Accept.Clear();
             httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             return httpClient;
@@ -78,7 +77,6 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Clients
             // The auth API takes the JWT under its own scheme name rather than Bearer.
             authHttpClient.DefaultRequestHeaders.Add("Authorization", $"IIIJWT {_settings.JwtToken}");
 
-            authHttpClient.DefaultRequestHeaders.Accept.Clear();
             authHttpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
 
             return authHttpClient;
