@@ -17,8 +17,9 @@ namespace MyLibrary
             // FindControl searches only the current naming container, so the recursion below
             // covers nested containers.
             tControl = pParent.FindControl(pID);
-            // CheckBoxList and RadioButtonList answer FindControl with themselves, whatever the id.
-            if (tControl == pParent)
+            // CheckBoxList and RadioButtonList (and their item control) answer FindControl with the
+            // list, whatever the id: a found control counts only when it has the id asked for.
+            if (tControl != null && tControl.ID != pID)
             {
                 tControl = null;
             }

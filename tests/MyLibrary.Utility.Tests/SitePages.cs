@@ -98,6 +98,13 @@ namespace MyLibrary.Utility.Tests
                     break;
 
                 case "missing":
+                    // A CheckBoxList and its item control answer FindControl with the list, whatever the id; a naming
+                    // container follows it.
+                    LoanControl container = new LoanControl();
+                    container.Controls.Add(new TextBox { ID = "txtInner" });
+                    pPage.Form.Controls.AddAt(0, container);
+                    pPage.Form.Controls.AddAt(0, new CheckBoxList { ID = "cblX" });
+                    output["inner"] = pPage.FindControlEx("txtInner").ID;
                     BindDataExt.BindListControlData(pPage, "rblRenew", EnumExt.ListControlDataType.YesNo);
                     BindDataExt.BindListControl(pPage, "ddlBranch", shelves, true);
                     BindDataExt.BindListControl(pPage, "lstTags", shelves.Clone(), true);

@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
 using System.Linq;
+using Microsoft.SqlServer.Management.Smo;
 using MyLibrary;
 using Xunit;
 
@@ -80,6 +81,13 @@ namespace MyLibrary.Utility.Tests
             Assert.Equal("Due DATETIME NOT NULL", DataBaseExt.GetCreateTableFieldSql(typeof(DateTime), "Due"));
             Assert.Equal("Returned DATETIME NULL", DataBaseExt.GetCreateTableFieldSql(typeof(DateTime?), "Returned"));
             Assert.Equal("Fine NVARCHAR(1000) NULL", DataBaseExt.GetCreateTableFieldSql(typeof(decimal), "Fine"));
+        }
+
+        [Fact]
+        public void SqlServer2008AndItsR2GetTheirOwnSmoVersions()
+        {
+            Assert.Equal(SqlServerVersion.Version100, MyLibrary.Plugin.SmoExt.GetSqlServerVersion(new Version("10.0.1600")));
+            Assert.Equal(SqlServerVersion.Version105, MyLibrary.Plugin.SmoExt.GetSqlServerVersion(new Version("10.50.1600")));
         }
 
         [Fact]

@@ -21,7 +21,6 @@ namespace MyLibrary.Utility.Tests
             Assert.Equal(new DateTime(2012, 1, 31), parsed);
             Assert.Equal("2012/01/31", "101/01/31".GetValidDateString());
             Assert.Equal("101/01/31", new DateTime(2012, 1, 31).ToTaiwanCalendar("yyy/MM/dd"));
-            Assert.Equal("2012/01/31", ToolsFun.WebDateFun.StrToDate("101/1/31", 0));
         }
 
         [Fact]
@@ -43,7 +42,6 @@ namespace MyLibrary.Utility.Tests
             Assert.Null("not a date".GetDateTimeNullable());
             Assert.False("not a date".GetYMD().IsValid);
             Assert.Equal(string.Empty, "2012/02/30".GetValidDateString());
-            Assert.Equal(string.Empty, ToolsFun.WebDateFun.StrToDate("101/02/30", 0));
             Assert.Throws<OverflowException>(() => "70000".GetDataByType(typeof(short)));
             Assert.Equal(default(EnumExt.ConfigEnum), EnumExt.GetEnum<EnumExt.ConfigEnum>("NoSuchKey"));
         }

@@ -133,6 +133,7 @@ namespace MyLibrary.Utility.Tests
         public void UnknownIdsEmptyTablesAndMissingSettingsChangeNothing()
         {
             JObject missing = Get("missing").Output;
+            Assert.Equal("txtInner", (string)missing["inner"]);
             Assert.Equal("{\"0\":\"否\",\"1\":\"是\"}", Json(missing["renew"]));
             Assert.Equal("{\"\":\"請選擇...\"}", Json(missing["tags"]));
             Assert.Equal("", (string)missing["author"]);

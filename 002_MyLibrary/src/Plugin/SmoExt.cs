@@ -120,7 +120,7 @@ namespace MyLibrary.Plugin
             {
                 tSqlServerVersion = SqlServerVersion.Version100;
             }
-            else if (pVersion.Major == 10 && pVersion.Minor == 5)
+            else if (pVersion.Major == 10 && pVersion.Minor == 50)
             {
                 tSqlServerVersion = SqlServerVersion.Version105;
             }
