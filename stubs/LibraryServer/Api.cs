@@ -161,7 +161,16 @@ namespace LibraryServer
 
             // ---- libraries, versions, sign-in methods, notifications (guest tokens welcome) ----
 
-            api.MapGet("versions", () => Results.Json(new { Errors = new object[0], UpdateRequired = false }));
+            // An app older than the data's minimum app version (or one that sends none) must be updated: 426.
+            api.MapGet("versions", (HttpContext c) =>
+            {
+                lock (Data())
+                {
+                    return Version.TryParse(c.Request.Headers["X-iii-clientversion"], out var sent) && sent >= Data().MinimumAppVersion
+                        ? Results.Json(new { Errors = new object[0], UpdateRequired = false })
+                        : Server.Errors(426, "update_required", "This version of the app is no longer supported.");
+                }
+            });
 
             api.MapGet("libraries", () =>
             {
@@ -332,7 +341,7 @@ namespace LibraryServer
                     var p = Caller(c, Data());
                     return Results.Json(new
                     {
-                        p.Id, PatronId = p.CardNumber, p.Name, p.Email, Secured = "true", p.ExpirationDate, p.BlockInfo
+                        p.Id, PatronId = p.CardNumber, p.Name, p.Email, Secured = p.Secured ? "true" : "false", p.ExpirationDate, p.BlockInfo
                     });
                 }
             });

@@ -91,6 +91,8 @@ namespace LibraryServer
         public string Email { get; set; }
         public string ExpirationDate { get; set; }
         public string BlockInfo { get; set; }
+        /// <summary>A secured account is asked the PIN/password question after signing in.</summary>
+        public bool Secured { get; set; }
     }
 
     /// <summary>A loan, physical (Checkouts) or e-title (ETitleCheckouts).</summary>
@@ -151,6 +153,8 @@ namespace LibraryServer
     public class Store
     {
         public int TokenLifetimeSeconds { get; set; } = 300;
+        /// <summary>The oldest app version the server serves; an older one is told to update.</summary>
+        public Version MinimumAppVersion { get; set; }
         public List<Site> Libraries { get; set; }
         public List<Bib> Titles { get; set; }
         public List<Patron> Patrons { get; set; }
@@ -170,20 +174,12 @@ namespace LibraryServer
 
         private int _lastId;
 
-        /// <summary>Reads the seed (the shipped one when dataFile is null) and fills in the relative dates.</summary>
-        public static Store Load(string dataFile, string baseUrl)
+        /// <summary>Reads the shipped seed and fills in the relative dates.</summary>
+        public static Store Load(string baseUrl)
         {
-            string json;
-            if (dataFile != null)
-            {
-                json = File.ReadAllText(dataFile);
-            }
-            else
-            {
-                using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("LibraryServer.seed.json");
-                using var reader = new StreamReader(stream);
-                json = reader.ReadToEnd();
-            }
+            using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream("LibraryServer.seed.json");
+            using var reader = new StreamReader(stream);
+            var json = reader.ReadToEnd();
 
             var store = JsonSerializer.Deserialize<Store>(json.Replace("{server}", baseUrl));
             var today = DateTime.Today;

@@ -13,6 +13,15 @@ namespace MyLibrary.Jobs.Tests
         }
 
         [Fact]
+        public void TheDashboardAsksForAnUpdateWhenTheServerNoLongerServesThisVersion()
+        {
+            lock (Store)
+                Store.MinimumAppVersion = new System.Version(99, 0);
+            ChooseLibrary();
+            Assert.Contains("message \"A new version of the app is available. Please update it.\"", Do("tap SkipButton"));
+        }
+
+        [Fact]
         public void ASecondStartGoesStraightToTheDashboardAndRefreshesTheExpiredToken()
         {
             lock (Store)
