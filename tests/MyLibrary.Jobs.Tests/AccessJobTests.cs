@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Text.Json.Nodes;
-using Android.Content;
-using MyLibrary.Activities;
 using Xunit;
 
 namespace MyLibrary.Jobs.Tests
@@ -137,12 +135,20 @@ namespace MyLibrary.Jobs.Tests
         }
 
         [Fact]
+        public void AnAccountThatIsNotSecuredSignsInWithoutThePinQuestion()
+        {
+            ChooseLibrary();
+            Do("type BarcodeEditText 21234000000002", "type PinEditText 5678", "tap SignInButton");
+            Assert.StartsWith("== LibraryDashboardActivity", Screen);
+            Assert.DoesNotContain("protected by a PIN", Screen);
+        }
+
+        [Fact]
         public void DeveloperOptionsSwitchThePlatformAndStartOver()
         {
             SignIn();
-            // The menu never shows the row; the screen is opened by its intent, as a developer's tools would.
-            Android.App.Application.Context.StartActivity(new Intent(Android.App.Application.Context, typeof(DeveloperOptionsActivity)).AddFlags(ActivityFlags.NewTask));
-            Do("screen");
+            // The menu never shows the row; a developer starts the screen through the activity manager.
+            Do("start DeveloperOptionsActivity");
             Assert.Contains("platform_nameTextView TextView \"This machine\"", Screen);
 
             Do("tap platform_settings", "tap \"This machine\"", "tap \"OK\"");

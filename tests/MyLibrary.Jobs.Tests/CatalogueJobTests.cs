@@ -35,7 +35,7 @@ namespace MyLibrary.Jobs.Tests
         {
             OpenCamera();
             var screen = Scan(BarcodeFormat.EAN_13, "9781900100182");
-            Assert.Contains("== BibResultsActivity", screen);
+            Assert.Contains("== BibResultsActivity \"MyLibrary\"", screen);
             Assert.Contains("bibNameTextView TextView \"Middlemarch\"", screen);
             Assert.Contains("textView_bib_title TextView \"Middlemarch\"", screen);
 

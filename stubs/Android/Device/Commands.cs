@@ -1,5 +1,5 @@
-// Part of the device stand-in: the console's commands (tap, type, ime, item, back, up, scan, offline/online, screen, wait,
-// quit), carried out on the UI thread as a person's touches would be.
+// Part of the device stand-in: the console's commands (tap, type, ime, item, back, up, scan, offline/online, start, screen,
+// wait, quit), carried out on the UI thread as a person's touches would be.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -44,6 +44,9 @@ namespace AndroidStandIn
                     Ui.Send(() => { SetConnected(verb == "online"); return 0; });
                     refusal = null;
                     break;
+                case "start":
+                    refusal = Ui.Send(() => StartByName(rest));
+                    break;
                 case "tap":
                 case "type":
                 case "ime":
@@ -53,9 +56,20 @@ namespace AndroidStandIn
                     refusal = Ui.Send(() => Touch(verb, rest));
                     break;
                 default:
-                    return $"unknown command '{verb}' (tap, type, ime, item, back, up, scan, offline, online, screen, wait, quit)";
+                    return $"unknown command '{verb}' (tap, type, ime, item, back, up, scan, offline, online, start, screen, wait, quit)";
             }
             return refusal ?? Settle();
+        }
+
+        /// <summary>Starts an activity of the app by its class name (full or short) in a new task, as the activity manager does.</summary>
+        private string StartByName(string name)
+        {
+            var type = Application.GetType().Assembly.GetTypes()
+                .FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract && (t.FullName == name || t.Name == name));
+            if (type == null)
+                return $"no activity '{name}' in the app";
+            Launch(null, new Android.Content.Intent(Application, type).AddFlags(Android.Content.ActivityFlags.NewTask), -1);
+            return null;
         }
 
         /// <summary>A touch on the screen; returns why it could not be done, or null.</summary>

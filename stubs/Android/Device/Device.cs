@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -38,6 +39,8 @@ namespace AndroidStandIn
             Table = new ResourceTable(appAssembly, resourcesFolder ?? Path.Combine(AppContext.BaseDirectory, "Resources"));
             Resources = new Android.Content.Res.Resources(Table);
             PackageName = appAssembly.GetName().Name.ToLowerInvariant();
+            var manifest = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+            ApplicationLabel = (string)manifest.Root.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android"));
             Current = this;
             // The phone's locale.
             System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("en-US");
@@ -59,6 +62,8 @@ namespace AndroidStandIn
         internal ResourceTable Table { get; }
         internal Android.Content.Res.Resources Resources { get; }
         internal string PackageName { get; }
+        /// <summary>The application's label in its manifest (AndroidManifest.xml beside the program).</summary>
+        internal string ApplicationLabel { get; }
         internal readonly List<Dialog> Dialogs = new List<Dialog>();
         internal readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new();
         internal readonly Dictionary<string, Permission> Permissions = new Dictionary<string, Permission>();
@@ -160,7 +165,8 @@ namespace AndroidStandIn
             Console.Error.WriteLine("app exception: " + e);
         }
 
-        internal string LabelOf(Type type) => type.GetCustomAttribute<ActivityAttribute>()?.Label ?? type.Name;
+        /// <summary>An activity's label, or the application's when it has none of its own.</summary>
+        internal string LabelOf(Type type) => type.GetCustomAttribute<ActivityAttribute>()?.Label ?? ApplicationLabel;
 
         private sealed class Entry
         {
