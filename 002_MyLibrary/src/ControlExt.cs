@@ -19,7 +19,7 @@ namespace MyLibrary
             tControl = pParent.FindControl(pID);
             // CheckBoxList and RadioButtonList (and their item control) answer FindControl with the
             // list, whatever the id: a found control counts only when it has the id asked for.
-            if (tControl != null && tControl.ID != pID)
+            if (tControl != null && !string.Equals(tControl.ID, pID, StringComparison.OrdinalIgnoreCase))
             {
                 tControl = null;
             }
