@@ -127,6 +127,7 @@ namespace MyLibrary.Activities
 		/// <returns>TRUE if library changed, FALSE otherwise.</returns>
 		public async Task<bool> CheckLibraryChanged()
 		{
+			if (_libraryNameTextView == null) return false;
 			return !string.Equals(_libraryNameTextView.Text, AppSettingsManager.CurrentLibraryName.ToUpper());
 		}
 
@@ -370,9 +371,9 @@ namespace MyLibrary.Activities
 					await _myAccountViewModel.FetchAccountProfile(true);
 				}
 
-				// The profile can still be null if the fetch failed, so this dereference requires
-				// a loaded profile.
-				ShowCard(_myAccountViewModel.Profile.PatronId);
+				// The profile can still be null if the fetch failed. ShowCard then receives null
+				// and shows nothing.
+				ShowCard(_myAccountViewModel.Profile?.PatronId);
 			}
 			else
 			{
@@ -515,7 +516,7 @@ namespace MyLibrary.Activities
 			else if (requestCode == 7)
 			{
 				// Result -1 is Ok, meaning the sign-in started for the card succeeded.
-				if ((int)resultCode == -1) ShowCard(_myAccountViewModel.Profile.PatronId);
+				if ((int)resultCode == -1) ShowCard(_myAccountViewModel.Profile?.PatronId);
 			}
 
 		}
