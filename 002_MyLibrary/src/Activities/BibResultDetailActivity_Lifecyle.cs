@@ -105,10 +105,11 @@ namespace MyLibrary.Activities
             _availabilityTextView.Visibility = ViewStates.Gone;
 
             MsgHelper.ShowLoading();
-            // On failure the method returns with the loading indicator still shown and the UI not
+            // On failure the method hides the loading indicator and returns with the UI not
             // populated.
             if (!await _viewModel.GetRecordCommand(_viewModel.SelectedBib.RecordNumber))
             {
+                MsgHelper.HideLoading();
                 return;
             }
 
