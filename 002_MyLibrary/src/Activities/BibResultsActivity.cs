@@ -364,7 +364,7 @@ namespace MyLibrary.Activities
             var fromScreen = data?.GetStringExtra("FromScreen") ?? string.Empty;
 
 
-            if (resultCode == Result.Ok)
+            if (resultCode == Result.Ok && data != null)
             {
                 var isAuthenticated = data.GetBooleanExtra("Authenticated", false);
                 var selectedBibRecord = data?.GetStringExtra("ReturnValue");
