@@ -287,9 +287,9 @@ namespace MyLibrary.Activities
 
                     if (isSucess)
                     {
-                        // This refresh passes the default useCache of true, unlike the refresh
-                        // after freeze and cancel.
-                        await Task.Run(async () => { await FetchHolds(); });
+                        // This refresh passes useCache as false, like the refresh after freeze
+                        // and cancel.
+                        await Task.Run(async () => { await FetchHolds(false); });
                     }
 
                     await Task.Run(() => { MsgHelper.HideLoading(); });
