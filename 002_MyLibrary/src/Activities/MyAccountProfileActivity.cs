@@ -48,18 +48,11 @@ namespace MyLibrary.Activities
             return "My Profile";
         }
 
-        protected override void OnCreate(Bundle savedInstanceState)
+        protected override async void OnCreate(Bundle savedInstanceState)
         {
             Title = GetString(Resource.String.side_menu_my_account);
 
             base.OnCreate(savedInstanceState);
-
-
-            // This blocks the UI thread until the profile is fetched, so every view below can be
-            // filled in one pass. The Task.Run keeps the await continuation off the blocked UI
-            // context.
-            Task.Run(async () => await FetchProfile()).Wait();
-            _profile = _viewModel.Profile;
 
            
 
@@ -72,6 +65,11 @@ namespace MyLibrary.Activities
             _showCardButton = FindViewById<Button>(Resource.Id.btnShowCard);
 
             _cardNumberLayout = FindViewById<LinearLayout>(Resource.Id.llCardNumber);
+
+            // The profile is fetched without blocking the UI thread; the views below are filled in
+            // once it arrives. A failed fetch leaves the profile null.
+            await FetchProfile();
+            _profile = _viewModel.Profile;
 
             _nameTextView.Text = _profile?.Name;
             // A default DateTime (year 1) formats with "/0001" in slash-style cultures and is
@@ -134,9 +132,9 @@ namespace MyLibrary.Activities
                           string.Format("[{0}].[{1}].[{2}]", GetAnalyticsScreenName(), "button", ShowCardAnalyticsButtonName),
                           "source");
 
-            // _profile can be null if the fetch failed; the show-card button is still wired up in
-            // that case.
-            ShowCard(_profile.PatronId);
+            // _profile can be null if the fetch failed; ShowCard then receives null and shows
+            // nothing.
+            ShowCard(_profile?.PatronId);
         }
 
         private void ChangeEmailButton_Click(object sender, System.EventArgs e)
