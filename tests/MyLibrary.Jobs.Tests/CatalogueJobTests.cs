@@ -52,7 +52,7 @@ namespace MyLibrary.Jobs.Tests
         {
             OpenCamera();
             Assert.Contains("This is a product code (UPC)", Scan(BarcodeFormat.UPC_A, "036000291452"));
-            Assert.Contains("-- camera scanning", Do("tap \"Continue\""));
+            Assert.Contains("-- camera scanning", Do("tap \"Scan another\""));
             Assert.Contains("== BibResultsActivity", Scan(BarcodeFormat.EAN_13, "9781900100014"));
         }
 

@@ -431,8 +431,8 @@ namespace MyLibrary.Activities
         private async Task HandleUpcPassedAsync()
         {
             var result = await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(GetString(Resource.String.global_msg_upc_not_supported), null, GetString(Resource.String.global_msg_label_continue), GetString(Resource.String.global_msg_grade_scan_another), default);
-            // The positive button ("continue") rescans; the other button opens scanning help.
-            if (!result)
+            // The positive button ("continue") opens scanning help; the other button rescans.
+            if (result)
             {
                 HelpButton_Click(null, null);
             }
