@@ -38,10 +38,15 @@ namespace MyLibrary.Activities
 
         private void SocialMediaListAdapter_ItemClick(object sender, int position)
         {
-            // position indexes the view model's links. When the grid was filled from the stored
-            // fallback list, that index points into a different collection.
-            var socialMedData = _viewModel.Library.SocialMediaLinks.ElementAtOrDefault(position);
-            SendAnalytics("ML_SOCIAL_MEDIA", socialMedData.GetDisplayValue(), "name");
+            // position indexes the same links the grid was filled from, including the stored
+            // fallback list.
+            var links = _viewModel?.Library?.SocialMediaLinks;
+            if (links == null || links.Count() == 0)
+            {
+                links = AppSettingsManager.LibrarySocialLinks;
+            }
+            var socialMedData = links?.ElementAtOrDefault(position);
+            SendAnalytics("ML_SOCIAL_MEDIA", socialMedData?.GetDisplayValue(), "name");
 
             var i = new Intent(this, typeof(WebPageActivity));
             i.PutExtra("Title", socialMedData?.GetDisplayValue());
@@ -54,11 +59,10 @@ namespace MyLibrary.Activities
         /// </summary>
         private string CutUrl(string val)
         {
-            // The prefix is added first and then always removed again, so the value comes back
-            // unchanged; a null value comes back as an empty string.
+            // A leading prefix is removed; a null value comes back as an empty string.
             var pinterestUrlPrefix = "pinterest://";
-            string url = pinterestUrlPrefix + val;
-            if (url.Contains(pinterestUrlPrefix))
+            string url = val ?? string.Empty;
+            if (url.StartsWith(pinterestUrlPrefix))
             {
                 url = url.Substring("pinterest://".Length);
             }
@@ -90,8 +94,8 @@ namespace MyLibrary.Activities
                 var spacing = (int)Math.Round(horizontalSpacing / scalingFactor);
 
                 // Columns that fit the measured width. For example, 1080 px divided by (150 + 24)
-                // gives 6. A view not laid out yet has width 0, which gives 0 columns.
-                var spanCount =  _view.Width/ (pixelSize + horizontalSpacing);
+                // gives 6. A view not laid out yet has width 0, which falls back to 1 column.
+                var spanCount =  Math.Max(1, _view.Width/ (pixelSize + horizontalSpacing));
 
                 var itemDecorator = new GridSpacingItemDecorator(spanCount, spacing, true);
                 // The grid is only built when a library was loaded, even if fallback links exist.
