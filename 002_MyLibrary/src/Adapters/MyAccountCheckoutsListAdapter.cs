@@ -121,9 +121,8 @@ namespace MyLibrary.Adapters
             if (checkout.IsEBook)
             {
 
-                // The button is hidden when the ebook cannot be returned. Nothing in this method
-                // sets it back to Visible, so a recycled row can keep it hidden after this branch
-                // has run.
+                // The button is hidden when the ebook cannot be returned. The non-ebook branch
+                // sets it back to Visible for recycled rows.
                 checkoutRenewButton.Visibility = checkout.CanBeReturned ? ViewStates.Visible : ViewStates.Gone;
                 checkoutRenewButton.Text = _context.GetString(Resource.String.return_ebook_checkout_label);
                 vendorView.Visibility = ViewStates.Visible;
@@ -146,15 +145,19 @@ namespace MyLibrary.Adapters
                         break;
                 }
 
-                // A new handler is added on every bind. A recycled row therefore collects several
-                // handlers, and a single tap opens one dialog per handler.
-                checkoutVendorInfoImageView.Click += (sender, e) =>
+                // SetOnClickListener replaces the previous listener, so a recycled row keeps only
+                // the handler for the item it currently shows.
+                checkoutVendorInfoImageView.SetOnClickListener(new CustomOnClickItemListner()
                 {
-                    CheckoutVendorInfoImageView_Click(checkout.VendorName);
-                };
+                    HandleOnClick = () =>
+                    {
+                        CheckoutVendorInfoImageView_Click(checkout.VendorName);
+                    }
+                });
             }
             else
             {
+                checkoutRenewButton.Visibility = ViewStates.Visible;
                 checkoutRenewButton.Text = _context.GetString(Resource.String.renew_checkout_label);
                 checkoutVendorInfoImageView.Visibility = ViewStates.Gone;
                 checkoutVendorImageView.Visibility = ViewStates.Gone;
