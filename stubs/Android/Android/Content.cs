@@ -187,6 +187,14 @@ namespace Android.Content.Res
         public Orientation Orientation => Orientation.Portrait;
     }
 
+    /// <summary>A colour as a view holds it; null is the view's own default.</summary>
+    public class ColorStateList : Java.Lang.Object
+    {
+        internal ColorStateList(int? color) { Color = color; }
+
+        internal int? Color { get; }
+    }
+
     /// <summary>The app's strings, colours and dimensions from its Resources/values.</summary>
     public class Resources : Java.Lang.Object
     {

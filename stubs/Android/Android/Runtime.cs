@@ -15,6 +15,12 @@ namespace Android.Runtime
     {
     }
 
+    public static class Extensions
+    {
+        /// <summary>The object as the Java type asked for; every object here is already its managed type.</summary>
+        public static T JavaCast<T>(this Java.Lang.Object instance) where T : Java.Lang.Object => (T)instance;
+    }
+
     /// <summary>Names the app's generated Resource class; the device finds the app's resource ids through it.</summary>
     [AttributeUsage(AttributeTargets.Assembly)]
     public sealed class ResourceDesignerAttribute : Attribute

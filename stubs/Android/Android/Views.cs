@@ -67,7 +67,7 @@ namespace Android.Views
 
         internal ViewGroup Parent { get; set; }
 
-        internal int? BackgroundColor { get; private set; }
+        internal int? BackgroundColor { get; set; }
 
         /// <summary>Attaching a handler makes the view clickable, as on Android.</summary>
         public event EventHandler Click

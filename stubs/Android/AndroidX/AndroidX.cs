@@ -146,6 +146,10 @@ namespace AndroidX.CardView.Widget
         public CardView(Context context) : base(context) { }
 
         public void SetCardBackgroundColor(int color) => SetBackgroundColor(new Android.Graphics.Color(color));
+
+        public Android.Content.Res.ColorStateList CardBackgroundColor => new Android.Content.Res.ColorStateList(BackgroundColor);
+
+        public void SetCardBackgroundColor(Android.Content.Res.ColorStateList color) => BackgroundColor = color.Color;
     }
 }
 

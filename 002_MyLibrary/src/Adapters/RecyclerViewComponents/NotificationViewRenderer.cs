@@ -1,6 +1,8 @@
 using System;
 using System.Text;
 using Android.Content;
+using Android.Content.Res;
+using Android.Runtime;
 using Android.Views;
 using AndroidX.Core.Content;
 using AndroidX.RecyclerView.Widget;
@@ -39,11 +41,17 @@ namespace MyLibrary.Adapters.RecyclerViewComponents
                 // The duration comes from the UTC times, so a daylight saving change in between
                 // does not skew it.
                 vh.Duration.Text = CalculateDuration(model.MaintStopDateUtc-model.MaintStartDateUtc, context);
-                // Once maintenance has started the card gets the alternate background; it is never
-                // reset, so recycled cards keep it.
+                // Once maintenance has started the card gets the alternate background; otherwise
+                // the card's original background is restored.
+                if (vh.CardView.Tag == null)
+                    vh.CardView.Tag = vh.CardView.CardBackgroundColor;
                 if (DateTime.Now > model.MaintStartDateLocal)
                 {
                     vh.CardView.SetCardBackgroundColor(ContextCompat.GetColor(context, Resource.Color.mobile_alt_white));
+                }
+                else
+                {
+                    vh.CardView.SetCardBackgroundColor(vh.CardView.Tag.JavaCast<ColorStateList>());
                 }
             }
         }
