@@ -22,7 +22,7 @@ namespace MyLibrary
             // Always returns a dictionary, never null; a missing menu or an empty mnuMode gives an
             // empty one.
             Dictionary<string, string> rDict = new Dictionary<string, string>();
-            DataTable dt = sysMenuBase.SelectData(pMenuID);
+            DataTable dt = pMenuID == null ? null : sysMenuBase.SelectData(pMenuID);
 
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -63,8 +63,8 @@ namespace MyLibrary
         {
             HttpContext aHttpContext = WebPage.CheckWebPage();
             // MenuID is read from the current request's query string, form, cookies or server
-            // variables and URL-decoded before the lookup.
-            string aMenuID = aHttpContext.Server.UrlDecode(aHttpContext.Request["MenuID"]);
+            // variables, as the request already decoded it.
+            string aMenuID = aHttpContext.Request["MenuID"];
             return GetMnuModeByDictData(aMenuID);
         }
 
@@ -90,7 +90,7 @@ namespace MyLibrary
         public static string GetMnuModeValue(string pMnuModeKey)
         {
             HttpContext aHttpContext = WebPage.CheckWebPage();
-            string aMenuID = aHttpContext.Server.UrlDecode(aHttpContext.Request["MenuID"]);
+            string aMenuID = aHttpContext.Request["MenuID"];
             return GetMnuModeValue(aMenuID, pMnuModeKey);
         }
 
@@ -101,7 +101,7 @@ namespace MyLibrary
             {
                 // When @PK_MnuNo is null, the OR clause turns the filter off and every menu row is
                 // returned.
-                gSql = @"
+                string gSql = @"
 SELECT TOP 100 PERCENT *
   FROM sysMenuBase A
  WHERE 1 = 1
@@ -114,7 +114,7 @@ SELECT TOP 100 PERCENT *
             static DataTable SelectData(string pSELECT, string pWHERE, string pORDER,
                 object pPK_MnuNo)
             {
-                gCmd = new SqlCommand();
+                SqlCommand gCmd = new SqlCommand();
                 gCmd.CommandText = SelectSQL(pSELECT, pWHERE, pORDER);
 
                 // The parameter is bound even when null, so the IS NULL branch of the WHERE clause
@@ -130,10 +130,6 @@ SELECT TOP 100 PERCENT *
             {
                 return SelectData(null, null, null, pPK_MnuNo);
             }
-
-
-            static string gSql = "";
-            static SqlCommand gCmd = null;
         }
         #endregion //sysMenuBase
     }
