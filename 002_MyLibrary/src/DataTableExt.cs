@@ -421,8 +421,8 @@ namespace MyLibrary
                 {
                     // The filter compares every field as quoted text with any single quote
                     // doubled, so a value such as O'Neil stays a valid expression. A DBNull key
-                    // turns into ='' and matches only empty strings.
-                    lDvFilter_GroupBy += (string.IsNullOrEmpty(lDvFilter_GroupBy) ? string.Empty : " AND ") + xGroupByField + "='" + (drTemp[xGroupByField] + string.Empty).Replace("'", "''") + "'";
+                    // is matched with IS NULL.
+                    lDvFilter_GroupBy += (string.IsNullOrEmpty(lDvFilter_GroupBy) ? string.Empty : " AND ") + xGroupByField + (drTemp[xGroupByField] == DBNull.Value ? " IS NULL" : "='" + (drTemp[xGroupByField] + string.Empty).Replace("'", "''") + "'");
                 }
                 dvTemp.RowFilter = lDvFilter_GroupBy;
                 if (dvTemp != null && dvTemp.Count > 0)
@@ -528,7 +528,7 @@ namespace MyLibrary
                 {
                     // This is the same quoted-text filter as in GroupByToDataTable, with single
                     // quotes doubled.
-                    lDvFilter_GroupBy += (string.IsNullOrEmpty(lDvFilter_GroupBy) ? string.Empty : " AND ") + xGroupByField + "='" + (drTemp[xGroupByField] + string.Empty).Replace("'", "''") + "'";
+                    lDvFilter_GroupBy += (string.IsNullOrEmpty(lDvFilter_GroupBy) ? string.Empty : " AND ") + xGroupByField + (drTemp[xGroupByField] == DBNull.Value ? " IS NULL" : "='" + (drTemp[xGroupByField] + string.Empty).Replace("'", "''") + "'");
                 }
                 dvTemp.RowFilter = lDvFilter_GroupBy;
                 if (dvTemp != null && dvTemp.Count > 0)

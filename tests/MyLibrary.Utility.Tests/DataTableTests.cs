@@ -60,6 +60,15 @@ namespace MyLibrary.Utility.Tests
         }
 
         [Fact]
+        public void RowsWithoutAGroupKeyFormTheirOwnGroup()
+        {
+            DataTable dt = Loans();
+            dt.Rows.Add(DBNull.Value, "Persuasion", 4);
+            Assert.Equal("Persuasion", Titles(DataTableExt.GroupByToDataSet(dt, new[] { "Shelf" }).Tables["table02"]));
+            Assert.Equal("Persuasion", DataTableExt.GroupByToDataTable(dt, new[] { "Shelf" }).Rows[0]["Title_2"]);
+        }
+
+        [Fact]
         public void OutOfRangeArgumentsAndUnknownFields()
         {
             DataTable dt = Loans();
