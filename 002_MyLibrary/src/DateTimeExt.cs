@@ -116,6 +116,24 @@ namespace MyLibrary
         }
 
         #endregion //Private Property
+        #region Private Method
+
+        /// <summary>
+        /// 是否可用指定格式解析
+        /// </summary>
+        private static bool IsParsedBy(string pString, string[] pFormats)
+        {
+            DateTime aDTime;
+            var flag = DateTimeStyles.AllowWhiteSpaces;
+            string[] aFormats = pFormats.Where(f => f != string.Empty).ToArray();
+            CultureInfo aCultureInfo = new CultureInfo("zh-TW");
+            aCultureInfo.DateTimeFormat.Calendar = new TaiwanCalendar();
+            return DateTime.TryParseExact(pString, aFormats, CultureInfo.InvariantCulture, flag, out aDTime)
+                || DateTime.TryParseExact(pString, aFormats, CultureInfo.CurrentCulture, flag, out aDTime)
+                || DateTime.TryParseExact(pString, aFormats, aCultureInfo, flag, out aDTime);
+        }
+
+        #endregion //Private Method
         #region Public Method
 
         /// <summary>
@@ -187,9 +205,13 @@ namespace MyLibrary
         public static bool IsValidDate(string pDateString, out DateTime pParsedDTime)
         {
             bool rSucc = false;
-            // Delegates to the full date-time parser, so strings holding a time, or a time alone,
-            // also pass as valid dates.
-            rSucc = IsValidDateTime(pDateString, out pParsedDTime);
+            // Delegates to the full date-time parser, so strings holding a date with a time also
+            // pass as valid dates; a time alone does not.
+            rSucc = IsValidDateTime(pDateString, out pParsedDTime) && !IsParsedBy(pDateString, FormatOfTime);
+            if (!rSucc)
+            {
+                pParsedDTime = default(DateTime);
+            }
             return rSucc;
         }
 
@@ -216,7 +238,12 @@ namespace MyLibrary
             bool rSucc = false;
             // A time-only string parses with today's date as its date part; input with a date
             // keeps that date.
-            rSucc = IsValidDateTime(pTimeString, out pParsedDTime);
+            rSucc = IsValidDateTime(pTimeString, out pParsedDTime)
+                && !IsParsedBy(pTimeString, FormatOfDate.Concat(FormatOfCDate).ToArray());
+            if (!rSucc)
+            {
+                pParsedDTime = default(DateTime);
+            }
             return rSucc;
         }
 

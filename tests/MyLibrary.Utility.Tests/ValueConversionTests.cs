@@ -42,6 +42,8 @@ namespace MyLibrary.Utility.Tests
             Assert.Null("not a date".GetDateTimeNullable());
             Assert.False("not a date".GetYMD().IsValid);
             Assert.Equal(string.Empty, "2012/02/30".GetValidDateString());
+            Assert.Equal(string.Empty, "10:30".GetValidDateString());
+            Assert.Equal(string.Empty, "2012/01/31".GetValidTimeString());
             Assert.Throws<OverflowException>(() => "70000".GetDataByType(typeof(short)));
             Assert.Equal(default(EnumExt.ConfigEnum), EnumExt.GetEnum<EnumExt.ConfigEnum>("NoSuchKey"));
         }
