@@ -134,8 +134,8 @@ namespace MyLibrary.Helpers
         }
 
         /// <summary>
-        /// The returned task completes only when the OK button is tapped, so awaiting it holds the
-        /// caller until the user answers.
+        /// The returned task completes when the dialog is closed, or at once if it cannot be shown,
+        /// so awaiting it holds the caller until the user answers.
         /// </summary>
         internal static Task ShowAlertMessageAsync(string msg, string okText = null, string title = null)
         {
@@ -148,7 +148,10 @@ namespace MyLibrary.Helpers
                                                         {
                                                             var currentTopActivity = Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
                                                             if (currentTopActivity.IsFinishing)
+                                                            {
+                                                                completionSource.TrySetResult(true);
                                                                 return;
+                                                            }
                                                             var builder = new AlertDialog.Builder(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
 
                                                             var customTitle = (LinearLayout)Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.LayoutInflater.Inflate(Resource.Layout.layout_custom_simple_dialog, null);
@@ -165,10 +168,14 @@ namespace MyLibrary.Helpers
                                                             builder.SetPositiveButton(okText ?? Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.GetString(Resource.String.okText),
                                                                                         (sender, args) =>
                                                                                             {
-                                                                                                Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.RunOnUiThread(() => { completionSource.SetResult(true); });
+                                                                                                Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.RunOnUiThread(() => { completionSource.TrySetResult(true); });
                                                                                             });
+                                                            builder.SetOnDismissListener(new OnDismissListener(() => completionSource.TrySetResult(true)));
                                                             if (currentTopActivity.IsFinishing)
+                                                            {
+                                                                completionSource.TrySetResult(true);
                                                                 return;
+                                                            }
 
                                                             builder.Show();
                                                     }));

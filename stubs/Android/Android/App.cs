@@ -285,6 +285,8 @@ namespace Android.App
 
             public Builder SetOnCancelListener(IDialogInterfaceOnCancelListener listener) => Step(d => d.CancelListener = listener);
 
+            public Builder SetOnDismissListener(IDialogInterfaceOnDismissListener listener) => Step(d => d.DismissListeners.Add(listener));
+
             public Builder SetCustomTitle(View view) => Step(d => d.TitleView = view);
 
             public AlertDialog Create()
