@@ -38,7 +38,9 @@ namespace MyLibrary.Interface
 
             int IEqualityComparer<string>.GetHashCode(string obj)
             {
-                return obj.ToUpper().GetHashCode();
+                // A string and any string containing it must hash alike, so every string shares one hash
+                // and matching is left to Equals.
+                return 0;
             }
         }
 
