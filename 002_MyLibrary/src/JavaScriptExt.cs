@@ -114,7 +114,7 @@ namespace MyLibrary
             pMsg = aRegex.Replace(pMsg, aMatchEvaluator);
             // Newlines are turned into the two-character escape, since a raw line break would end
             // the JS string literal.
-            pMsg = pMsg.Replace(System.Environment.NewLine, @"\r\n");
+            pMsg = pMsg.Replace("\r", @"\r").Replace("\n", @"\n");
 
             // Calls alert after document ready through jQuery. If $ is undefined, the catch shows
             // the alert immediately.
