@@ -160,7 +160,7 @@ namespace MyLibrary.Managers
 
         public List<SocialMediaLink> LibrarySocialLinks
         {
-            get => GetSetting(LibrarySocialLinksKey, new List<SocialMediaLink>(), true);
+            get => GetSetting<List<SocialMediaLink>>(LibrarySocialLinksKey, null, true) ?? new List<SocialMediaLink>();
             set => SetSetting(LibrarySocialLinksKey, JsonConvert.SerializeObject(value));
         }
 
