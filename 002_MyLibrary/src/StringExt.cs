@@ -33,6 +33,25 @@ namespace MyLibrary
         }
 
         /// <summary>
+        /// The whole characters of pString that fit in its first pLength Big5 bytes (pBytes).
+        /// </summary>
+        private static string CutByBytes(string pString, byte[] pBytes, int pLength)
+        {
+            System.Text.Encoding lEncoding = System.Text.Encoding.GetEncoding("big5");
+            int lIndex = 0;
+            int lByteCount = 0;
+            while (lIndex < pString.Length)
+            {
+                int lCharLength = char.IsSurrogatePair(pString, lIndex) ? 2 : 1;
+                int lSize = lEncoding.GetByteCount(pString.Substring(lIndex, lCharLength));
+                if (lByteCount + lSize > pLength) break;
+                lByteCount += lSize;
+                lIndex += lCharLength;
+            }
+            return lEncoding.GetString(pBytes, 0, lByteCount);
+        }
+
+        /// <summary>
         /// 依指定長度，左/右補字元，並回傳該字串--Kernel Fun.
         /// </summary>
         /// <param name="pString">欲處理字串</param>
@@ -74,10 +93,10 @@ namespace MyLibrary
             {
                 if (pIsCountByBytes)
                 {
-                    // In byte mode the string is cut to the first pLength Big5 bytes and decoded
-                    // again. With a string longer than pLength, the result is always shorter than
-                    // pLength, not padded back.
-                    lStr_Result = System.Text.Encoding.GetEncoding("big5").GetString(lBytes, 0, pLength);
+                    // In byte mode the string is cut to the whole characters that fit in the first
+                    // pLength Big5 bytes and decoded again. With a string longer than pLength, the
+                    // result is never longer than pLength, not padded back.
+                    lStr_Result = CutByBytes(pString, lBytes, pLength);
                 }
                 else
                 {
@@ -170,7 +189,7 @@ namespace MyLibrary
                 if (pIsCountByBytes)
                 {
                     // In byte mode the cut is by Big5 bytes, as in FixLengthBase.
-                    lStr_Result = System.Text.Encoding.GetEncoding("big5").GetString(lBytes, 0, pLength);
+                    lStr_Result = CutByBytes(pString, lBytes, pLength);
                 }
                 else
                 {

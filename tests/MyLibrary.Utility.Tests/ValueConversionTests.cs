@@ -10,6 +10,7 @@ namespace MyLibrary.Utility.Tests
         public void StringsAndDatesConvertIncludingTheTaiwanCalendar()
         {
             Assert.Equal("中A  ", "中A".FixLengthByBytes(5));
+            Assert.Equal("中", "中文".FixLengthByBytes(3));
             Assert.Equal("00042", "42".FixLength(5, true, '0'));
             Assert.Equal(12.35m, "12.345".GetDecimal(2));
             Assert.Equal(3, "3.7".GetInt());
