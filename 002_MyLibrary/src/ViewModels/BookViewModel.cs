@@ -571,8 +571,14 @@ namespace MyLibrary.ViewModels
 
         private async Task PlaceHoldOnEBib(BibliographicRecord selectedBib, Action<ActionResult> resultCallback)
         {
-            // Throws if the record has no EBib, since only selectedBib itself is null-checked.
-            var vendorId = selectedBib?.EBib.VendorId;
+            // A record without e-book data cannot take an e-book hold, so it is reported as failed.
+            if (selectedBib?.EBib == null)
+            {
+                resultCallback?.Invoke(ActionResult.Faild);
+                return;
+            }
+
+            var vendorId = selectedBib.EBib.VendorId;
 
             // OverDrive needs an e-mail, so the user confirms or enters one, prefilled from the
             // profile when it has one.
