@@ -49,11 +49,23 @@ namespace MyLibrary.ViewModels
 						// success with no error.
 						alert.SetPositiveButton(GetResourceString(Resource.String.common_yes), async (senderAlert, args) =>
 						{
-							MsgHelper.ShowLoading();
-							var confirmResponse = await TitleService.RenewConfirmCheckout(checkoutId, response.Data.OverrideToken);
-							if (confirmResponse.Data.IsSuccess && !confirmResponse.HasError)
+							try
 							{
-								successAction?.Invoke(CheckoutActionType.Renew, checkoutId);
+								MsgHelper.ShowLoading();
+								var confirmResponse = await TitleService.RenewConfirmCheckout(checkoutId, response.Data.OverrideToken);
+								if (!confirmResponse.HasError && confirmResponse.Data.IsSuccess)
+								{
+									successAction?.Invoke(CheckoutActionType.Renew, checkoutId);
+								}
+							}
+							catch (RequiresLoginException)
+							{
+								ShowErrorAndRedirectToLoginScreen();
+							}
+							catch (Exception e)
+							{
+								LogException(e, extraData, "RenewCheckoutCommand");
+								ShowErrorMessage(GetResourceString(Resource.String.checkout_renew_fail));
 							}
 						});
 						// The dialog is shown on the UI thread because this method may resume on a
