@@ -267,8 +267,8 @@ namespace MyLibrary
                     ListItem cLItem = pListControl.Items.FindByValue(value);
                     if (cLItem != null)
                     {
-                        // On a single-select control, selecting several items leaves the control
-                        // to pick one, so only one of the given values may show as selected.
+                        // On a single-select control, only the last matching value stays selected.
+                        if (!IsMultiListControl(pListControl)) { pListControl.ClearSelection(); }
                         cLItem.Selected = true;
                     }
                     else
@@ -280,6 +280,7 @@ namespace MyLibrary
                             // to mark it as forced.
                             if (!string.IsNullOrEmpty(value))
                             {
+                                if (!IsMultiListControl(pListControl)) { pListControl.ClearSelection(); }
                                 cLItem = new ListItem()
                                 {
                                     Selected = true,
@@ -433,14 +434,14 @@ namespace MyLibrary
                     {
                         if (item.Selected)
                         {
-                            // Item values become dictionary keys, so two items with the same value
-                            // throw ArgumentException. A null value throws as well.
-                            pDictData.Add(item.Value, item.Text);
+                            // Item values become dictionary keys, so items with the same value
+                            // collapse into one entry. A null value throws as well.
+                            pDictData[item.Value] = item.Text;
                         }
                     }
                     else
                     {
-                        pDictData.Add(item.Value, item.Text);
+                        pDictData[item.Value] = item.Text;
                     }
                 }
 
