@@ -1135,15 +1135,15 @@ namespace MyLibrary
                     SetControlVisible(ctrl, pVisible);
                 }
 
-                if (cGridView.ShowHeader)
+                if (cGridView.ShowHeader && cGridView.HeaderRow != null)
                 {
                     // With ShowHeader on, HeaderRow can still be null before binding or when there
-                    // are no rows, which would throw here. The same applies to the footer.
+                    // are no rows, so it is skipped then. The same applies to the footer.
                     ctrl = cGridView.HeaderRow.FindControlEx(pId);
                     SetControlVisible(ctrl, pVisible);
                 }
 
-                if (cGridView.ShowFooter)
+                if (cGridView.ShowFooter && cGridView.FooterRow != null)
                 {
                     ctrl = cGridView.FooterRow.FindControlEx(pId);
                     SetControlVisible(ctrl, pVisible);
