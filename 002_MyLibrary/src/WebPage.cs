@@ -40,9 +40,9 @@ namespace MyLibrary
                 string value;
                 foreach (string qkey in queryCol.Keys)
                 {
-                    // Each value is URL-decoded once more on top of the decoding the request
-                    // already did, so "%2541" in the raw URL arrives here as "A".
-                    value = context.Server.UrlDecode(queryCol[qkey]);
+                    // Each value is used as the request already decoded it, so "%2541" in the raw
+                    // URL arrives here as "%41".
+                    value = queryCol[qkey];
                     // SetValue is used so that a repeated key leaves one entry behind rather than
                     // failing on a duplicate.
                     dict.SetValue(qkey, value);

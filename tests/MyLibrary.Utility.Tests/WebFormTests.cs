@@ -91,7 +91,7 @@ namespace MyLibrary.Utility.Tests
                 Assert.Contains("document.forms[0].txtTitle.focus();", page.Html);
                 Assert.Contains("alert('Dune\\'s due');", page.Html);
                 Assert.Equal(job == "ajax", (bool)page.Output["manager"]);
-                Assert.Equal("Dune's", (string)page.Output["query"]["title"]);
+                Assert.Equal("Dune%27s", (string)page.Output["query"]["title"]);
                 long ticks = File.GetLastWriteTime(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Site", "Web.config")).Ticks;
                 Assert.Equal("Web.config?" + ticks, (string)page.Output["url"]);
                 Assert.Contains("two&nbsp;&nbsp;spaces", page.Html);
