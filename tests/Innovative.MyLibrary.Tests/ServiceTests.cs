@@ -91,6 +91,16 @@ namespace Innovative.MyLibrary.Tests
         }
 
         [Fact]
+        public async Task ARenewalAnsweredWithNoContent_HasReachedItsLimitAndIsAnError()
+        {
+            var http = new FakeHttpClient(request => (HttpStatusCode.NoContent, ""));
+            var service = new TitleService(_logger, new TitleHttpRepository(http), new FakeMessageRetriever(), new Online(), null, new AccountStorage(_logger), _settings);
+
+            Assert.True((await service.RenewCheckout(502)).HasError);
+            Assert.True((await service.RenewConfirmCheckout(502, "52")).HasError);
+        }
+
+        [Fact]
         public async Task PatronSignIn_KeepsTheTokensInSettingsAndPerLibrary()
         {
             string form = null;

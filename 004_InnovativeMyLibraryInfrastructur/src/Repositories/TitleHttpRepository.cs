@@ -85,7 +85,7 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
 
                 //Checkout already has max renewals
                 case HttpStatusCode.NoContent:
-                    return new RenewCheckoutResponseApiModel { Success = true };
+                    return new RenewCheckoutResponseApiModel { Success = false };
 
                 //Authentication failed
                 case HttpStatusCode.Unauthorized:
@@ -152,7 +152,7 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
 
                 //Checkout already has max renewals
                 case HttpStatusCode.NoContent:
-                    return new RenewCheckoutResponseApiModel { Success = true };
+                    return new RenewCheckoutResponseApiModel { Success = false };
 
                 //Authentication failed
                 case HttpStatusCode.Unauthorized:
