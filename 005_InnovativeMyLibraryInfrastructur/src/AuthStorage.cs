@@ -33,10 +33,7 @@ namespace Innovative.MyLibrary.Infrastructure.LocalStorage
 		{
 			try
 			{
-				var logins = await BaseStorage.GetValueFromStorage(StorageConstants.LoginsKey);
-				// A missing entry yields an empty list, so callers can add to it without a null
-				// check.
-				return logins != null ? JsonConvert.DeserializeObject<List<LibraryLogin>>(logins.Data) : new List<LibraryLogin>();
+				return await ReadLibraryLogins();
 			}
 			catch (Exception ex)
 			{
@@ -45,11 +42,23 @@ namespace Innovative.MyLibrary.Infrastructure.LocalStorage
 			}
 		}
 
+		/// <summary>
+		/// Unlike GetLibraryLogins, a read or parse failure throws, so AddLogin and RemoveLogin
+		/// never write an empty list over the stored logins.
+		/// </summary>
+		private async Task<List<LibraryLogin>> ReadLibraryLogins()
+		{
+			var logins = await BaseStorage.GetValueFromStorage(StorageConstants.LoginsKey);
+			// A missing entry yields an empty list, so callers can add to it without a null
+			// check.
+			return logins != null ? JsonConvert.DeserializeObject<List<LibraryLogin>>(logins.Data) : new List<LibraryLogin>();
+		}
+
 		public async Task AddLogin(LibraryLogin login)
 		{
 			try
 			{
-				var logins = await this.GetLibraryLogins();
+				var logins = await this.ReadLibraryLogins();
 				// Duplicates for a library are not checked here, so repeated calls store several
 				// logins for it.
 				logins.Add(login);
@@ -65,7 +74,7 @@ namespace Innovative.MyLibrary.Infrastructure.LocalStorage
 		{
 			try
 			{
-				var logins = await GetLibraryLogins();
+				var logins = await ReadLibraryLogins();
 
 				// there is a bug where multiple logins for the same library are getting saved.  So filter them all out.
 				logins = logins.FindAll((l) => l.LibraryId != libraryId).ToList();
