@@ -89,7 +89,12 @@ namespace Innovative.MyLibrary.Services
         /// the list from physical loans plus each vendor's e-title loans, then rewrites the cache
         /// and the per-library id index.
         /// </summary>
-        public async Task<ServiceModel<List<Checkout>>> GetCheckouts(bool useCache = true, bool useCacheInEtitles = true)
+        public Task<ServiceModel<List<Checkout>>> GetCheckouts(bool useCache = true, bool useCacheInEtitles = true)
+        {
+            return GetCheckouts(useCache, useCacheInEtitles, true);
+        }
+
+        private async Task<ServiceModel<List<Checkout>>> GetCheckouts(bool useCache, bool useCacheInEtitles, bool retryOnAuthFailure)
         {
             // This is a synchronous wait on a size-one gate. The gate is not re-entrant, so any
             // path that calls this method again must release the gate first.
@@ -148,15 +153,16 @@ namespace Innovative.MyLibrary.Services
                 }
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
                 // The gate is released by hand before the retry so the recursive call can take it.
                 // The finally block then releases only when the count is still 0, which keeps the
                 // gate from being released twice. The retry forces a fresh fetch but keeps the
-                // default cached e-titles. Another authentication failure recurses again.
+                // default cached e-titles. A second authentication failure is returned as an error.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<Checkout>>>(ex, methodName: "GetCheckouts");
                 await _authService.UpdateTokens(true, true);
                 CheckoutsSemaphore.Release();
-                return await GetCheckouts(false);
+                return await GetCheckouts(false, true, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -191,7 +197,12 @@ namespace Innovative.MyLibrary.Services
         /// This follows the same cache, fetch, store and retry-on-auth pattern as GetCheckouts, for
         /// fines only.
         /// </summary>
-        public async Task<ServiceModel<List<Fine>>> GetFines(bool useCache = true)
+        public Task<ServiceModel<List<Fine>>> GetFines(bool useCache = true)
+        {
+            return GetFines(useCache, true);
+        }
+
+        private async Task<ServiceModel<List<Fine>>> GetFines(bool useCache, bool retryOnAuthFailure)
         {
             FinesSemaphore.Wait();
             try
@@ -210,11 +221,12 @@ namespace Innovative.MyLibrary.Services
 
                 return new ServiceModel<List<Fine>> { Data = accountFinesMapped, HasError = accountFinesMapped == null };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<Fine>>>(ex, methodName: "GetFines");
                 await _authService.UpdateTokens(true, true);
                 FinesSemaphore.Release();
-                return await GetFines(false);
+                return await GetFines(false, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -259,7 +271,12 @@ namespace Innovative.MyLibrary.Services
             return await GetHolds(useCache, useCache);
         }
 
-        public async Task<ServiceModel<List<Hold>>> GetHolds(bool useCache = true, bool useCacheInEtitles = true)
+        public Task<ServiceModel<List<Hold>>> GetHolds(bool useCache = true, bool useCacheInEtitles = true)
+        {
+            return GetHolds(useCache, useCacheInEtitles, true);
+        }
+
+        private async Task<ServiceModel<List<Hold>>> GetHolds(bool useCache, bool useCacheInEtitles, bool retryOnAuthFailure)
         {
             HoldsSemaphore.Wait();
             try
@@ -354,13 +371,14 @@ namespace Innovative.MyLibrary.Services
 
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<Hold>>>(ex, methodName: "GetHolds");
                 await _authService.UpdateTokens(true, true);
                 HoldsSemaphore.Release();
                 // On an auth failure the retry always fetches from the server and keeps the
                 // default cached e-titles.
-                return await GetHolds(false);
+                return await GetHolds(false, true, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -393,7 +411,12 @@ namespace Innovative.MyLibrary.Services
         /// A cached profile is per library id. A null server profile is stored and returned as null
         /// Data without setting HasError.
         /// </summary>
-        public async Task<ServiceModel<Profile>> GetProfile(bool useCache = true)
+        public Task<ServiceModel<Profile>> GetProfile(bool useCache = true)
+        {
+            return GetProfile(useCache, true);
+        }
+
+        private async Task<ServiceModel<Profile>> GetProfile(bool useCache, bool retryOnAuthFailure)
         {
             ProfileSemaphore.Wait();
             var result = new ServiceModel<Profile>();
@@ -419,11 +442,12 @@ namespace Innovative.MyLibrary.Services
                 await _accountStorage.AddProfileToMemory(accountMapped, _settings.CurrentLibraryId);
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<Profile>>(ex, methodName: "GetProfile");
                 await _authService.UpdateTokens(true, true);
                 ProfileSemaphore.Release();
-                return await GetProfile(false);
+                return await GetProfile(false, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -465,7 +489,12 @@ namespace Innovative.MyLibrary.Services
         /// The useCache default here is false, unlike the public getters. The auth retry call
         /// therefore always refetches.
         /// </summary>
-        private async Task<ServiceModel<EtitleCheckoutApiModel>> GetEtitleCheckout(bool useCache = false)
+        private Task<ServiceModel<EtitleCheckoutApiModel>> GetEtitleCheckout(bool useCache = false)
+        {
+            return GetEtitleCheckout(useCache, true);
+        }
+
+        private async Task<ServiceModel<EtitleCheckoutApiModel>> GetEtitleCheckout(bool useCache, bool retryOnAuthFailure)
         {
             EtitleSemaphore.Wait();
             var result = new ServiceModel<EtitleCheckoutApiModel>();
@@ -492,11 +521,12 @@ namespace Innovative.MyLibrary.Services
                 result.HasError = result.Data == null;
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<EtitleCheckoutApiModel>>(ex, methodName: "GetEtitleCheckout");
                 await _authService.UpdateTokens(true, true);
                 EtitleSemaphore.Release();
-                return await GetEtitleCheckout();
+                return await GetEtitleCheckout(false, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -529,7 +559,12 @@ namespace Innovative.MyLibrary.Services
         /// Only the server result is checked. If a profile is cached for the current library, its
         /// email is patched in place so the next GetProfile shows the change without a refetch.
         /// </summary>
-        public async Task<ServiceModel<ActionResponse>> UpdateAccountEmail(string email)
+        public Task<ServiceModel<ActionResponse>> UpdateAccountEmail(string email)
+        {
+            return UpdateAccountEmail(email, true);
+        }
+
+        private async Task<ServiceModel<ActionResponse>> UpdateAccountEmail(string email, bool retryOnAuthFailure)
         {
 
             var extraData = new Dictionary<string, string> { { "email", email } };
@@ -555,12 +590,12 @@ namespace Innovative.MyLibrary.Services
                 result.HasError = result.Data == null;
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<ActionResponse>>(ex, extraData, methodName: "UpdateAccountEmail");
                 await _authService.UpdateTokens(true, true);
-                // No gate is held here, so the retry simply recurses. Repeated auth failures keep
-                // recursing.
-                return await UpdateAccountEmail(email);
+                // No gate is held here, so the retry simply recurses, once.
+                return await UpdateAccountEmail(email, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -587,7 +622,12 @@ namespace Innovative.MyLibrary.Services
         /// <summary>
         /// The call is passed straight to the server. Nothing is cached.
         /// </summary>
-        public async Task<ServiceModel<ActionResponse>> UpdatePin(string oldPin, string newPin)
+        public Task<ServiceModel<ActionResponse>> UpdatePin(string oldPin, string newPin)
+        {
+            return UpdatePin(oldPin, newPin, true);
+        }
+
+        private async Task<ServiceModel<ActionResponse>> UpdatePin(string oldPin, string newPin, bool retryOnAuthFailure)
         {
             var result = new ServiceModel<ActionResponse>();
             try
@@ -599,10 +639,11 @@ namespace Innovative.MyLibrary.Services
                 };
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<ActionResponse>>(ex, methodName: "UpdatePin");
                 await _authService.UpdateTokens(true, true);
-                return await UpdatePin(oldPin, newPin);
+                return await UpdatePin(oldPin, newPin, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -640,7 +681,12 @@ namespace Innovative.MyLibrary.Services
         /// Offline, the call serves cached notices. Only when no cache exists does it return the
         /// no-internet message.
         /// </summary>
-        public async Task<ServiceModel<List<Notification>>> GetNotifications()
+        public Task<ServiceModel<List<Notification>>> GetNotifications()
+        {
+            return GetNotifications(true);
+        }
+
+        private async Task<ServiceModel<List<Notification>>> GetNotifications(bool retryOnAuthFailure)
         {
             try
             {
@@ -683,13 +729,14 @@ namespace Innovative.MyLibrary.Services
 
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // The token refresh flags here differ from the other methods. The retry recurses
-                // with no limit.
+                // The token refresh flags here differ from the other methods. The call is retried
+                // once; a second failure is handled like the other errors.
+                if (!retryOnAuthFailure) return await TryCacheInCaseOfException() ?? HandleErrorAndReturnStatus<ServiceModel<List<Notification>>>(ex, methodName: "GetNotifications");
                 await _authService.UpdateTokens(false, true);
 
-                return await GetNotifications();
+                return await GetNotifications(false);
             }
             catch (JsonSerializationException ex)
             {

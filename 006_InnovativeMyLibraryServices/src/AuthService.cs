@@ -293,7 +293,12 @@ namespace Innovative.MyLibrary.Services
         /// <summary>
         /// Lists the sign-in methods the service offers.
         /// </summary>
-        public async Task<ServiceModel<AuthMethodsApiModel>> GetAuthMethods()
+        public Task<ServiceModel<AuthMethodsApiModel>> GetAuthMethods()
+        {
+            return GetAuthMethods(true);
+        }
+
+        private async Task<ServiceModel<AuthMethodsApiModel>> GetAuthMethods(bool retryOnAuthFailure)
         {
             try
             {
@@ -307,12 +312,13 @@ namespace Innovative.MyLibrary.Services
                 };
 
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // On an authentication failure, force a token refresh and retry. There is no retry
-                // limit, so repeated failures keep recursing.
+                // On an authentication failure, force a token refresh and retry once. A second
+                // failure is returned as an error.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<AuthMethodsApiModel>>(ex);
                 await UpdateTokens(false, true);
-                return await GetAuthMethods();
+                return await GetAuthMethods(false);
             }
             catch (JsonSerializationException ex)
             {
@@ -405,7 +411,12 @@ namespace Innovative.MyLibrary.Services
         /// Checks the given app version against the service. FirstLaunchVersionChecked is set on
         /// success or when an update is required, but not on other errors.
         /// </summary>
-        public async Task<ServiceModel<VersionsApiModel>> GetActualVersion(string version)
+        public Task<ServiceModel<VersionsApiModel>> GetActualVersion(string version)
+        {
+            return GetActualVersion(version, true);
+        }
+
+        private async Task<ServiceModel<VersionsApiModel>> GetActualVersion(string version, bool retryOnAuthFailure)
         {
             try
             {
@@ -419,11 +430,12 @@ namespace Innovative.MyLibrary.Services
                     HasError = versionsApiModel == null
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // Same refresh-and-retry as GetAuthMethods, also with no retry limit.
+                // Same refresh-and-retry as GetAuthMethods, also retried only once.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<VersionsApiModel>>(ex);
                 await UpdateTokens(false, true);
-                return await GetActualVersion(version);
+                return await GetActualVersion(version, false);
             }
             catch (UpdateRequiredException ex)
             {

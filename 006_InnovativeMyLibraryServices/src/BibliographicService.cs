@@ -33,7 +33,12 @@ namespace Innovative.MyLibrary.Services
             _authService = authService;
         }
 
-        public async Task<ServiceModel<BibliographicDetail>> GetRecord(int recordNumber)
+        public Task<ServiceModel<BibliographicDetail>> GetRecord(int recordNumber)
+        {
+            return GetRecord(recordNumber, true);
+        }
+
+        private async Task<ServiceModel<BibliographicDetail>> GetRecord(int recordNumber, bool retryOnAuthFailure)
         {
             // extraData is attached to the error report so the failing record number shows up in
             // the logs.
@@ -48,13 +53,13 @@ namespace Innovative.MyLibrary.Services
                     HasError = bibliographicDetail == null
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // After refreshing tokens the same call is repeated recursively with no retry
-                // limit, so a login that keeps failing repeats refresh and request until
-                // UpdateTokens itself throws.
+                // After refreshing tokens the same call is repeated once; a second failure is
+                // returned as an error.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BibliographicDetail>>(ex, extraData);
                 await _authService.UpdateTokens();
-                return await GetRecord(recordNumber);
+                return await GetRecord(recordNumber, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -78,7 +83,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<BibliographicInfo>> GetRecordsByIsbn(string isbn, string filter)
+        public Task<ServiceModel<BibliographicInfo>> GetRecordsByIsbn(string isbn, string filter)
+        {
+            return GetRecordsByIsbn(isbn, filter, true);
+        }
+
+        private async Task<ServiceModel<BibliographicInfo>> GetRecordsByIsbn(string isbn, string filter, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string> { { nameof(isbn), isbn }, { nameof(filter), filter } };
             try
@@ -157,12 +167,13 @@ namespace Innovative.MyLibrary.Services
                     HasError = bibliographicInfo == null
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BibliographicInfo>>(ex, extraData);
                 await _authService.UpdateTokens();
                 // The retry passes the already trimmed and lowered filter, which the switch
                 // handles the same way.
-                return await GetRecordsByIsbn(isbn, filter);
+                return await GetRecordsByIsbn(isbn, filter, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -186,7 +197,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<List<Location>>> GetHoldLocations()
+        public Task<ServiceModel<List<Location>>> GetHoldLocations()
+        {
+            return GetHoldLocations(true);
+        }
+
+        private async Task<ServiceModel<List<Location>>> GetHoldLocations(bool retryOnAuthFailure)
         {
             try
             {
@@ -194,10 +210,11 @@ namespace Innovative.MyLibrary.Services
                 var locations = _mapper.Map<List<Location>>(locationsList);
                 return new ServiceModel<List<Location>> { Data = locations, HasError = locations == null };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<Location>>>(ex);
                 await _authService.UpdateTokens();
-                return await GetHoldLocations();
+                return await GetHoldLocations(false);
             }
             catch (JsonSerializationException ex)
             {
@@ -222,7 +239,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<List<ItemCopy>>> GetItemCopies(int recordNumber, int start, int count)
+        public Task<ServiceModel<List<ItemCopy>>> GetItemCopies(int recordNumber, int start, int count)
+        {
+            return GetItemCopies(recordNumber, start, count, true);
+        }
+
+        private async Task<ServiceModel<List<ItemCopy>>> GetItemCopies(int recordNumber, int start, int count, bool retryOnAuthFailure)
         {
             // start and count page through the copies; they are passed unchanged to the repository
             // and logged on error.
@@ -233,10 +255,11 @@ namespace Innovative.MyLibrary.Services
                 var itemCopyList = _mapper.Map<List<ItemCopy>>(record);
                 return new ServiceModel<List<ItemCopy>> { Data = itemCopyList, HasError = itemCopyList == null };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<ItemCopy>>>(ex, extraData);
                 await _authService.UpdateTokens();
-                return await GetItemCopies(recordNumber, start, count);
+                return await GetItemCopies(recordNumber, start, count, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -260,7 +283,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<BaseFeeResponse>> PlacePhysicalBookOnHold(BibliographicRecord record, Location location, string overrideToken = null)
+        public Task<ServiceModel<BaseFeeResponse>> PlacePhysicalBookOnHold(BibliographicRecord record, Location location, string overrideToken = null)
+        {
+            return PlacePhysicalBookOnHold(record, location, overrideToken, true);
+        }
+
+        private async Task<ServiceModel<BaseFeeResponse>> PlacePhysicalBookOnHold(BibliographicRecord record, Location location, string overrideToken, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -312,14 +340,15 @@ namespace Innovative.MyLibrary.Services
                     HasError = !response.IsSuccess
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
                 // Write operations refresh with the true flag, unlike the read lookups, which call
                 // UpdateTokens without it.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BaseFeeResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true);
                 // The retry drops overrideToken, so a refresh during a fee-override attempt
                 // re-places the hold without the override and may return the fee prompt again.
-                return await PlacePhysicalBookOnHold(record, location);
+                return await PlacePhysicalBookOnHold(record, location, null, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -343,7 +372,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<PlaceeBookOnHoldResponse>> PlaceeBookOnHold(string vendor, string vendorItemId, string holdMethod, string holdHref, string email)
+        public Task<ServiceModel<PlaceeBookOnHoldResponse>> PlaceeBookOnHold(string vendor, string vendorItemId, string holdMethod, string holdHref, string email)
+        {
+            return PlaceeBookOnHold(vendor, vendorItemId, holdMethod, holdHref, email, true);
+        }
+
+        private async Task<ServiceModel<PlaceeBookOnHoldResponse>> PlaceeBookOnHold(string vendor, string vendorItemId, string holdMethod, string holdHref, string email, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -376,10 +410,11 @@ namespace Innovative.MyLibrary.Services
 
                 return serviceModel;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<PlaceeBookOnHoldResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true);
-                return await PlaceeBookOnHold(vendor, vendorItemId, holdMethod, holdHref, email);
+                return await PlaceeBookOnHold(vendor, vendorItemId, holdMethod, holdHref, email, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -403,7 +438,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<PlaceeBookOnHoldResponse>> CheckouteBook(string vendor, string vendorItemId, string holdMethod, string holdHref, string email)
+        public Task<ServiceModel<PlaceeBookOnHoldResponse>> CheckouteBook(string vendor, string vendorItemId, string holdMethod, string holdHref, string email)
+        {
+            return CheckouteBook(vendor, vendorItemId, holdMethod, holdHref, email, true);
+        }
+
+        private async Task<ServiceModel<PlaceeBookOnHoldResponse>> CheckouteBook(string vendor, string vendorItemId, string holdMethod, string holdHref, string email, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -427,10 +467,11 @@ namespace Innovative.MyLibrary.Services
 
                 return serviceModel;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<PlaceeBookOnHoldResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true);
-                return await CheckouteBook(vendor, vendorItemId, holdMethod, holdHref, email);
+                return await CheckouteBook(vendor, vendorItemId, holdMethod, holdHref, email, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -454,7 +495,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<PlaceeBookOnHoldResponse>> CanceleBookHold(string vendor, string vendorItemId)
+        public Task<ServiceModel<PlaceeBookOnHoldResponse>> CanceleBookHold(string vendor, string vendorItemId)
+        {
+            return CanceleBookHold(vendor, vendorItemId, true);
+        }
+
+        private async Task<ServiceModel<PlaceeBookOnHoldResponse>> CanceleBookHold(string vendor, string vendorItemId, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -489,10 +535,11 @@ namespace Innovative.MyLibrary.Services
 
                 return serviceModel;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<PlaceeBookOnHoldResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true);
-                return await CanceleBookHold(vendor, vendorItemId);
+                return await CanceleBookHold(vendor, vendorItemId, false);
             }
             catch (JsonSerializationException ex)
             {
@@ -516,7 +563,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<CancelCheckinResponse>> CancelCheckIn(string vendor, string vendorItemId)
+        public Task<ServiceModel<CancelCheckinResponse>> CancelCheckIn(string vendor, string vendorItemId)
+        {
+            return CancelCheckIn(vendor, vendorItemId, true);
+        }
+
+        private async Task<ServiceModel<CancelCheckinResponse>> CancelCheckIn(string vendor, string vendorItemId, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -564,10 +616,11 @@ namespace Innovative.MyLibrary.Services
                 serviceModel.ErrorList.Add(new ServiceErrorModel { Message = string.Format(message.ErrorDescription, vendor) });
                 return serviceModel;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<CancelCheckinResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true);
-                return await CancelCheckIn(vendor, vendorItemId);
+                return await CancelCheckIn(vendor, vendorItemId, false);
             }
             catch (JsonSerializationException ex)
             {

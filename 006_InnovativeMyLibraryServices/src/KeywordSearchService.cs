@@ -42,7 +42,12 @@ namespace Innovative.MyLibrary.Services
         /// The materialTypes argument is only passed along on the retry after a token refresh; the
         /// search itself filters by matTypeCode alone.
         /// </summary>
-        public async Task<ServiceModel<BibliographicRecordDictionary>> GetFindResults(string keyword, int page, IEnumerable<MaterialTypeMapApiModel> materialTypes, string matTypeCode)
+        public Task<ServiceModel<BibliographicRecordDictionary>> GetFindResults(string keyword, int page, IEnumerable<MaterialTypeMapApiModel> materialTypes, string matTypeCode)
+        {
+            return GetFindResults(keyword, page, materialTypes, matTypeCode, true);
+        }
+
+        private async Task<ServiceModel<BibliographicRecordDictionary>> GetFindResults(string keyword, int page, IEnumerable<MaterialTypeMapApiModel> materialTypes, string matTypeCode, bool retryOnAuthFailure)
         {
             // Attached to every logged error so a failed search can be traced to its keyword, page
             // and material type.
@@ -97,14 +102,14 @@ namespace Innovative.MyLibrary.Services
                     HasError = bibRecordDictionary == null
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // Refreshes tokens and repeats the whole search, including the network call and
-                // pre-caching. Nothing limits the retries, so the loop ends only when a call stops
-                // throwing AuthenticationFailedException.
+                // Refreshes tokens and repeats the whole search once, including the network call
+                // and pre-caching. A second failure is returned as an error.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BibliographicRecordDictionary>>(ex, extraData);
                 await _authService.UpdateTokens(false, true);
 
-                return await GetFindResults(keyword, page, materialTypes, matTypeCode);
+                return await GetFindResults(keyword, page, materialTypes, matTypeCode, false);
             }
             catch (JsonSerializationException e)
             {

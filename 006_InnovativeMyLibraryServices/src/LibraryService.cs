@@ -39,7 +39,12 @@ namespace Innovative.MyLibrary.Services
         /// <summary>
         /// HasError is true only when mapping yields null; an empty list counts as success.
         /// </summary>
-        public async Task<ServiceModel<List<LibraryInfo>>> GetLibraries()
+        public Task<ServiceModel<List<LibraryInfo>>> GetLibraries()
+        {
+            return GetLibraries(true);
+        }
+
+        private async Task<ServiceModel<List<LibraryInfo>>> GetLibraries(bool retryOnAuthFailure)
         {
             var result = new ServiceModel<List<LibraryInfo>>();
 
@@ -54,11 +59,12 @@ namespace Innovative.MyLibrary.Services
 
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<LibraryInfo>>>(ex);
                 await _authService.UpdateTokens(false, true);
 
-                return await GetLibraries();
+                return await GetLibraries(false);
             }
             catch (JsonSerializationException e)
             {
@@ -186,7 +192,12 @@ namespace Innovative.MyLibrary.Services
         /// Mapped back into the API model type, so callers receive MaterialTypeMapApiModel
         /// instances in both the search and this list.
         /// </summary>
-        public async Task<ServiceModel<List<MaterialTypeMapApiModel>>> GetMaterialTypes()
+        public Task<ServiceModel<List<MaterialTypeMapApiModel>>> GetMaterialTypes()
+        {
+            return GetMaterialTypes(true);
+        }
+
+        private async Task<ServiceModel<List<MaterialTypeMapApiModel>>> GetMaterialTypes(bool retryOnAuthFailure)
         {
             try
             {
@@ -199,13 +210,13 @@ namespace Innovative.MyLibrary.Services
                     Data = _mapper.Map<List<MaterialTypeMapApiModel>>(apiResult)
                 };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
-                // Same unbounded refresh-and-retry pattern as the other calls; it repeats until
-                // the call stops failing authentication.
+                // Same refresh-and-retry-once pattern as the other calls.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<MaterialTypeMapApiModel>>>(ex);
                 await _authService.UpdateTokens(false, true);
 
-                return await GetMaterialTypes();
+                return await GetMaterialTypes(false);
             }
             catch (JsonSerializationException e)
             {
@@ -229,7 +240,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<List<Feature>>> GetAvailableFeatures()
+        public Task<ServiceModel<List<Feature>>> GetAvailableFeatures()
+        {
+            return GetAvailableFeatures(true);
+        }
+
+        private async Task<ServiceModel<List<Feature>>> GetAvailableFeatures(bool retryOnAuthFailure)
         {
             try
             {
@@ -243,11 +259,12 @@ namespace Innovative.MyLibrary.Services
                 };
 
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<List<Feature>>>(ex);
                 await _authService.UpdateTokens(false, true);
 
-                return await GetAvailableFeatures();
+                return await GetAvailableFeatures(false);
             }
             catch (JsonSerializationException e)
             {

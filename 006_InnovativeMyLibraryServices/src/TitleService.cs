@@ -32,7 +32,12 @@ namespace Innovative.MyLibrary.Services
             _settings = settings;
         }
 
-        public async Task<ServiceModel<EmptyModel>> FreezePhysicalHold(int holdId, bool freeze, DateTime? activationDate)
+        public Task<ServiceModel<EmptyModel>> FreezePhysicalHold(int holdId, bool freeze, DateTime? activationDate)
+        {
+            return FreezePhysicalHold(holdId, freeze, activationDate, true);
+        }
+
+        private async Task<ServiceModel<EmptyModel>> FreezePhysicalHold(int holdId, bool freeze, DateTime? activationDate, bool retryOnAuthFailure)
         {
             // This is diagnostic context for the error log. The date is formatted as yyyy-MM-dd so
             // the log entry doesn't depend on the device culture.
@@ -66,14 +71,15 @@ namespace Innovative.MyLibrary.Services
                 await _accountStorage.SetHoldsToMemory(holds);
                 return model;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
                 // After an authentication failure the tokens are renewed and the whole call runs
-                // again. No retry count is kept, so if the server keeps rejecting the renewed
-                // tokens this recursion never ends.
+                // again, once; if the server rejects the renewed tokens too, that is returned as an
+                // error.
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<EmptyModel>>(ex, extraData);
                 await _authService.UpdateTokens(true, true);
                 // The retry passes the requested activation date on.
-                return await FreezePhysicalHold(holdId, freeze, activationDate);
+                return await FreezePhysicalHold(holdId, freeze, activationDate, false);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {
@@ -101,7 +107,12 @@ namespace Innovative.MyLibrary.Services
             return FreezePhysicalHold(holdId, freeze, null);
         }
 
-        public async Task<ServiceModel<EmptyModel>> CancelHold(int holdId, string selectedRecordId)
+        public Task<ServiceModel<EmptyModel>> CancelHold(int holdId, string selectedRecordId)
+        {
+            return CancelHold(holdId, selectedRecordId, true);
+        }
+
+        private async Task<ServiceModel<EmptyModel>> CancelHold(int holdId, string selectedRecordId, bool retryOnAuthFailure)
         {
             // A null selectedRecordId is allowed as a dictionary value. It would only fail if it
             // were used as a key.
@@ -127,10 +138,11 @@ namespace Innovative.MyLibrary.Services
                 await _accountStorage.RemoveFromHolds(selectedRecordId, _settings.CurrentLibraryId);
                 return model;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<EmptyModel>>(ex, extraData);
                 await _authService.UpdateTokens(true, true);
-                return await CancelHold(holdId, selectedRecordId);
+                return await CancelHold(holdId, selectedRecordId, false);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {
@@ -159,7 +171,12 @@ namespace Innovative.MyLibrary.Services
         /// the BaseFeeResponse of an earlier RenewCheckout call, and passing it back confirms the
         /// charge.
         /// </summary>
-        public async Task<ServiceModel<BaseFeeResponse>> RenewConfirmCheckout(int checkoutId, string overrideToken)
+        public Task<ServiceModel<BaseFeeResponse>> RenewConfirmCheckout(int checkoutId, string overrideToken)
+        {
+            return RenewConfirmCheckout(checkoutId, overrideToken, true);
+        }
+
+        private async Task<ServiceModel<BaseFeeResponse>> RenewConfirmCheckout(int checkoutId, string overrideToken, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>() { { nameof(checkoutId), checkoutId.ToString() } };
             try
@@ -173,10 +190,11 @@ namespace Innovative.MyLibrary.Services
                 // member to confirm.
                 return new ServiceModel<BaseFeeResponse> { Data = res, HasError = !res.IsSuccess };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BaseFeeResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true, true);
-                return await RenewConfirmCheckout(checkoutId, overrideToken);
+                return await RenewConfirmCheckout(checkoutId, overrideToken, false);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {
@@ -204,7 +222,12 @@ namespace Innovative.MyLibrary.Services
         /// This is the first renewal attempt. If a fee applies, the response carries prompts and an
         /// override token for RenewConfirmCheckout.
         /// </summary>
-        public async Task<ServiceModel<BaseFeeResponse>> RenewCheckout(int checkoutId)
+        public Task<ServiceModel<BaseFeeResponse>> RenewCheckout(int checkoutId)
+        {
+            return RenewCheckout(checkoutId, true);
+        }
+
+        private async Task<ServiceModel<BaseFeeResponse>> RenewCheckout(int checkoutId, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>() { { nameof(checkoutId), checkoutId.ToString() } };
             try
@@ -215,10 +238,11 @@ namespace Innovative.MyLibrary.Services
                 var res = new BaseFeeResponse() { IsSuccess = apiModel.Success, FeeCharged = apiModel.FeeCharged, OverrideToken = apiModel.OverrideToken, Prompts = apiModel.Prompts };
                 return new ServiceModel<BaseFeeResponse> { Data = res, HasError = !res.IsSuccess };
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<BaseFeeResponse>>(ex, extraData);
                 await _authService.UpdateTokens(true, true);
-                return await RenewCheckout(checkoutId);
+                return await RenewCheckout(checkoutId, false);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {
@@ -242,7 +266,12 @@ namespace Innovative.MyLibrary.Services
             }
         }
 
-        public async Task<ServiceModel<EmptyModel>> ChangePickupLocationOfHold(int holdId, Location location)
+        public Task<ServiceModel<EmptyModel>> ChangePickupLocationOfHold(int holdId, Location location)
+        {
+            return ChangePickupLocationOfHold(holdId, location, true);
+        }
+
+        private async Task<ServiceModel<EmptyModel>> ChangePickupLocationOfHold(int holdId, Location location, bool retryOnAuthFailure)
         {
             // The location is read without a null check, so a null location throws here, before
             // the try block begins.
@@ -269,10 +298,11 @@ namespace Innovative.MyLibrary.Services
                 await _accountStorage.SetHoldsToMemory(holds);
                 return model;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<EmptyModel>>(ex, extraData);
                 await _authService.UpdateTokens(true, true);
-                return await ChangePickupLocationOfHold(holdId, location);
+                return await ChangePickupLocationOfHold(holdId, location, false);
             }
             catch (Newtonsoft.Json.JsonSerializationException e)
             {

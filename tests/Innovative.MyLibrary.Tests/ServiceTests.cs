@@ -101,6 +101,19 @@ namespace Innovative.MyLibrary.Tests
         }
 
         [Fact]
+        public async Task AServiceThatKeepsRefusingTheToken_IsAskedOnceMoreAndGivesAnError()
+        {
+            _settings.RefreshToken = null;
+            var http = new FakeHttpClient(request => (HttpStatusCode.Unauthorized, "{\"error\":\"invalid_token\",\"error_description\":\"refused\"}"));
+            var service = new AuthService(_logger, new AuthHttpRepository(http, null), new AuthStorage(_logger), new FakeMessageRetriever(), new Online(), _mapper, _settings);
+
+            var result = await service.GetActualVersion("1.0");
+
+            Assert.True(result.HasError);
+            Assert.Equal(2, http.Requests.Count(r => r.EndsWith("/versions")));
+        }
+
+        [Fact]
         public async Task PatronSignIn_KeepsTheTokensInSettingsAndPerLibrary()
         {
             string form = null;
