@@ -1,5 +1,5 @@
 // Stand-in for Akavache (not served): the BlobCache entry point with its two caches, LocalMachine (kept in a file,
-// see SQLitePersistentBlobCache.cs) and InMemory, and the cache operations 005_InnovativeMyLibraryInfrastructur
+// see SQLitePersistentBlobCache.cs) and InMemory, and the cache operations Innovative.MyLibrary.Infrastructure.LocalStorage
 // calls. Values are stored as JSON; a missing key is signalled as KeyNotFoundException.
 using System;
 using System.Collections.Generic;
