@@ -126,7 +126,7 @@ namespace MyLibrary.Adapters
                     bibauthor.SetTextAndVisibility(result.Author);
                     bibPubInfo.SetTextAndVisibility(result.PubInfo);
 
-                    //OWC-2531 if main title or author is empty, remove the top padding of the publication info.
+                    // If the main title or author is empty, remove the top padding of the publication info.
                     if ((bibmainTitle.Visibility == ViewStates.Gone) || (bibauthor.Visibility == ViewStates.Gone))
                     {
                         bibPubInfo.SetPadding(bibPubInfo.PaddingLeft, 0, bibPubInfo.PaddingRight, bibPubInfo.PaddingBottom);
@@ -275,14 +275,14 @@ namespace MyLibrary.Adapters
         /// </summary>
         private void SetSwipeLeftButtonText(BibliographicRecord record, TextView textView)
         {
-            //OWC-2240 set swip action
+            // Sets the swipe action.
             if (record.IsCheckedOut || record.IsOnHold)
             {
                 textView.Text = _context.GetString(Resource.String.menu_details);
                 return;
             }
 
-            //OWC-2240 set swip action
+            // Sets the swipe action.
             if (_bibActionsHelper.CanCheckoutThisItem(record))
             {
                 textView.Text = _context.GetString(Resource.String.menu_checkout);
