@@ -38,6 +38,7 @@ using Android.Graphics;
 using Android.Net;
 using Android.Views.Animations;
 using Java.Lang;
+using MyLibrary.Enums;
 
 namespace MyLibrary.Activities
 {
@@ -353,8 +354,8 @@ namespace MyLibrary.Activities
 		}
 
 		/// <summary>
-		/// Signed-out users are sent to sign-in with request code 7. OnActivityResult shows the
-		/// card after a successful return.
+		/// Signed-out users are sent to sign-in with the ShowCard request code. OnActivityResult
+		/// shows the card after a successful return.
 		/// </summary>
 		protected async Task BeginShowCardActivity()
 		{
@@ -382,7 +383,7 @@ namespace MyLibrary.Activities
 				intent.PutExtra("ReturnToSomeScreen", true);
 				intent.PutExtra("ReturnToScreen", "LibraryDashboardActivity");
 				intent.PutExtra("ReturnValue", "NONE");
-				StartActivityForResult(intent, 7);
+				StartActivityForResult(intent, (int)RequestedCodes.ShowCard);
 			}
 		}
 
@@ -405,10 +406,10 @@ namespace MyLibrary.Activities
 			try
 			{
 				var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(AppSettingsManager.CurrentLibraryPatronSearchUrl));
-				// Request code 2 lets OnActivityResult return to the dashboard when the browser
-				// comes back with a cancelled result. A malformed or unhandled URL lands in the
-				// catch block.
-				StartActivityForResult(intent, 2);
+				// The SearchCatalog request code lets OnActivityResult return to the dashboard when
+				// the browser comes back with a cancelled result. A malformed or unhandled URL lands
+				// in the catch block.
+				StartActivityForResult(intent, (int)RequestedCodes.SearchCatalog);
 			}
 			catch
 			{
@@ -505,18 +506,17 @@ namespace MyLibrary.Activities
 		{
 			base.OnActivityResult(requestCode, resultCode, data);
 
-			if (requestCode == 2)
+			if (requestCode == (int)RequestedCodes.SearchCatalog)
 			{
-				// Result code 0 is Canceled.
-				if (resultCode == 0)
+				if (resultCode == Android.App.Result.Canceled)
 				{
 					GoToDashboard();
 				}
 			}
-			else if (requestCode == 7)
+			else if (requestCode == (int)RequestedCodes.ShowCard)
 			{
-				// Result -1 is Ok, meaning the sign-in started for the card succeeded.
-				if ((int)resultCode == -1) ShowCard(_myAccountViewModel.Profile?.PatronId);
+				// Ok means the sign-in started for the card succeeded.
+				if (resultCode == Android.App.Result.Ok) ShowCard(_myAccountViewModel.Profile?.PatronId);
 			}
 
 		}

@@ -3,6 +3,7 @@ using Android.Content;
 using MyLibrary.ViewModels;
 using Newtonsoft.Json;
 using System.Threading.Tasks;
+using MyLibrary.Enums;
 
 namespace MyLibrary.Activities
 {
@@ -10,7 +11,7 @@ namespace MyLibrary.Activities
     {
         /// <summary>
         /// Called from the checkout button and again from OnResume after sign-in returns with
-        /// request code 3; the outcome arrives through CheckoutActionHandler, not the awaited task.
+        /// the SignInForCheckout request code; the outcome arrives through CheckoutActionHandler, not the awaited task.
         /// </summary>
         private async Task CheckoutItem()
         {
@@ -18,15 +19,15 @@ namespace MyLibrary.Activities
         }
 
         /// <summary>
-        /// Request code 3 is what OnActivityResult matches to set _shouldCheckoutOnResume, so it
-        /// must stay distinct from the hold code 4.
+        /// The SignInForCheckout request code is what OnActivityResult matches to set
+        /// _shouldCheckoutOnResume, so it must stay distinct from the hold code.
         /// </summary>
         private void OnUserNotAuthenticatedForCheckout()
         {
             RunOnUiThread(() =>
             {
                 var intent = new Intent(this, typeof(LibrarySignInActivity));
-                GoToSignInActivity(intent, Resource.String.checkout_authentication_header_message, 3);
+                GoToSignInActivity(intent, Resource.String.checkout_authentication_header_message, (int)RequestedCodes.SignInForCheckout);
             });
         }
 
@@ -114,14 +115,14 @@ namespace MyLibrary.Activities
         }
 
         /// <summary>
-        /// Request code 4 pairs with _shouldPlaceHoldOnResume in OnActivityResult.
+        /// The SignInForPlaceOnHold request code pairs with _shouldPlaceHoldOnResume in OnActivityResult.
         /// </summary>
         private void OnUserNotAuthenticatedForHold()
         {
             RunOnUiThread(() =>
             {
                 var intent = new Intent(this, typeof(LibrarySignInActivity));
-                GoToSignInActivity(intent, Resource.String.holds_authentication_header_message, 4);
+                GoToSignInActivity(intent, Resource.String.holds_authentication_header_message, (int)RequestedCodes.SignInForPlaceOnHold);
             });
         }
 

@@ -20,6 +20,7 @@ using MyLibrary.ViewModels;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
+using MyLibrary.Enums;
 
 namespace MyLibrary.Activities
 {
@@ -184,11 +185,11 @@ namespace MyLibrary.Activities
                 }
                 else if (fromScreen == "LibrarySignInActivity" && isAuthenticated == true)
                 {
-                    if (requestCode == 3)
+                    if (requestCode == (int)RequestedCodes.SignInForCheckout)
                     {
                         _shouldCheckoutOnResume = true;
                     }
-                    else if (requestCode == 4)
+                    else if (requestCode == (int)RequestedCodes.SignInForPlaceOnHold)
                     {
                         _shouldPlaceHoldOnResume = true;
                     }

@@ -569,7 +569,7 @@ namespace MyLibrary.Activities
 
             // Html.FromHtml without flags is used up to API 24, and the flags overload for later
             // APIs; flags value 0 is the legacy mode.
-            if ((int) Android.OS.Build.VERSION.SdkInt <= 24)
+            if (Android.OS.Build.VERSION.SdkInt <= BuildVersionCodes.N)
                 return Android.Text.Html.FromHtml(string.Format(anotherFormatTemplate, selectedFormatTextSecondary));
 
             return Android.Text.Html.FromHtml(string.Format(anotherFormatTemplate, selectedFormatTextSecondary), 0);

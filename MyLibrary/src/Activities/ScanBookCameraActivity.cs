@@ -149,7 +149,7 @@ namespace MyLibrary.Activities
         private void CheckCameraPermissions()
         {
             //if we are before the M release, we don't need to check for permissions ...
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.M)
             {
                 ScanUsingCamera();
             }
