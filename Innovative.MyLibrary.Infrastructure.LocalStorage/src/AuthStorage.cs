@@ -77,7 +77,7 @@ namespace Innovative.MyLibrary.Infrastructure.LocalStorage
 				var logins = await ReadLibraryLogins();
 
 				// there is a bug where multiple logins for the same library are getting saved.  So filter them all out.
-				logins = logins.FindAll((l) => l.LibraryId != libraryId).ToList();
+				logins = logins.FindAll((l) => l.LibraryId != libraryId);
 
 				// The stored entry is cleared before the filtered list is written back under the
 				// same key, so the list read earlier is the only copy during this gap; a failed

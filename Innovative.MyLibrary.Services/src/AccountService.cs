@@ -127,7 +127,7 @@ namespace Innovative.MyLibrary.Services
                 {
                     // The vendor is passed through the mapping context items, so the Checkout
                     // profile can stamp each e-title loan with its vendor.
-                    var vendorEtitleCheckouts = _mapper.Map<List<EtitleCheckoutDetailApiModel>, List<Checkout>>(vendor.EtitleCheckouts, opt => opt.Items["Vendor"] = vendor.Vendor).ToList();
+                    var vendorEtitleCheckouts = _mapper.Map<List<EtitleCheckoutDetailApiModel>, List<Checkout>>(vendor.EtitleCheckouts, opt => opt.Items["Vendor"] = vendor.Vendor);
                     coCheckouts = coCheckouts.Concat(vendorEtitleCheckouts).ToList();
                 }
 
@@ -324,7 +324,7 @@ namespace Innovative.MyLibrary.Services
 
                 foreach (var vendor in etitlesCheckouts.Data.Evendors)
                 {
-                    var vendorHolds = _mapper.Map<List<EtitleHoldDetailApiModel>, List<Hold>>(vendor.EtitleHolds, opt => opt.Items["Vendor"] = vendor.Vendor).ToList();
+                    var vendorHolds = _mapper.Map<List<EtitleHoldDetailApiModel>, List<Hold>>(vendor.EtitleHolds, opt => opt.Items["Vendor"] = vendor.Vendor);
                     accountholds = accountholds.Concat(vendorHolds).ToList();
                 }
 

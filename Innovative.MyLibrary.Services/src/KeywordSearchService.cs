@@ -63,7 +63,6 @@ namespace Innovative.MyLibrary.Services
                 // Offline is reported as a normal result rather than thrown, so callers always
                 // receive a ServiceModel.
                 if (!IsConnected()) return NoInternetMessage<ServiceModel<BibliographicRecordDictionary>>();
-                var result = new ServiceModel<KeywordSearchDictionary>();
 
                 var keywordSearchResult = await _repository.GetFindResults(keyword, page, matTypeCode);
 

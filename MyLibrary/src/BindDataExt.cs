@@ -458,7 +458,7 @@ namespace MyLibrary
                 if (pListControl != null)
                 {
                     //設定資料集
-                    pListControl.DataSource = (object)pDty;
+                    pListControl.DataSource = pDty;
                     //搜尋欄位
                     pListControl.DataValueField = "Key";
                     //顯示欄位

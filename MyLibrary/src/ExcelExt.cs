@@ -386,7 +386,7 @@ namespace MyLibrary
                 Array.Reverse(chars);
                 for (int i = 0; i < chars.Length; i++)
                 {
-                    data.Column = data.Column + (int)(chars[i] - 65 + i) * (int)Math.Pow(26, i).ToString().GetInt();
+                    data.Column = data.Column + (chars[i] - 65 + i) * Math.Pow(26, i).ToString().GetInt();
                 }
             }
             else

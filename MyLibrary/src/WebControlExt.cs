@@ -55,9 +55,7 @@ namespace MyLibrary
                     }
                     else if (ctls is HtmlControl)
                     {
-                        // The `as` after the explicit cast changes nothing; the explicit cast
-                        // alone already fixes the type.
-                        HtmlControl cCtl = (HtmlControl)ctls as HtmlControl;
+                        HtmlControl cCtl = (HtmlControl)ctls;
                         SetHtmlControlEnable(cCtl, pEnable);
                     }
                     else if (ctls != null)
@@ -1192,17 +1190,17 @@ namespace MyLibrary
                 // selection rather than by removing items.
                 if (pCtrl.Visible == true && !(pCtrl is INamingContainer))
                 {
-                    if ((pCtrl as WebControl) is TextBox)
+                    if (pCtrl is TextBox)
                     {
-                        ((pCtrl as WebControl) as TextBox).Text = string.Empty;
+                        (pCtrl as TextBox).Text = string.Empty;
                     }
-                    else if ((pCtrl as WebControl) is DropDownList)
+                    else if (pCtrl is DropDownList)
                     {
-                        ((pCtrl as WebControl) as DropDownList).SelectedIndex = -1;
+                        (pCtrl as DropDownList).SelectedIndex = -1;
                     }
-                    else if ((pCtrl as WebControl) is CheckBox)
+                    else if (pCtrl is CheckBox)
                     {
-                        ((pCtrl as WebControl) as CheckBox).Checked = false;
+                        (pCtrl as CheckBox).Checked = false;
                     }
                 }
             }

@@ -81,10 +81,7 @@ SELECT " + groupByCol + @"'
     
 ) A
  GROUP BY " + groupByCol + " '\r\n";
-            System.Data.SqlClient.SqlCommand cmd = new System.Data.SqlClient.SqlCommand();
             sqlTxt = msg1 + msg2;
-
-            cmd.CommandText = sqlTxt;
             return DataBaseExt.SelectExtension(sqlTxt, pSELECT, pWHERE, pORDER);
         }
 

@@ -190,9 +190,8 @@ namespace MyLibrary.Activities
 				maxTryCount--;
 				try
 				{
-					var result = await _drawerViewModel.LibraryService
+					return await _drawerViewModel.LibraryService
 						.GetLibrary(AppSettingsManager.CurrentLibraryId, true);
-					return result;
 				}
 				catch (RequiresLoginException e)
 				{
@@ -202,8 +201,7 @@ namespace MyLibrary.Activities
 					}
 				}
 			}
-			var resultLast = await _drawerViewModel.LibraryService.GetLibrary(AppSettingsManager.CurrentLibraryId, true);
-			return resultLast;
+			return await _drawerViewModel.LibraryService.GetLibrary(AppSettingsManager.CurrentLibraryId, true);
 
 		}
 
@@ -468,7 +466,7 @@ namespace MyLibrary.Activities
 
 			// Width grows with the text length. For example, 10 characters give 10*25+100 = 350
 			// pixels.
-			int width = (int) (barcode.Length * 25 + 100);
+			int width = barcode.Length * 25 + 100;
 
             const int height = 150;
 

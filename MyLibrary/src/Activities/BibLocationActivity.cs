@@ -86,8 +86,7 @@ namespace MyLibrary.Activities
             var bibliographicString = Intent.GetStringExtra("SelectedBib");
             // The caller must put a JSON record under "SelectedBib"; this screen reads no other
             // source for it.
-            var bibliographic = JsonConvert.DeserializeObject<BibliographicRecord>(bibliographicString);
-            return bibliographic;
+            return JsonConvert.DeserializeObject<BibliographicRecord>(bibliographicString);
         }
     }
 }

@@ -70,8 +70,7 @@ namespace MyLibrary.Activities
                 // passes Title and Url to WebPageActivity.
                 foreach (var extra in model.ActivityData)
                 {
-                    var value = extra.Value;
-                    intent.PutExtra(extra.Key, value);
+                    intent.PutExtra(extra.Key, extra.Value);
                 }
 
                 StartActivity(intent);

@@ -284,9 +284,7 @@ namespace MyLibrary.Activities
 
         private async Task<bool> FetchProfile()
         {
-            var result = await _viewModel.FetchAccountProfile(true);
-
-            return result;
+            return await _viewModel.FetchAccountProfile(true);
         }
     }
 }

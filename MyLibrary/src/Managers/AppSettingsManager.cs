@@ -362,9 +362,7 @@ namespace MyLibrary.Managers
                 locationObjects.Add(thisDefaultLocationObject);
             }
 
-            var newDefaultString = JsonConvert.SerializeObject(locationObjects);
-
-            DefaultLocationsString = newDefaultString;
+            DefaultLocationsString = JsonConvert.SerializeObject(locationObjects);
         }
 
         public Location GetCurrentDefaultLocation()
@@ -383,13 +381,11 @@ namespace MyLibrary.Managers
             // The text is split on '_': the first part is the code and the second is the name. A
             // name that contains '_' is cut there. For example, "MAIN_Central_West" reads back as
             // Name "Central".
-            var defaultLocationObject = new Location
+            return new Location
             {
                 Code = defaultLocation.DefaultLocation.Split('_')[0],
                 Name = defaultLocation.DefaultLocation.Split('_')[1],
             };
-
-            return defaultLocationObject;
         }
 
     #region Settings Access
