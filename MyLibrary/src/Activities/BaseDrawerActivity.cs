@@ -661,12 +661,12 @@ namespace MyLibrary.Activities
 		/// Slides a view from xAnim to 0 over 200 ms. The delay is 100 ms per index, so three items
 		/// start at 0, 100 and 200 ms.
 		/// </summary>
-		private void AnimateNavItemObject(View view, int count)
+		private void AnimateNavItemObject(View view, int index)
 		{
 			var eleCollapse = ObjectAnimator.OfFloat(view, "x", xAnim, 0);
 			eleCollapse.SetDuration(200);
 
-			eleCollapse.StartDelay = 100 * count;
+			eleCollapse.StartDelay = 100 * index;
 
 			eleCollapse.Start();
 		}

@@ -224,7 +224,7 @@ namespace MyLibrary.Activities
             {
                 // Alert Failure
                 AlertFactory.GetAlert(this, GetString(Resource.String.msg_alert_network_title_error), _viewModel.LastException?.Message ?? GetString(Resource.String.error_message_something_went_wrong),
-                    GetString(Resource.String.alert_ok_button_title), HandleEventHandler).Show();
+                    GetString(Resource.String.alert_ok_button_title), AlertOkButton_Click).Show();
                 MsgHelper.HideLoading();
             }
         }
@@ -245,7 +245,7 @@ namespace MyLibrary.Activities
             return true;
         }
 
-        private void HandleEventHandler(object sender, DialogClickEventArgs e)
+        private void AlertOkButton_Click(object sender, DialogClickEventArgs e)
         {
             Finish();
         }

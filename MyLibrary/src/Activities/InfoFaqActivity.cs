@@ -171,12 +171,12 @@ namespace MyLibrary.Activities
             LibraryStorageHelper.LibraryChanged -= LibraryStorageHelperOnLibraryChanged;
         }
 
-        public int GetPixelFromDips(float pixels)
+        public int GetPixelFromDips(float dips)
         { 
             // Get the screen's density scale
             var scale = Resources.DisplayMetrics.Density;
             // Convert the dps to pixels, based on density scale
-            return (int)(pixels * scale + 0.5f);
+            return (int)(dips * scale + 0.5f);
         }
 
         void ExpListView_GroupCollapse(object sender, ExpandableListView.GroupCollapseEventArgs e)

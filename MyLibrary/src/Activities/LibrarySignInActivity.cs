@@ -153,7 +153,7 @@ namespace MyLibrary.Activities
             _signInButton.Click += SignInButton_Click;
             _skipButton.Click += SkipButton_Click;
             _barcodeScannerButton.Click += BarcodeScannerButton_Click;
-            _authMethodChangeButton.Click += SignInWarningTextView_Click;
+            _authMethodChangeButton.Click += AuthMethodChangeButton_Click;
             _pinEditText.EditorAction += OnSignInFromKeyboardClicked;
         }
 
@@ -164,7 +164,7 @@ namespace MyLibrary.Activities
             _signInButton.Click -= SignInButton_Click;
             _skipButton.Click -= SkipButton_Click;
             _barcodeScannerButton.Click -= BarcodeScannerButton_Click;
-            _authMethodChangeButton.Click -= SignInWarningTextView_Click;
+            _authMethodChangeButton.Click -= AuthMethodChangeButton_Click;
             _pinEditText.EditorAction -= OnSignInFromKeyboardClicked;
         }
 
@@ -232,7 +232,7 @@ namespace MyLibrary.Activities
         /// The link swaps methods: while NativeSIP is current it picks LdapMethod; any other or
         /// null current method picks NativeMethod.
         /// </summary>
-        private void SignInWarningTextView_Click(object sender, EventArgs e)
+        private void AuthMethodChangeButton_Click(object sender, EventArgs e)
         {
             if (AppSettingsManager.CurrentMethod != null && AppSettingsManager.CurrentMethod.AuthMethodName == AuthMethodName.NativeSIP)
             {

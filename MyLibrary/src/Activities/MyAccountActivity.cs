@@ -124,9 +124,7 @@ namespace MyLibrary.Activities
             {
                 // Tablet icons use one eighth of the width in dp, turned back to pixels: on a 1600
                 // px wide screen at density 2 that is 800 dp / 8 × 2 = 200 px.
-                var dp = (int)Math.Round(Resources.DisplayMetrics.Density * (PixelsToDp(displayMetrics.WidthPixels) / 8f));
-
-                pixels = dp;
+                pixels = (int)Math.Round(Resources.DisplayMetrics.Density * (PixelsToDp(displayMetrics.WidthPixels) / 8f));
                 textSize = 21f;
 
                 // Bind view
@@ -148,10 +146,8 @@ namespace MyLibrary.Activities
             {
                 // Phone icons use the width in dp divided by 6.4286; on 360 dp at density 3 that
                 // is about 56 dp, so 168 px.
-                var dp = (int)Math.Round(Resources.DisplayMetrics.Density * (PixelsToDp(displayMetrics.WidthPixels) / 6.4286));
+                pixels = (int)Math.Round(Resources.DisplayMetrics.Density * (PixelsToDp(displayMetrics.WidthPixels) / 6.4286));
                 textSize = 14f;
-
-                pixels = dp;
             }
 
             myAccountCheckoutImageView.LayoutParameters = new LinearLayout.LayoutParams(pixels, pixels);

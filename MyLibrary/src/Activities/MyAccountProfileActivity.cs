@@ -23,7 +23,7 @@ namespace MyLibrary.Activities
     public class MyAccountProfileActivity : BaseDrawerActivity
     {
         private const string ShowCardAnalyticsButtonName = "show card";
-        private const string ShowCardAnalyticsChangeEmailName = "change (email)";
+        private const string ChangeEmailAnalyticsButtonName = "change (email)";
 
         private readonly MyAccountProfileViewModel _viewModel = new MyAccountProfileViewModel();
 
@@ -140,7 +140,7 @@ namespace MyLibrary.Activities
         private void ChangeEmailButton_Click(object sender, System.EventArgs e)
         {
             SendAnalytics("ML_ACTION",
-                          string.Format("[{0}].[{1}].[{2}]", GetAnalyticsScreenName(), "button", ShowCardAnalyticsChangeEmailName),
+                          string.Format("[{0}].[{1}].[{2}]", GetAnalyticsScreenName(), "button", ChangeEmailAnalyticsButtonName),
                           "source");
 
             if (AppSettingsManager.CanChangeEmailInCurrentLibrary)

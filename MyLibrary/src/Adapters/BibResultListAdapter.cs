@@ -120,12 +120,12 @@ namespace MyLibrary.Adapters
 
             // The value passed to the icon helper is true when the record is checked out or on
             // hold.
-            var isBibAvailable = bibRecord.IsCheckedOut || bibRecord.IsOnHold;
+            var isCheckedOutOrOnHold = bibRecord.IsCheckedOut || bibRecord.IsOnHold;
 
             SetBibCheckoutStatus(bibRecord.IsCheckedOut, bibCheckoutStatus, bibRecord.IsOnHold);
             SetSwipeLeftButtonText(bibRecord, swipeActionTextView);
 
-            var iconId = new IconHelper().GetImageCode(bibRecord.MaterialSubCategory, isBibAvailable);
+            var iconId = new IconHelper().GetImageCode(bibRecord.MaterialSubCategory, isCheckedOutOrOnHold);
             if (iconId != null)
             {
                 bibFormatImage.Visibility = ViewStates.Visible;

@@ -223,7 +223,7 @@ namespace MyLibrary.Adapters
                 swipeActionTextView = view.FindViewById<TextView>(Resource.Id.swipeActionsTextView);
                 swipeActionTextView.SetOnClickListener(new CustomOnClickItemListner { HandleOnClick = async () =>
                     {
-                        var position1 = (int) view.Tag;
+                        var rowPosition = (int) view.Tag;
                         var activity = (KeywordSearchActivity)_context;
 
                         // The action is picked by matching the label text against the strings set
@@ -232,16 +232,16 @@ namespace MyLibrary.Adapters
                         if (swipeActionTextView.Text == _context.GetString(Resource.String.menu_checkout))
                         {
                             activity.SendAnalytics("ML_CHECKOUTS", string.Format("[{0}].[{1}]", activity.GetAnalyticsScreenName(), "begin_checkout"), "action");
-                            await ((KeywordSearchActivity)_context).Checkout(_results[position1]);
+                            await ((KeywordSearchActivity)_context).Checkout(_results[rowPosition]);
                         }
                         else if (swipeActionTextView.Text == _context.GetString(Resource.String.menu_place_hold))
                         {
                             activity.SendAnalytics("ML_HOLDS", string.Format("[{0}].[{1}]", activity.GetAnalyticsScreenName(), "begin_place_hold"), "action");
-                            await activity.PlaceOnHold(_results[position1]);
+                            await activity.PlaceOnHold(_results[rowPosition]);
                         }
                         else
                         {
-                            ((KeywordSearchActivity)_context).StartBibDetailActivity(position1);
+                            ((KeywordSearchActivity)_context).StartBibDetailActivity(rowPosition);
                         }
                         // The swipe closes only after the awaited action has finished.
                         swipeLayout.Close();

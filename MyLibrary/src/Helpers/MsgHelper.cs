@@ -207,7 +207,7 @@ namespace MyLibrary.Helpers
                                         Color? backColor = null,
                                         Color? textColor = null,
                                         System.Action action = null,
-                                        int iconPath = -1,
+                                        int iconResourceId = -1,
                                         Context context = null,
                                         string actionText = null)
         {
@@ -223,10 +223,10 @@ namespace MyLibrary.Helpers
             var spannable = new SpannableStringBuilder();
             // Two spaces are added and the image span covers the first one, so the icon sits one
             // space before the text. After Append("  ") the length is 2 and the span covers [0,1).
-            if (iconPath != -1)
+            if (iconResourceId != -1)
             {
                 spannable.Append("  ");
-                spannable.SetSpan(new ImageSpan(ctx, iconPath), spannable.Length() -2, spannable.Length() -1, default(SpanTypes));
+                spannable.SetSpan(new ImageSpan(ctx, iconResourceId), spannable.Length() -2, spannable.Length() -1, default(SpanTypes));
             }
             spannable.Append(msg);
 

@@ -108,40 +108,40 @@ namespace MyLibrary.Infrastructure
 
 		private Dictionary<string, string> GetExtraInformation(Dictionary<string, string> extraData = null)
 		{
-			var additionalDataList = new Dictionary<string, string>();
+			var additionalData = new Dictionary<string, string>();
 			// Add Library id & name"
 			try
 			{
-				additionalDataList.Add("Library Id", _settings.CurrentLibraryId.ToString());
+				additionalData.Add("Library Id", _settings.CurrentLibraryId.ToString());
 			}
 			catch (Exception e)
 			{
-				additionalDataList.Add("Library Id", "EXCEPTION: " + e.Message);
+				additionalData.Add("Library Id", "EXCEPTION: " + e.Message);
 			}
 
 			try
 			{
-				additionalDataList.Add("Library Name", _settings.CurrentLibraryName);
+				additionalData.Add("Library Name", _settings.CurrentLibraryName);
 			}
 			catch (Exception e)
 			{
-				additionalDataList.Add("Library Name", "EXCEPTION: " + e.Message);
+				additionalData.Add("Library Name", "EXCEPTION: " + e.Message);
 			}
 
 			// Add DNS servers
-			additionalDataList.Add("DNS servers", _dnsAddresses);
+			additionalData.Add("DNS servers", _dnsAddresses);
 
 			// Add Current Activity
 			var currentActivity = CrossCurrentActivity.Current.Activity;
 			// The value is null when no activity is current.
-			additionalDataList.Add("Current Activity", currentActivity?.GetType().FullName);
+			additionalData.Add("Current Activity", currentActivity?.GetType().FullName);
 
 			// Add Configuration
-			additionalDataList.Add("Configuration", GetConfiguration());
+			additionalData.Add("Configuration", GetConfiguration());
 
-			additionalDataList.Add("Platform ", $"Name: {_settings.Platform.PlatformName}; Uri: {_settings.Platform.ApiBaseUri}");
+			additionalData.Add("Platform ", $"Name: {_settings.Platform.PlatformName}; Uri: {_settings.Platform.ApiBaseUri}");
 
-			additionalDataList.Add("Site category", _settings.SiteCategory.ToString());
+			additionalData.Add("Site category", _settings.SiteCategory.ToString());
 
 			if (extraData != null)
 			{
@@ -149,11 +149,11 @@ namespace MyLibrary.Infrastructure
 				{
 					// TryAdd means built-in keys win: caller data that reuses a key such as
 					// "Library Id" is silently dropped.
-					additionalDataList.TryAdd(item.Key, item.Value);
+					additionalData.TryAdd(item.Key, item.Value);
 				}
 			}
 
-			return additionalDataList;
+			return additionalData;
 		}
 
 		public Dictionary<string, string> SetCallerMethodNameToExtraData(Dictionary<string, string> extraData, string callerMethodName)

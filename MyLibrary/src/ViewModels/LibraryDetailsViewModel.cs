@@ -42,9 +42,9 @@ namespace MyLibrary.ViewModels
             }
             // Compared before Library is replaced, so the first call after a null Library reports
             // a change whenever the stored name is not null.
-            var response = !string.Equals(Library?.Name, storedLibrary.Data.Name);
+            var nameChanged = !string.Equals(Library?.Name, storedLibrary.Data.Name);
             Library = storedLibrary.Data;
-            return response;
+            return nameChanged;
         }
 
         /// <summary>
