@@ -255,18 +255,18 @@ namespace MyLibrary
 
             if (System.IO.File.Exists(pFilePath))
             {
-                var oGameConfigInfoJson = System.IO.File.ReadAllText(pFilePath);
+                var oConfigInfoJson = System.IO.File.ReadAllText(pFilePath);
 
-                var oGameConfigInfo = JsonConvertExt.GetDeserializeData<T>(oGameConfigInfoJson);
+                var oConfigInfo = JsonConvertExt.GetDeserializeData<T>(oConfigInfoJson);
 
                 //建立一個預設的空的實體
-                var localGameConfigInfo = Activator.CreateInstance<T>();
+                var oDefaultConfigInfo = Activator.CreateInstance<T>();
 
-                foreach (var pi in oGameConfigInfo.GetType().GetProperties())
+                foreach (var pi in oConfigInfo.GetType().GetProperties())
                 {
                     var piName = pi.Name;
-                    var piValue = pi.GetValue(oGameConfigInfo, null);
-                    var dftValue = localGameConfigInfo.GetType().GetProperty(piName).GetValue(localGameConfigInfo, null);
+                    var piValue = pi.GetValue(oConfigInfo, null);
+                    var dftValue = oDefaultConfigInfo.GetType().GetProperty(piName).GetValue(oDefaultConfigInfo, null);
 
                     // Equals compares reference types such as lists by reference, so non-null
                     // collection properties always count as changed.

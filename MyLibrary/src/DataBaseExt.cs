@@ -616,13 +616,13 @@ CREATE TABLE " + strTableName + @" (
             using (TransactionScope ts = new TransactionScope())
             {
                 string strConn = ConfigExt.GetAppConfig(EnumExt.ConfigEnum.SqlDbConnStr);
-                SqlConnection iConnXXX = new SqlConnection(strConn);
+                SqlConnection iConn = new SqlConnection(strConn);
                 SqlCommand cmdDoWork = new SqlCommand();
                 try
                 {
-                    iConnXXX.Open();
+                    iConn.Open();
                     cmdDoWork.CommandText = strMemory;
-                    cmdDoWork.Connection = iConnXXX;
+                    cmdDoWork.Connection = iConn;
                     DBBaseTool.WriteToFile(cmdDoWork.CommandText);
                     cmdDoWork.ExecuteNonQuery();
                     ts.Complete();
@@ -633,8 +633,8 @@ CREATE TABLE " + strTableName + @" (
                 }
                 finally
                 {
-                    iConnXXX.Close();
-                    iConnXXX.Dispose();
+                    iConn.Close();
+                    iConn.Dispose();
                 }
             }
 

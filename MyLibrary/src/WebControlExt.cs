@@ -400,10 +400,10 @@ namespace MyLibrary
                 {
                     // The prefix length is fixed at 3. A 3-character ID produces an empty field
                     // name, which matches a column only if one has an empty name.
-                    int iTwoID = 3;
-                    if (pCtrl.ID != null && pCtrl.ID.Length >= iTwoID)
+                    int iPrefixLength = 3;
+                    if (pCtrl.ID != null && pCtrl.ID.Length >= iPrefixLength)
                     {
-                        string FieldName = pCtrl.ID.Substring(iTwoID, pCtrl.ID.Length - iTwoID);
+                        string FieldName = pCtrl.ID.Substring(iPrefixLength, pCtrl.ID.Length - iPrefixLength);
                         if (pDr.Table.Columns.IndexOf(FieldName) > -1)
                         {
                             // DataRow nulls (DBNull) turn into empty strings through ToString().
@@ -444,10 +444,10 @@ namespace MyLibrary
                 {
                     // Uses the same 3-character prefix rule as the DataRow overload. A control
                     // with a null or too-short ID is skipped.
-                    int iTwoID = 3;
-                    if (pCtrl.ID != null && pCtrl.ID.Length >= iTwoID)
+                    int iPrefixLength = 3;
+                    if (pCtrl.ID != null && pCtrl.ID.Length >= iPrefixLength)
                     {
-                        string FieldName = pCtrl.ID.Substring(iTwoID, pCtrl.ID.Length - iTwoID);
+                        string FieldName = pCtrl.ID.Substring(iPrefixLength, pCtrl.ID.Length - iPrefixLength);
                         if (pDict.ContainsKey(FieldName))
                         {
                             SetControlValue(pParent, pCtrl.ID, pDict[FieldName]);
@@ -726,10 +726,10 @@ namespace MyLibrary
                 if (bIsVie &&
                    !(pCtrl is INamingContainer) && !(pCtrl is Label))
                 {
-                    int iTwoID = 3;
-                    if (pCtrl.ID != null && pCtrl.ID.Length >= iTwoID)
+                    int iPrefixLength = 3;
+                    if (pCtrl.ID != null && pCtrl.ID.Length >= iPrefixLength)
                     {
-                        string FieldName = pCtrl.ID.Substring(iTwoID, pCtrl.ID.Length - iTwoID);
+                        string FieldName = pCtrl.ID.Substring(iPrefixLength, pCtrl.ID.Length - iPrefixLength);
                         if (pDr.Table.Columns.IndexOf(FieldName) > -1)
                         {
                             // The value is read with type None, so date and number text is stored
@@ -784,10 +784,10 @@ namespace MyLibrary
                 if (bIsVie &&
                        !(pCtrl is INamingContainer) && !(pCtrl is Label))
                 {
-                    int iTwoID = 3;
-                    if (pCtrl.ID != null && pCtrl.ID.Length >= iTwoID)
+                    int iPrefixLength = 3;
+                    if (pCtrl.ID != null && pCtrl.ID.Length >= iPrefixLength)
                     {
-                        string FieldName = pCtrl.ID.Substring(iTwoID, pCtrl.ID.Length - iTwoID);
+                        string FieldName = pCtrl.ID.Substring(iPrefixLength, pCtrl.ID.Length - iPrefixLength);
                         if (pDict.ContainsKey(FieldName))
                         {
                             // Existing keys are overwritten and new ones are added. When two
@@ -848,10 +848,10 @@ namespace MyLibrary
 
                 if (bIsVie && !(pCtrl is INamingContainer) && !(pCtrl is Label))
                 {
-                    int iTwoID = 3;
-                    if (pCtrl.ID != null && pCtrl.ID.Length >= iTwoID)
+                    int iPrefixLength = 3;
+                    if (pCtrl.ID != null && pCtrl.ID.Length >= iPrefixLength)
                     {
-                        string sFieldName = pCtrl.ID.Substring(iTwoID, pCtrl.ID.Length - iTwoID);
+                        string sFieldName = pCtrl.ID.Substring(iPrefixLength, pCtrl.ID.Length - iPrefixLength);
 
                         // The property name must match the ID suffix exactly, since GetProperty is
                         // case-sensitive by default. A field with that name is ignored.
