@@ -59,7 +59,7 @@ namespace Innovative.MyLibrary.Services
         /// For example, a fetch at 10:00 means a call at 10:14 uses the cache and a call at 10:16
         /// refetches.
         /// </summary>
-        bool profileUpdateNeeded(DateTime? lastUpdateTime)
+        bool updateNeeded(DateTime? lastUpdateTime)
         {
             if (!lastUpdateTime.HasValue)
                 return true;
@@ -74,7 +74,7 @@ namespace Innovative.MyLibrary.Services
         {
             bool useCache = true;
 
-            if (profileUpdateNeeded(lastUpdateCheckoutsTime))
+            if (updateNeeded(lastUpdateCheckoutsTime))
             {
                 useCache = false;
                 lastUpdateCheckoutsTime = DateTime.Now;
@@ -262,7 +262,7 @@ namespace Innovative.MyLibrary.Services
         {
             bool useCache = true;
 
-            if (profileUpdateNeeded(lastUpdateHoldsTime))
+            if (updateNeeded(lastUpdateHoldsTime))
             {
                 useCache = false;
                 lastUpdateHoldsTime = DateTime.Now;
@@ -500,23 +500,23 @@ namespace Innovative.MyLibrary.Services
             var result = new ServiceModel<EtitleCheckoutApiModel>();
             try
             {
-                EtitleCheckoutApiModel etitlecheckoutsFromCache;
+                EtitleCheckoutApiModel etitleCheckouts;
                 if (useCache)
                 {
-                    etitlecheckoutsFromCache = await _accountStorage.GetEtitleCheckoutFromMemory(_settings.CurrentLibraryId);
-                    if (etitlecheckoutsFromCache != null)
+                    etitleCheckouts = await _accountStorage.GetEtitleCheckoutFromMemory(_settings.CurrentLibraryId);
+                    if (etitleCheckouts != null)
                     {
-                        result.Data = etitlecheckoutsFromCache;
+                        result.Data = etitleCheckouts;
                         return result;
                     }
                 }
 
-                etitlecheckoutsFromCache = await _accountRepository.GeteTitlesCheckouts();
+                etitleCheckouts = await _accountRepository.GeteTitlesCheckouts();
                 // A null response leaves the existing cache untouched and reports HasError.
-                if (etitlecheckoutsFromCache != null)
+                if (etitleCheckouts != null)
                 {
-                    result.Data = etitlecheckoutsFromCache;
-                    await _accountStorage.AddEtitleCheckoutToMemory(etitlecheckoutsFromCache, _settings.CurrentLibraryId);
+                    result.Data = etitleCheckouts;
+                    await _accountStorage.AddEtitleCheckoutToMemory(etitleCheckouts, _settings.CurrentLibraryId);
                 }
                 result.HasError = result.Data == null;
                 return result;
@@ -632,10 +632,10 @@ namespace Innovative.MyLibrary.Services
             var result = new ServiceModel<ActionResponse>();
             try
             {
-                var emailResult = await _accountRepository.UpdatePin(oldPin, newPin);
+                var pinResult = await _accountRepository.UpdatePin(oldPin, newPin);
                 result.Data = new ActionResponse
                 {
-                    ActionSuccessful = emailResult.ActionSuccessful
+                    ActionSuccessful = pinResult.ActionSuccessful
                 };
                 return result;
             }

@@ -55,8 +55,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     // A 401 body must hold a single error object; if it cannot be parsed,
                     // ParseSingleApiException throws a JsonSerializationException instead of the
                     // authentication exception.
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetItemCopies)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetItemCopies)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.BadRequest:
                     // A bad request is treated as "no copies in this range" and yields an empty
                     // list, so callers paging past the end get an empty page, not an exception.
@@ -91,8 +91,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedLocations = DeserializeWebResponse<List<LocationApiModel>>(responseContent);
                     return deserializedLocations;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetHoldLocations)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetHoldLocations)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -133,8 +133,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var checkoutResult = DeserializeWebResponse<PlaceeBookOnHoldResponseApiModel>(responseContent);
                     return checkoutResult;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CheckouteBook)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CheckouteBook)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -169,8 +169,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                         ActionSuccessful = true
                     };
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CanceleBookHold)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CanceleBookHold)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -200,8 +200,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                 case HttpStatusCode.OK:
                     return true;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CancelCheckIn)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(CancelCheckIn)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.BadRequest:
                     // These string keys identify the failure to the caller; the server's error
                     // body is ignored for these four statuses.
@@ -276,8 +276,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
 
                     return result2;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(PlacePhysicalBookOnHold)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(PlacePhysicalBookOnHold)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -306,8 +306,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedRecords = DeserializeWebResponse<BibliographicApiModel>(responseContent);
                     return deserializedRecords;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetRecordsByIsbn)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetRecordsByIsbn)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 // A bad ISBN search returns an empty BibList rather than throwing, so callers can
@@ -342,8 +342,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedRecord = DeserializeWebResponse<BibliographicDetailApiModel>(responseContent);
                     return deserializedRecord;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetRecord)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetRecord)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -381,11 +381,11 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
             switch (response.StatusCode)
             {
                 case HttpStatusCode.OK:
-                    var checkoutResult = DeserializeWebResponse<PlaceeBookOnHoldResponseApiModel>(responseContent);
-                    return checkoutResult;
+                    var holdResult = DeserializeWebResponse<PlaceeBookOnHoldResponseApiModel>(responseContent);
+                    return holdResult;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(PlaceeBookOnHold)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(PlaceeBookOnHold)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:

@@ -81,8 +81,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var badrequestErrors = ParseErrorArray(responseContent, callerMethod: nameof(GetFindResults));
                     throw new ApiArrayException(badrequestErrors);
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetFindResults)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetFindResults)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
             }

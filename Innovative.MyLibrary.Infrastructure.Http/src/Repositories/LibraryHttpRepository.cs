@@ -41,8 +41,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedFeatures = DeserializeWebResponse<List<FeatureApiModel>>(responseContent);
                     return deserializedFeatures;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetAvailableFeatures)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetAvailableFeatures)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -69,8 +69,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedLibrary = DeserializeWebResponse<LibraryApiModel>(responseContent);
                     return deserializedLibrary;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetLibrary)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetLibrary)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -97,8 +97,8 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
                     var deserializedLibraries = DeserializeWebResponse<List<LibraryInfoApiModel>>(responseContent);
                     return deserializedLibraries;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetLibraries)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetLibraries)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:
@@ -121,11 +121,11 @@ namespace Innovative.MyLibrary.Infrastructure.Http.Repositories
             switch (response.StatusCode)
             {
                 case HttpStatusCode.OK:
-                    var deserializedLibraries = DeserializeWebResponse<List<MaterialTypeApiModel>>(responseContent);
-                    return deserializedLibraries;
+                    var deserializedMaterialTypes = DeserializeWebResponse<List<MaterialTypeApiModel>>(responseContent);
+                    return deserializedMaterialTypes;
                 case HttpStatusCode.Unauthorized:
-                    var unauthorizedException = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetMaterialTypes)).ErrorDescription;
-                    throw new AuthenticationFailedException(unauthorizedException);
+                    var unauthorizedMessage = ParseSingleApiException(responseContent, "authentication failed", callerMethod: nameof(GetMaterialTypes)).ErrorDescription;
+                    throw new AuthenticationFailedException(unauthorizedMessage);
                 case HttpStatusCode.GatewayTimeout:
                     throw new GatewayTimeoutException();
                 default:

@@ -20,10 +20,10 @@ namespace MyLibraryBase.Utils
 		/// <summary>
 		/// The caller owns the stream; it is read from its current position and left open.
 		/// </summary>
-		public static void Load<T>(ref T obj, Stream filePath) where T : class
+		public static void Load<T>(ref T obj, Stream stream) where T : class
 		{
 			var xs = new XmlSerializer(typeof(T));
-			obj = xs.Deserialize(filePath) as T;
+			obj = xs.Deserialize(stream) as T;
 		}
 
 		public static void Save(object obj, string filePath)
@@ -40,10 +40,10 @@ namespace MyLibraryBase.Utils
 		/// The string argument holds the XML text itself, not a file path; it is read through a
 		/// StringReader.
 		/// </summary>
-		public static void LoadMemory<T>(ref T obj, string filePath) where T : class
+		public static void LoadMemory<T>(ref T obj, string xml) where T : class
 		{
 			XmlSerializer xs;
-			using (StringReader reader = new StringReader(filePath))
+			using (StringReader reader = new StringReader(xml))
 			{
 				xs = new XmlSerializer(typeof(T));
 				obj = xs.Deserialize(reader) as T;
