@@ -55,8 +55,9 @@ namespace MyLibrary.ViewModels
                     return false;
                 }
 
-                // At most ItemsPerPage - 1 results are kept per page; with 20 per page, results
-                // beyond the 19th are dropped.
+                // At most ItemsPerPage - 1 results are kept per page: the repository's pages overlap
+                // by one (page p starts at (ItemsPerPage - 1) * p), so the last result is the first
+                // of the next page.
                 for (int i = 0; i < Math.Min(response.Data.Results.Count, KeywordSearchRepository.ItemsPerPage - 1); i++)
                 {
                     KeywordResults.Add(response.Data.Results[i]);
