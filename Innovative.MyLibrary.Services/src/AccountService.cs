@@ -96,9 +96,9 @@ namespace Innovative.MyLibrary.Services
 
         private async Task<ServiceModel<List<Checkout>>> GetCheckouts(bool useCache, bool useCacheInEtitles, bool retryOnAuthFailure)
         {
-            // This is a synchronous wait on a size-one gate. The gate is not re-entrant, so any
-            // path that calls this method again must release the gate first.
-            CheckoutsSemaphore.Wait();
+            // The gate holds one caller and is not re-entrant, so any path that calls this method
+            // again must release the gate first.
+            await CheckoutsSemaphore.WaitAsync();
             try
             {
                 List<Checkout> coCheckouts;
@@ -119,11 +119,10 @@ namespace Innovative.MyLibrary.Services
 
                 coCheckouts = _mapper.Map<List<Checkout>>(data);
 
-                // This assumes the e-title result always has Data with Evendors. The error path of
-                // GetEtitleCheckout returns whatever HandleErrorAndReturnStatus builds.
+                // A failed e-title fetch has no Data, and then only the physical loans are listed.
                 var etitlesCheckouts = await GetEtitleCheckout(useCacheInEtitles);
 
-                foreach (var vendor in etitlesCheckouts.Data.Evendors)
+                foreach (var vendor in etitlesCheckouts.Data?.Evendors ?? new List<EvendorApiModel>())
                 {
                     // The vendor is passed through the mapping context items, so the Checkout
                     // profile can stamp each e-title loan with its vendor.
@@ -204,7 +203,7 @@ namespace Innovative.MyLibrary.Services
 
         private async Task<ServiceModel<List<Fine>>> GetFines(bool useCache, bool retryOnAuthFailure)
         {
-            FinesSemaphore.Wait();
+            await FinesSemaphore.WaitAsync();
             try
             {
                 if (useCache)
@@ -278,7 +277,7 @@ namespace Innovative.MyLibrary.Services
 
         private async Task<ServiceModel<List<Hold>>> GetHolds(bool useCache, bool useCacheInEtitles, bool retryOnAuthFailure)
         {
-            HoldsSemaphore.Wait();
+            await HoldsSemaphore.WaitAsync();
             try
             {
                 // Pending local holds are placed but not yet reported by the server. Any of them
@@ -322,7 +321,7 @@ namespace Innovative.MyLibrary.Services
 
                 var etitlesCheckouts = await GetEtitleCheckout(useCacheInEtitles);
 
-                foreach (var vendor in etitlesCheckouts.Data.Evendors)
+                foreach (var vendor in etitlesCheckouts.Data?.Evendors ?? new List<EvendorApiModel>())
                 {
                     var vendorHolds = _mapper.Map<List<EtitleHoldDetailApiModel>, List<Hold>>(vendor.EtitleHolds, opt => opt.Items["Vendor"] = vendor.Vendor);
                     accountholds = accountholds.Concat(vendorHolds).ToList();
@@ -418,7 +417,7 @@ namespace Innovative.MyLibrary.Services
 
         private async Task<ServiceModel<Profile>> GetProfile(bool useCache, bool retryOnAuthFailure)
         {
-            ProfileSemaphore.Wait();
+            await ProfileSemaphore.WaitAsync();
             var result = new ServiceModel<Profile>();
             try
             {
@@ -496,7 +495,7 @@ namespace Innovative.MyLibrary.Services
 
         private async Task<ServiceModel<EtitleCheckoutApiModel>> GetEtitleCheckout(bool useCache, bool retryOnAuthFailure)
         {
-            EtitleSemaphore.Wait();
+            await EtitleSemaphore.WaitAsync();
             var result = new ServiceModel<EtitleCheckoutApiModel>();
             try
             {

@@ -92,7 +92,12 @@ namespace Innovative.MyLibrary.Services
         /// With useCache true, a stored library is returned without any network call. The
         /// connectivity check still runs first, so a cached library is not returned while offline.
         /// </summary>
-        public async Task<ServiceModel<Library>> GetLibrary(int libraryId, bool useCache = true)
+        public Task<ServiceModel<Library>> GetLibrary(int libraryId, bool useCache = true)
+        {
+            return GetLibrary(libraryId, useCache, true);
+        }
+
+        private async Task<ServiceModel<Library>> GetLibrary(int libraryId, bool useCache, bool retryOnAuthFailure)
         {
             var extraData = new Dictionary<string, string>
             {
@@ -102,8 +107,6 @@ namespace Innovative.MyLibrary.Services
 
             var result = new ServiceModel<Library>();
             LibraryApiModel apiResult = null;
-            // Starts as an empty Library so the fallback handlers below always have something to
-            // store and return, even when the failure came before the mapping step.
             Library library = new Library();
 
             try
@@ -131,29 +134,22 @@ namespace Innovative.MyLibrary.Services
 
                 return result;
             }
-            catch (AuthenticationFailedException)
+            catch (AuthenticationFailedException ex)
             {
+                if (!retryOnAuthFailure) return HandleErrorAndReturnStatus<ServiceModel<Library>>(ex, extraData);
                 try
                 {
                     await _authService.UpdateTokens(false, true);
 
                     // After a token refresh the cache is skipped so the library is fetched again
-                    // from the server. Because of the outer try, a second authentication failure
-                    // here falls to the catch below instead of looping.
-                    return await GetLibrary(libraryId, useCache: false);
+                    // from the server, once; a second authentication failure is returned as an
+                    // error.
+                    return await GetLibrary(libraryId, false, false);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    // If the refresh or the retry fails, the catch returns whatever library object
-                    // is held at that point, and HasError stays false because that object is never
-                    // null.
-                    result = new ServiceModel<Library> { Data = library };
-
-                    await _libraryStorage.SetLibrary(result.Data);
-
-                    result.HasError = (result.Data == null);
-
-                    return result;
+                    // A refresh that fails is returned as an error.
+                    return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
                 }
             }
             catch (JsonSerializationException e)
@@ -176,15 +172,9 @@ namespace Innovative.MyLibrary.Services
             {
                 return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                result = new ServiceModel<Library> { Data = library };
-
-                await _libraryStorage.SetLibrary(result.Data);
-
-                result.HasError = (result.Data == null);
-
-                return result;
+                return HandleErrorAndReturnStatus<ServiceModel<Library>>(e, extraData);
             }
         }
 

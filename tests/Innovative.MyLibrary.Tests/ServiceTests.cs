@@ -57,6 +57,41 @@ namespace Innovative.MyLibrary.Tests
         }
 
         [Fact]
+        public async Task AFailedEtitleFetch_LeavesThePhysicalCheckoutsAndHolds()
+        {
+            var http = new FakeHttpClient(request => request.RequestUri.AbsolutePath.EndsWith("patron/etitles")
+                ? (HttpStatusCode.InternalServerError, "{\"error\":\"server_error\",\"error_description\":\"down\"}")
+                : (HttpStatusCode.OK, "[{\"Id\":1,\"Record\":\"1003\",\"PlacedDate\":\"2025-01-02\",\"Status\":{\"Code\":\"0\"}}]"));
+            var service = new AccountService(_logger, new AccountHttpRepository(http), new AccountStorage(_logger), _settings, new FakeMessageRetriever(), new Online(), _mapper, null);
+
+            var checkouts = await service.GetCheckouts(false, false);
+            var holds = await service.GetHolds(false, false);
+
+            Assert.False(checkouts.HasError);
+            Assert.Equal("1003", checkouts.Data.Single().Record);
+            Assert.False(holds.HasError);
+            Assert.Equal("1003", holds.Data.Single().Record);
+        }
+
+        [Theory]
+        [InlineData(HttpStatusCode.OK, "<html>down</html>")]
+        [InlineData(HttpStatusCode.Unauthorized, "{\"error\":\"invalid_token\",\"error_description\":\"expired\"}")]
+        public async Task ALibraryThatCannotBeRead_OrWhoseTokenCannotBeRefreshed_IsAnError(HttpStatusCode status, string body)
+        {
+            var http = new FakeHttpClient(request => request.RequestUri.AbsolutePath.EndsWith("/token")
+                ? (HttpStatusCode.BadRequest, "{\"error\":\"invalid_grant\",\"error_description\":\"expired\"}")
+                : (status, body));
+            var auth = new AuthService(_logger, new AuthHttpRepository(http, null), new AuthStorage(_logger), new FakeMessageRetriever(), new Online(), _mapper, _settings);
+            var service = new LibraryService(_logger, new LibraryHttpRepository(http, null, _logger), new LibraryStorage(_logger),
+                new FakeMessageRetriever(), new Online(), _mapper, auth);
+
+            var result = await service.GetLibrary(4, false);
+
+            Assert.True(result.HasError);
+            Assert.Null(result.Data);
+        }
+
+        [Fact]
         public async Task AFailedEbookReturn_IsAnErrorWithItsCode()
         {
             var http = new FakeHttpClient(request => (HttpStatusCode.NotFound, ""));
@@ -111,6 +146,11 @@ namespace Innovative.MyLibrary.Tests
 
             Assert.True(result.HasError);
             Assert.Equal(2, http.Requests.Count(r => r.EndsWith("/versions")));
+
+            var libraries = new LibraryService(_logger, new LibraryHttpRepository(http, null, _logger), new LibraryStorage(_logger),
+                new FakeMessageRetriever(), new Online(), _mapper, service);
+            Assert.True((await libraries.GetLibrary(4, false)).HasError);
+            Assert.Equal(2, http.Requests.Count(r => r.EndsWith("/libraries/4")));
         }
 
         [Fact]

@@ -51,6 +51,19 @@ namespace MyLibrary.App.Tests
         }
 
         [Fact]
+        public async Task TwoFetchesStartedOnTheUiThread_BothFinish()
+        {
+            await SignIn();
+            var started = new TaskCompletionSource<Task>();
+
+            Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity.RunOnUiThread(() => started.SetResult(
+                Task.WhenAll(_viewModel.FetchAccountCheckouts(false, false), _viewModel.FetchAccountCheckouts(false, false))));
+
+            Assert.Same(started.Task, await Task.WhenAny(started.Task, Task.Delay(10000)));
+            Assert.Same(started.Task.Result, await Task.WhenAny(started.Task.Result, Task.Delay(10000)));
+        }
+
+        [Fact]
         public async Task FetchOffline_KeepsTheListAndStillTellsIt()
         {
             await SignIn();
