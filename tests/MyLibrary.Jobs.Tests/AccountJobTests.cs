@@ -74,6 +74,13 @@ namespace MyLibrary.Jobs.Tests
             Do("tap \"Yes\"");
             Assert.Equal(1, Read(s => s.Checkouts.Single(c => c.Id == 503).Renewals));
             Assert.Equal(fines + 1, Read(s => s.Fines.Count));
+
+            // A confirmation the server refuses (the limit reached meanwhile) ends the loading and says so.
+            Do("wait 3500", "tap checkoutRenewButton#2");
+            lock (Store)
+                Store.Checkouts.Single(c => c.Id == 503).Renewals = 3;
+            Assert.DoesNotContain("-- loading", Do("tap \"Yes\""));
+            Assert.Contains("snackbar \"The checkout could not be renewed.\"", WaitFor("could not be renewed"));
         }
 
         [Fact]

@@ -57,6 +57,11 @@ namespace MyLibrary.ViewModels
 								{
 									successAction?.Invoke(CheckoutActionType.Renew, checkoutId);
 								}
+								else
+								{
+									MsgHelper.HideLoading();
+									ShowErrorMessage(GetResourceString(Resource.String.checkout_renew_fail));
+								}
 							}
 							catch (RequiresLoginException)
 							{
