@@ -134,9 +134,9 @@ namespace MyLibrary
         /// <param name="pIsNativeFileName">是否直接使用 FileName（true：使用 pFileName；false：pFileName_yyyy-MM-dd_HH-mm-ss_fffffff）</param>
         public static void Download(DataTable pDt, string pFileName, bool pIsShowHeader, bool pIsNativeFileName)
         {
-            // The table is wrapped in a new DataSet. A table that already belongs to another
-            // DataSet makes this add throw.
-            Download(new DataSet() { Tables = { pDt } }, pFileName, pIsShowHeader, pIsNativeFileName);
+            // A copy of the table is wrapped in a new DataSet, since a table that already belongs to
+            // another DataSet cannot be added to it.
+            Download(new DataSet() { Tables = { pDt.Copy() } }, pFileName, pIsShowHeader, pIsNativeFileName);
         }
 
         /// <summary>
@@ -210,7 +210,8 @@ namespace MyLibrary
                     {
                         ICell cellHeader = rowOfHeader.GetCell(x);
 
-                        if (cellHeader != null) { dt.Columns.Add(cellHeader.ToString()); }
+                        // A header text already taken names its column by letter, as a missing cell does.
+                        if (cellHeader != null && !dt.Columns.Contains(cellHeader.ToString())) { dt.Columns.Add(cellHeader.ToString()); }
                         else { dt.Columns.Add(Convert.ToChar(65 + x).ToString()); }
                     }
                     // This moves past the header row so that it is not read again as data.

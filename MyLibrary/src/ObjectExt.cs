@@ -241,12 +241,12 @@ namespace MyLibrary
          }
          else
          {
-            // Without a mapping, every public property of pKey that has a same-named property on
-            // pValue is copied. Properties pValue lacks are left unchanged.
+            // Without a mapping, every settable public property of pKey that has a same-named
+            // property on pValue is copied. Properties pValue lacks are left unchanged.
             foreach (var vItem in pKey.GetType().GetProperties())
             {
                lPropValue = pValue.GetType().GetProperty(vItem.Name);
-               if (lPropValue != null)
+               if (lPropValue != null && vItem.CanWrite)
                {
                   lData = lPropValue.GetValue(pValue, null);
                   lData = GetDataByType(lData, vItem.PropertyType);
@@ -461,11 +461,12 @@ namespace MyLibrary
          }
          else
          {
-            // Any type not listed above, including enums and other classes, receives the value's
-            // ToString() text, or null when the value is null.
+            // Any type not listed above receives the value itself when it is already of that type
+            // (an enum, a Guid or another class), else the value's ToString() text, or null when
+            // the value is null.
             if (pValue != null)
             {
-               lData = pValue.ToString();
+               lData = pType.IsInstanceOfType(pValue) ? pValue : pValue.ToString();
             }
          }
          return lData;

@@ -11,11 +11,11 @@ namespace MyLibrary.Utility.Tests
     public class ExcelTests
     {
         // An .xls made with NPOI: the sheet's cells start at the given column.
-        private static MemoryStream Workbook(int pFirstColumn)
+        private static MemoryStream Workbook(int pFirstColumn, string pSecondHeader = "Qty")
         {
             IWorkbook book = new HSSFWorkbook();
             ISheet sheet = book.CreateSheet("Books");
-            string[][] cells = { new[] { "Title", "Qty" }, new[] { "Dune", "3" }, new[] { "Emma", "1" } };
+            string[][] cells = { new[] { "Title", pSecondHeader }, new[] { "Dune", "3" }, new[] { "Emma", "1" } };
             for (int r = 0; r < cells.Length; r++)
             {
                 IRow row = sheet.CreateRow(r);
@@ -55,6 +55,14 @@ namespace MyLibrary.Utility.Tests
             Assert.Equal("Title", dt.Columns[1].ColumnName);
             Assert.Equal("Dune", dt.Rows[0]["Title"]);
             Assert.Equal(DBNull.Value, dt.Rows[0][0]);
+        }
+
+        [Fact]
+        public void ARepeatedHeaderNamesItsColumnByLetter()
+        {
+            DataTable dt = ExcelExt.ToDataTable(Workbook(0, "Title"), "Books", true);
+            Assert.Equal(new[] { "Title", "B" }, new[] { dt.Columns[0].ColumnName, dt.Columns[1].ColumnName });
+            Assert.Equal("3", dt.Rows[0]["B"]);
         }
 
         [Fact]

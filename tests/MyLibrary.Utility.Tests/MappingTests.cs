@@ -17,6 +17,14 @@ namespace MyLibrary.Utility.Tests
             public DateTime? Due { get; set; }
         }
 
+        public class Loan
+        {
+            public DayOfWeek Day { get; set; }
+            public Guid Key { get; set; }
+            public string Title { get; set; }
+            public int Letters => Title.Length;
+        }
+
         private static DataTable BookTable()
         {
             DataTable dt = new DataTable("Book");
@@ -62,6 +70,17 @@ namespace MyLibrary.Utility.Tests
             dict.SetValueOfStringKeyObjectValue(source, true);
             Assert.Single(dict);
             Assert.Equal("Dune", dict.GetValue("title", true));
+        }
+
+        [Fact]
+        public void ObjectsCopiedByNameKeepTheirTypesAndSkipReadOnlyProperties()
+        {
+            Loan source = new Loan { Day = DayOfWeek.Friday, Key = Guid.NewGuid(), Title = "Dune" };
+            Loan copy = new Loan();
+
+            ObjectExt.SetValue(copy, source);
+
+            Assert.Equal((source.Day, source.Key, "Dune"), (copy.Day, copy.Key, copy.Title));
         }
 
         [Fact]

@@ -180,7 +180,8 @@ namespace MyLibrary.Utility.Tests
                     break;
 
                 case "excel":
-                    ExcelExt.Download(Table("Title,Due", "Dune,2024/03/05", "Emma,2024/03/09"), "loans.xls", true);
+                    // A table filled into a DataSet, as an adapter leaves it.
+                    ExcelExt.Download(new DataSet { Tables = { Table("Title,Due", "Dune,2024/03/05", "Emma,2024/03/09") } }.Tables[0], "loans.xls", true);
                     break;
             }
             ((Label)pPage.FindControlEx("lblOut")).Text = JsonConvertExt.SetSerializeData(output);

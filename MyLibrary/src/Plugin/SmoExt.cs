@@ -199,9 +199,7 @@ namespace MyLibrary.Plugin
             ServerConnection conn = GetConnection(pServerInstance, pUserName, pPassword);
             Server server = new Server(conn);
             server.Refresh();
-            // The Database is built by name and not looked up in server.Databases, so a misspelt
-            // name is found only on Refresh.
-            Database database = new Database(server, pDatabaseName);
+            Database database = server.Databases[pDatabaseName];
             database.Refresh();
             foreach (Table tTable in database.Tables)
             {
