@@ -107,7 +107,7 @@ namespace Innovative.MyLibrary.Services
 
             var result = new ServiceModel<Library>();
             LibraryApiModel apiResult = null;
-            Library library = new Library();
+            Library library;
 
             try
             {
