@@ -118,12 +118,13 @@ namespace MyLibrary
             {
                 process.StandardInput.WriteLine(item);
             }
-            // The trailing "exit" ends the shell, which lets the ReadToEnd calls below reach end
-            // of stream and return.
+            // The trailing "exit" ends the shell, which lets the reads below reach end of stream
+            // and return. Both streams are drained together, so neither pipe fills.
             process.StandardInput.WriteLine("exit");
 
+            var errorTask = process.StandardError.ReadToEndAsync();
             string outputMsg = process.StandardOutput.ReadToEnd();
-            string errorMsg = process.StandardError.ReadToEnd();
+            string errorMsg = errorTask.Result;
             process.WaitForExit();
 
             return (!string.IsNullOrEmpty(outputMsg)) ? outputMsg : errorMsg;
